@@ -1,0 +1,9 @@
+using Xamarin.Forms.Xaml;
+
+namespace WelmeVel.Views.ImprintInfo
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ImprintInfoView : BasicView
+	{
+	}
+}

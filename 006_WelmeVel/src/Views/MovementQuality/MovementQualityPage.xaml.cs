@@ -1,0 +1,28 @@
+using WelmeVel.Controls;
+using WelmeVel.ViewModels;
+using WelmeVel.Views.Base;
+using BrivaNex.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace WelmeVel.Views.MovementQuality
+{
+    /// <summary>
+    /// Screen shown as a top-level page inside the shared status-page frame, with movement quality
+    /// content.
+    /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public class MovementQualityPage : BasicStatusPage
+    {
+
+        public MovementQualityPage()
+        {
+
+            Title = "Movement Quality";
+            // Marks this as a root page of the frame.
+            IsRoot = true;
+            MainContentView = new MovementQualityView();
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelmeVel.Api.RestService
+{
+    public class RestClientFactory : IRestClientFactory
+    {
+        public IRestClient CreateRestClient()
+        {
+            return new RestClient();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+#pragma warning disable 1591
+
+namespace WelmeVel.Droid {
+	
+	
+	/// <summary>Appwide application resources</summary>
+	public partial class Resource {
+		
+		public partial class Style {
+			
+			static Style() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style() {
+			}
+		}
+	}
+}
+#pragma warning restore 1591
