@@ -1,0 +1,20 @@
+using System;
+
+namespace MELTAZA.LANLEBEX.Core
+{
+    /// <summary>
+    /// The container the app hands to the framework; the framework registers its default services into it.
+    /// </summary>
+    public interface IDependencyRegistrationContainer
+    {
+        void Register<TInterface, TClass>() where TInterface : class where TClass : class, TInterface;
+
+        void Register<TClass>() where TClass : class;
+
+        void Register<TClass>(Func<TClass> factory) where TClass : class;
+
+        bool IsRegistered<TInterface>();
+
+        TInterface Resolve<TInterface>() where TInterface : class;
+    }
+}

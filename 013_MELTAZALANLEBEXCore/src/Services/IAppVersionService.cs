@@ -1,0 +1,11 @@
+namespace MELTAZA.LANLEBEX.Core.Services
+{
+    public interface IAppVersionService
+    {
+        string GetVersionString();
+
+        string GetBuildString();
+
+        string GetBundleIdentifier();
+    }
+}

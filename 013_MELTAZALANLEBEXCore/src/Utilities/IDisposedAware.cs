@@ -1,0 +1,7 @@
+namespace MELTAZA.LANLEBEX.Core.Utilities
+{
+    public interface IDisposedAware
+    {
+        bool IsDisposed { get; }
+    }
+}
