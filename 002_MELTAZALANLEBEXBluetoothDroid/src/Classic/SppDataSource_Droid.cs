@@ -142,7 +142,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             return disconnectResultToken.Task;
         }
 
-        public BluetoothDataType ConnectionType => BluetoothDataType.Other;
+        public BluetoothDataType ConnectionType => BluetoothDataType.Spp;
 
         private bool dualCapable;
         public bool DualCapable

@@ -123,7 +123,7 @@ namespace WelmeVel.Core.ViewModels
 
         private void BluetoothAdapterService_OnBluetoothStateChanged(object sender, BluetoothStateChangedEventArgs e)
         {
-            if (e.NewState != BluetoothAdapterState.On && DeviceInfo.Platform == DevicePlatform.Android)
+            if (e.NewState != BluetoothAdapterState.PoweredOn && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 connectCts?.Cancel();
             }

@@ -85,7 +85,7 @@ namespace WelmeVel.Core.ViewModels
         {
             // Any state other than On cancels binding, including transitional states as well as
             // Off.
-            if (e.NewState != BluetoothAdapterState.On)
+            if (e.NewState != BluetoothAdapterState.PoweredOn)
             {
                 await CancelDeviceBindingAsync();
             }
