@@ -12,5 +12,40 @@ namespace WelmeVel.Droid {
         static Resource() {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
+        
+        public partial class Dimension {
+            static Dimension() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Dimension() {
+            }
+        }
+        
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7F070000
+            public const int line_input_5dp = 2131165184;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
+        
+        public partial class Style {
+            
+            // aapt resource value: 0x7F0E0000
+            public const int MainTheme = 2131623936;
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
     }
 }

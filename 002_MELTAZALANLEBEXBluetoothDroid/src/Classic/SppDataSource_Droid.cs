@@ -1,4 +1,5 @@
 using Android.Bluetooth;
+using Android.Content;
 using Android.Preferences;
 using Java.Util;
 using MELTAZA.LANLEBEX.Bluetooth.Classic;
@@ -180,7 +181,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
                 {
                     connectResultToken.TrySetException(new BluetoothConnectionFailedException());
                 }
-                else if (Status == DataSourceStatus.FailFailed || Status == DataSourceStatus.ConnectPending)
+                else if (Status == DataSourceStatus.ConnectFailed || Status == DataSourceStatus.ConnectPending)
                 {
                     // Do nothing, if status change occurs in the mean time
                 }

@@ -1,4 +1,4 @@
-using WelmeVel.Core.Effects;
+using WelmeVel.Effects;
 using WelmeVel.Droid.Effects;
 using System.ComponentModel;
 using Xamarin.Forms;

@@ -12,6 +12,10 @@ namespace Android.Content
 {
     public abstract class Context : Java.Lang.Object
     {
+        public const string LocationService = "location";
+
+        public virtual Java.Lang.Object GetSystemService(string name) => name == LocationService ? Android.Locations.LocationManager.Instance : null;
+
         public virtual string PackageName => ActivityThread.Package.PackageName;
         public virtual PackageManager PackageManager => ActivityThread.Package.PackageManager;
         public virtual Resources Resources => ActivityThread.Package.Resources;

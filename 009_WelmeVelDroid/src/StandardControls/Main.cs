@@ -1,0 +1,13 @@
+namespace MELTAZA.LANLEBEX.StandardControls.Droid
+{
+    /// <summary>
+    /// Android side of the StandardControls library, called after Forms.Init. Its controls are
+    /// plain Xamarin.Forms views with no Android renderers, so there is nothing to register.
+    /// </summary>
+    public static class Main
+    {
+        public static void Init()
+        {
+        }
+    }
+}
