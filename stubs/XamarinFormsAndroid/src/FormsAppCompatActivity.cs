@@ -1,0 +1,89 @@
+// Stand-in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity (Xamarin.Forms.Platform.Android):
+// loads the Forms application and turns the activity's lifecycle into its start, sleep and resume.
+using System.Linq;
+using Android.OS;
+using AndroidX.AppCompat.App;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsAppCompatActivity : AppCompatActivity
+    {
+        private enum LifecycleState { Uninitialized, OnCreate, OnStart, OnResume, OnPause, OnStop, OnRestart, OnDestroy }
+
+        private Application application;
+        private LifecycleState previousState;
+        private LifecycleState currentState;
+
+        protected void LoadApplication(Application application)
+        {
+            this.application = application;
+            Application.Current = application;
+        }
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Application.ClearCurrent();
+            SetState(LifecycleState.OnCreate);
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            SetState(LifecycleState.OnStart);
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            SetState(LifecycleState.OnResume);
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            SetState(LifecycleState.OnPause);
+        }
+
+        protected override void OnStop()
+        {
+            base.OnStop();
+            SetState(LifecycleState.OnStop);
+        }
+
+        protected override void OnRestart()
+        {
+            base.OnRestart();
+            SetState(LifecycleState.OnRestart);
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            SetState(LifecycleState.OnDestroy);
+        }
+
+        /// <summary>The page on top (a modal page, else the main page) handles back first.</summary>
+        public virtual void OnBackPressed()
+        {
+            var top = application?.NavigationProxy.ModalStack.LastOrDefault() ?? application?.MainPage;
+            if (top != null && top.SendBackButtonPressed())
+                return;
+            Finish();
+        }
+
+        private void SetState(LifecycleState state)
+        {
+            previousState = currentState;
+            currentState = state;
+            if (application == null)
+                return;
+            if (previousState == LifecycleState.OnCreate && currentState == LifecycleState.OnStart)
+                application.SendStart();
+            else if (previousState == LifecycleState.OnRestart && currentState == LifecycleState.OnStart)
+                application.SendResume();
+            else if (previousState == LifecycleState.OnPause && currentState == LifecycleState.OnStop)
+                application.SendSleep();
+        }
+    }
+}

@@ -1,0 +1,483 @@
+// Stand-in for the renderers and the touch screen of Xamarin.Forms on Android (Xamarin.Forms.Platform.Android):
+// the page on top is printed as numbered lines, and commands tap, type and set its elements on the UI thread.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.OS;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public static class TextScreen
+    {
+        /// <summary>How long the UI thread must stay without queued work before the screen is printed.</summary>
+        public static int QuietMilliseconds { get; set; } = 150;
+
+        private static readonly List<Page> shown = new List<Page>();
+        private static readonly List<Line> lines = new List<Line>();
+        private static readonly Dictionary<object, Dictionary<object, View>> itemViews = new Dictionary<object, Dictionary<object, View>>();
+
+        /// <summary>
+        /// Prints the top screen, then runs one command a line from input and prints the screen again,
+        /// until quit or the end of input.
+        /// </summary>
+        public static void Run(TextReader input, TextWriter output)
+        {
+            if (!Settle(output))
+                return;
+            OnUiThread(() => Print(output), output);
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                output.WriteLine("> " + line);
+                string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                string command = parts[0].ToLowerInvariant();
+                if (command == "quit")
+                    return;
+                if (command == "wait")
+                    Thread.Sleep(int.Parse(parts[1], CultureInfo.InvariantCulture));
+                else
+                    OnUiThread(() => Execute(command, parts), output);
+                if (!Settle(output))
+                    return;
+                OnUiThread(() => Print(output), output);
+            }
+        }
+
+        private static void Execute(string command, string[] parts)
+        {
+            switch (command)
+            {
+                case "tap":
+                    Target(parts).Tap();
+                    break;
+                case "type":
+                case "set":
+                    // The value is the rest of the line after the number, spaces and all.
+                    string value = parts.Length > 2 ? parts[2].Trim() : string.Empty;
+                    Target(parts).Set(value);
+                    break;
+                case "back":
+                    if (Forms.Context is FormsAppCompatActivity activity)
+                        activity.OnBackPressed();
+                    else
+                        (Application.Current?.NavigationProxy.ModalStack.LastOrDefault() ?? Application.Current?.MainPage)?.SendBackButtonPressed();
+                    break;
+                case "menu":
+                    var flyout = Shown().OfType<FlyoutPage>().LastOrDefault();
+                    if (flyout == null)
+                        throw new InvalidOperationException("this screen has no menu");
+                    flyout.IsPresented = !flyout.IsPresented;
+                    break;
+                case "sleep":
+                    if (Forms.Context is Activity sleeping)
+                    {
+                        new Instrumentation().CallActivityOnPause(sleeping);
+                        new Instrumentation().CallActivityOnStop(sleeping);
+                    }
+                    else
+                        Application.Current.SendSleep();
+                    break;
+                case "resume":
+                    if (Forms.Context is Activity resuming)
+                    {
+                        new Instrumentation().CallActivityOnRestart(resuming);
+                        new Instrumentation().CallActivityOnStart(resuming);
+                        new Instrumentation().CallActivityOnResume(resuming);
+                    }
+                    else
+                        Application.Current.SendResume();
+                    break;
+                default:
+                    throw new InvalidOperationException("unknown command: " + command);
+            }
+        }
+
+        private static Line Target(string[] parts)
+        {
+            if (parts.Length < 2 || !int.TryParse(parts[1], out int n) || n < 1 || n > lines.Count)
+                throw new InvalidOperationException("no element " + (parts.Length > 1 ? parts[1] : ""));
+            return lines[n - 1];
+        }
+
+        /// <summary>Runs the action on the UI thread and waits; an exception is printed, as the log would show it.</summary>
+        private static bool OnUiThread(Action action, TextWriter output)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                new Handler(Looper.MainLooper).Post(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                if (!done.Wait(TimeSpan.FromSeconds(60)))
+                {
+                    output.WriteLine("! the UI thread does not answer");
+                    return false;
+                }
+            }
+            if (error != null)
+                output.WriteLine("! " + error.GetType().Name + ": " + error.Message);
+            return true;
+        }
+
+        /// <summary>Waits until the UI thread has had no queued work for QuietMilliseconds.</summary>
+        private static bool Settle(TextWriter output)
+        {
+            var quiet = Stopwatch.StartNew();
+            while (quiet.ElapsedMilliseconds < QuietMilliseconds)
+            {
+                if (!OnUiThread(() => { }, output))
+                    return false;
+                if (!Looper.MainLooper.Queue.IsIdle)
+                    quiet.Restart();
+                Thread.Sleep(5);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The pages on screen, outermost first: the top modal page or else the main page, then the
+        /// current pages inside it; a flyout page has its menu and its detail on screen.
+        /// </summary>
+        private static List<Page> Shown()
+        {
+            var result = new List<Page>();
+            var app = Application.Current;
+            var page = app?.NavigationProxy.ModalStack.LastOrDefault() ?? app?.MainPage;
+            while (page != null)
+            {
+                result.Add(page);
+                if (page is FlyoutPage flyout)
+                {
+                    result.Add(flyout.Flyout);
+                    page = flyout.Detail;
+                }
+                else
+                    page = (page as IPageContainer<Page>)?.CurrentPage;
+            }
+            return result;
+        }
+
+        /// <summary>The page printed: the menu while it is shown, else the innermost page.</summary>
+        private static Page Top(List<Page> shown)
+        {
+            var flyout = shown.OfType<FlyoutPage>().LastOrDefault(f => f.IsPresented);
+            return flyout?.Flyout ?? shown[shown.Count - 1];
+        }
+
+        private static void Print(TextWriter output)
+        {
+            var now = Shown();
+            // Pages leaving the screen disappear, innermost first; new ones appear, outermost first.
+            foreach (var page in shown.AsEnumerable().Reverse().Except(now).ToList())
+                page.SendDisappearing();
+            var appearing = now.Except(shown).ToList();
+            shown.Clear();
+            shown.AddRange(now);
+            foreach (var page in appearing)
+                page.SendAppearing();
+            lines.Clear();
+            if (now.Count == 0)
+            {
+                output.WriteLine("== (no page) ==");
+                return;
+            }
+            var size = Device.Info.ScaledScreenSize;
+            now[0].Layout(new Rectangle(0, 0, size.Width, size.Height));
+            var top = Top(now);
+            output.WriteLine("== " + (string.IsNullOrEmpty(top.Title) ? top.GetType().Name : top.Title) + " ==");
+            foreach (var item in top.ToolbarItems)
+                Add(output, item, "Button", item.Text, tap: ((IMenuItemController)item).Activate);
+            Walk(output, top, false);
+        }
+
+        private static void Walk(TextWriter output, Element element, bool inTappable)
+        {
+            if (element is VisualElement visual)
+            {
+                if (!visual.IsVisible)
+                    return;
+                visual.IsPlatformEnabled = true;
+            }
+            bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+            switch (element)
+            {
+                case Label label:
+                    if (tappable || label.FormattedText?.Spans.Any(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) == true)
+                        Add(output, label, "Button", Text(label), tap: () => Tap(label));
+                    else if (!inTappable)
+                        Add(output, label, "Label", Text(label));
+                    return;
+                case Button button:
+                    Add(output, button, "Button", button.Text ?? Source(button.ImageSource), tap: () =>
+                    {
+                        ((IButtonController)button).SendPressed();
+                        ((IButtonController)button).SendReleased();
+                        ((IButtonController)button).SendClicked();
+                    });
+                    return;
+                case ImageButton imageButton:
+                    Add(output, imageButton, "Button", Source(imageButton.Source), tap: () =>
+                    {
+                        ((IButtonController)imageButton).SendPressed();
+                        ((IButtonController)imageButton).SendReleased();
+                        ((IButtonController)imageButton).SendClicked();
+                    });
+                    return;
+                case InputView input when input is Entry || input is Editor || input is SearchBar:
+                    string shownText = input is Entry entry && entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : Text(input);
+                    Add(output, input, input.GetType().Name + "(" + input.Placeholder + ")", shownText, tap: () => Focus(input), set: text => Type(input, text));
+                    return;
+                case Switch toggle:
+                    Add(output, toggle, "Switch", toggle.IsToggled ? "on" : "off", tap: () => toggle.IsToggled = !toggle.IsToggled, set: v => toggle.IsToggled = On(v));
+                    return;
+                case CheckBox check:
+                    Add(output, check, "CheckBox", check.IsChecked ? "on" : "off", tap: () => check.IsChecked = !check.IsChecked, set: v => check.IsChecked = On(v));
+                    return;
+                case RadioButton radio:
+                    Add(output, radio, "RadioButton", radio.Content + (radio.IsChecked ? " (on)" : ""), tap: () => radio.IsChecked = true);
+                    return;
+                case Slider slider:
+                    Add(output, slider, "Slider", Number(slider.Value), set: v =>
+                    {
+                        ((ISliderController)slider).SendDragStarted();
+                        slider.Value = double.Parse(v, CultureInfo.InvariantCulture);
+                        ((ISliderController)slider).SendDragCompleted();
+                    });
+                    return;
+                case Stepper stepper:
+                    Add(output, stepper, "Stepper", Number(stepper.Value), set: v => stepper.Value = double.Parse(v, CultureInfo.InvariantCulture));
+                    return;
+                case Picker picker:
+                    Add(output, picker, "Picker(" + picker.Title + ")", picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "",
+                        set: v => picker.SelectedIndex = picker.Items.IndexOf(v) >= 0 || !int.TryParse(v, out int i) ? picker.Items.IndexOf(v) : i);
+                    return;
+                case DatePicker date:
+                    Add(output, date, "DatePicker", date.Date.ToString(date.Format), set: v => date.Date = DateTime.Parse(v, CultureInfo.InvariantCulture));
+                    return;
+                case TimePicker time:
+                    Add(output, time, "TimePicker", DateTime.Today.Add(time.Time).ToString(time.Format), set: v => time.Time = TimeSpan.Parse(v, CultureInfo.InvariantCulture));
+                    return;
+                case Image image:
+                    if (tappable)
+                        Add(output, image, "Button", Source(image.Source), tap: () => Tap(image));
+                    else if (!inTappable)
+                        Add(output, image, "Image", Source(image.Source));
+                    return;
+                case ActivityIndicator busy:
+                    if (busy.IsRunning)
+                        Add(output, busy, "ActivityIndicator", "running");
+                    return;
+                case ProgressBar progress:
+                    Add(output, progress, "ProgressBar", Number(progress.Progress));
+                    return;
+                case WebView web:
+                    Add(output, web, "WebView", (web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html);
+                    return;
+                case ListView list:
+                    var controller = (IListViewController)list;
+                    if (controller.HeaderElement != null)
+                        Walk(output, controller.HeaderElement, inTappable);
+                    int row = 0;
+                    foreach (var cell in list.TemplatedItems.ToList())
+                    {
+                        int index = row++;
+                        var content = (cell as ViewCell)?.View;
+                        string texts = cell is TextCell textCell ? string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t))) : Texts(content);
+                        AddItem(output, cell, content, texts, () => list.NotifyRowTapped(index, cell));
+                    }
+                    if (controller.FooterElement != null)
+                        Walk(output, controller.FooterElement, inTappable);
+                    return;
+                case CarouselView carousel:
+                    var pages = (carousel.ItemsSource ?? new object[0]).Cast<object>().Select(item => ItemView(carousel, item)).ToList();
+                    Add(output, carousel, "CarouselView", carousel.Position + " of " + pages.Count, set: v => carousel.Position = int.Parse(v, CultureInfo.InvariantCulture));
+                    if (carousel.Position >= 0 && carousel.Position < pages.Count)
+                        Walk(output, pages[carousel.Position], inTappable);
+                    return;
+                case ItemsView items:
+                    var source = (items.ItemsSource ?? new object[0]).Cast<object>().ToList();
+                    if (source.Count == 0 && items.EmptyView is string empty)
+                        Add(output, items, "Label", empty);
+                    foreach (var item in source)
+                    {
+                        var content = ItemView(items, item);
+                        AddItem(output, content, content, Texts(content), () => Select(items, item));
+                    }
+                    return;
+                case Layout<View> layout when BindableLayout.GetItemsSource(layout) != null:
+                    foreach (var child in layout.Children.Where(c => c.IsVisible))
+                        AddItem(output, child, child, Texts(child), () => { });
+                    return;
+            }
+            if (tappable && !inTappable)
+                Add(output, element, "Button", Texts(element), tap: () => Tap((View)element));
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                Walk(output, child, inTappable || tappable);
+        }
+
+        private static void Add(TextWriter output, object element, string kind, string text, Action tap = null, Action<string> set = null)
+        {
+            bool enabled = !(element is VisualElement visual) || visual.IsEnabled;
+            lines.Add(new Line
+            {
+                Tap = () => { if (enabled) (tap ?? throw new InvalidOperationException(kind + " cannot be tapped"))(); },
+                Set = v => { if (enabled) (set ?? throw new InvalidOperationException(kind + " takes no value"))(v); },
+            });
+            output.WriteLine("[" + lines.Count + "] " + kind + ": " + text + (enabled ? "" : " (disabled)"));
+        }
+
+        /// <summary>
+        /// One line for a list item: a tap goes to what in it takes taps, else selects the item; a value
+        /// goes to what in it takes one.
+        /// </summary>
+        private static void AddItem(TextWriter output, object element, View content, string texts, Action select)
+        {
+            var inner = content == null ? null : Descendants(content).FirstOrDefault(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+            var settable = content == null ? null : Descendants(content).FirstOrDefault(e => e is Switch || e is CheckBox || e is Slider || e is Stepper || e is Picker || e is InputView);
+            lines.Add(new Line
+            {
+                Tap = () =>
+                {
+                    if (inner is IButtonController button)
+                        button.SendClicked();
+                    else if (inner != null)
+                        Tap((View)inner);
+                    else
+                        select();
+                },
+                Set = v =>
+                {
+                    if (settable is Switch s) s.IsToggled = On(v);
+                    else if (settable is CheckBox c) c.IsChecked = On(v);
+                    else if (settable is Slider slider) slider.Value = double.Parse(v, CultureInfo.InvariantCulture);
+                    else if (settable is Stepper stepper) stepper.Value = double.Parse(v, CultureInfo.InvariantCulture);
+                    else if (settable is Picker picker) picker.SelectedIndex = picker.Items.IndexOf(v);
+                    else if (settable is InputView input) Type(input, v);
+                    else throw new InvalidOperationException("the item takes no value");
+                },
+            });
+            output.WriteLine("[" + lines.Count + "] Item: " + texts);
+        }
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            yield return element;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                if (!(child is VisualElement v) || v.IsVisible)
+                    foreach (var d in Descendants(child))
+                        yield return d;
+        }
+
+        /// <summary>The view an items view shows for an item, made from its template once and kept.</summary>
+        private static View ItemView(ItemsView items, object item)
+        {
+            if (!itemViews.TryGetValue(items, out var views))
+                itemViews[items] = views = new Dictionary<object, View>();
+            if (!views.TryGetValue(item ?? items, out var view))
+            {
+                var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+                view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                view.BindingContext = item;
+                view.Parent = items;
+                views[item ?? items] = view;
+            }
+            var size = Device.Info.ScaledScreenSize;
+            view.Layout(new Rectangle(0, 0, items.Width > 0 ? items.Width : size.Width, items.Height > 0 ? items.Height : size.Height));
+            return view;
+        }
+
+        private static void Select(ItemsView items, object item)
+        {
+            if (!(items is SelectableItemsView selectable) || selectable.SelectionMode == SelectionMode.None)
+                return;
+            if (selectable.SelectionMode == SelectionMode.Single)
+                selectable.SelectedItem = item;
+            else if (selectable.SelectedItems.Contains(item))
+                selectable.SelectedItems.Remove(item);
+            else
+                selectable.SelectedItems.Add(item);
+        }
+
+        private static void Tap(View view)
+        {
+            var gestures = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+            if (gestures.Count == 0 && view is Label label && label.FormattedText != null)
+                gestures = label.FormattedText.Spans.SelectMany(s => s.GestureRecognizers.OfType<TapGestureRecognizer>()).Take(1).ToList();
+            foreach (var gesture in gestures)
+                gesture.SendTapped(view);
+        }
+
+        private static void Focus(VisualElement element)
+        {
+            ((IVisualElementController)element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+        }
+
+        /// <summary>Typing: the field gets the focus, its text is replaced, and the focus leaves it.</summary>
+        private static void Type(InputView input, string text)
+        {
+            Focus(input);
+            input.Text = text;
+            ((IVisualElementController)input).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+        }
+
+        private static bool On(string value) => value == "on" || value == "1" || bool.TryParse(value, out bool b) && b;
+
+        private static string Number(double value) => value.ToString("0.##", CultureInfo.InvariantCulture);
+
+        private static string Text(Element element)
+        {
+            switch (element)
+            {
+                case Label label: return label.Text ?? label.FormattedText?.ToString();
+                case InputView input: return input.Text;
+                default: return null;
+            }
+        }
+
+        /// <summary>The texts a view shows, joined: labels, buttons, entries, switches.</summary>
+        private static string Texts(Element element)
+        {
+            if (element == null)
+                return string.Empty;
+            var texts = new List<string>();
+            foreach (var e in Descendants(element))
+            {
+                string text = e is Button b ? b.Text : e is Switch s ? (s.IsToggled ? "on" : "off") : e is CheckBox c ? (c.IsChecked ? "on" : "off") : Text(e);
+                if (!string.IsNullOrEmpty(text))
+                    texts.Add(text);
+            }
+            return string.Join(" | ", texts);
+        }
+
+        private static string Source(ImageSource source)
+        {
+            switch (source)
+            {
+                case FileImageSource file: return file.File;
+                case UriImageSource uri: return uri.Uri?.ToString();
+                case FontImageSource font: return font.Glyph;
+                case null: return string.Empty;
+                default: return source.GetType().Name;
+            }
+        }
+
+        private sealed class Line
+        {
+            public Action Tap;
+            public Action<string> Set;
+        }
+    }
+}
