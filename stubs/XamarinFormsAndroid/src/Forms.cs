@@ -40,6 +40,7 @@ namespace Xamarin.Forms
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
             // No renderers stand here; this registers the exported effects.
             Registrar.RegisterAll(new Type[0]);
+            TextScreen.SubscribeToAlerts();
             IsInitialized = true;
         }
 

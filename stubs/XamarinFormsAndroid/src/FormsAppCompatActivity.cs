@@ -63,10 +63,15 @@ namespace Xamarin.Forms.Platform.Android
             SetState(LifecycleState.OnDestroy);
         }
 
-        /// <summary>The page on top (a modal page, else the main page) handles back first.</summary>
+        /// <summary>An open menu closes first; then the page on top (a modal page, else the main page) handles back.</summary>
         public virtual void OnBackPressed()
         {
             var top = application?.NavigationProxy.ModalStack.LastOrDefault() ?? application?.MainPage;
+            if (top is FlyoutPage flyout && flyout.IsPresented)
+            {
+                flyout.IsPresented = false;
+                return;
+            }
             if (top != null && top.SendBackButtonPressed())
                 return;
             Finish();

@@ -21,6 +21,7 @@ namespace Xamarin.Forms.Platform.Android
 
         private static readonly List<Page> shown = new List<Page>();
         private static readonly List<Line> lines = new List<Line>();
+        private static readonly List<object> alerts = new List<object>();
         private static readonly Dictionary<object, Dictionary<object, View>> itemViews = new Dictionary<object, Dictionary<object, View>>();
 
         /// <summary>
@@ -29,8 +30,12 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         public static void Run(TextReader input, TextWriter output)
         {
-            if (!Settle(output))
-                return;
+            // The first screen waits for the app to set its main page.
+            var starting = Stopwatch.StartNew();
+            bool hasPage = false;
+            while (!hasPage && starting.Elapsed < TimeSpan.FromSeconds(30))
+                if (!OnUiThread(() => hasPage = Application.Current?.MainPage != null, output) || !Settle(output))
+                    return;
             OnUiThread(() => Print(output), output);
             string line;
             while ((line = input.ReadLine()) != null)
@@ -67,7 +72,9 @@ namespace Xamarin.Forms.Platform.Android
                     Target(parts).Set(value);
                     break;
                 case "back":
-                    if (Forms.Context is FormsAppCompatActivity activity)
+                    if (alerts.Count > 0)
+                        Close(alerts[alerts.Count - 1], null);
+                    else if (Forms.Context is FormsAppCompatActivity activity)
                         activity.OnBackPressed();
                     else
                         (Application.Current?.NavigationProxy.ModalStack.LastOrDefault() ?? Application.Current?.MainPage)?.SendBackButtonPressed();
@@ -187,8 +194,16 @@ namespace Xamarin.Forms.Platform.Android
             shown.Clear();
             shown.AddRange(now);
             foreach (var page in appearing)
+            {
+                page.IsPlatformEnabled = true;
                 page.SendAppearing();
+            }
             lines.Clear();
+            if (alerts.Count > 0)
+            {
+                PrintAlert(output, alerts[alerts.Count - 1]);
+                return;
+            }
             if (now.Count == 0)
             {
                 output.WriteLine("== (no page) ==");
@@ -201,6 +216,44 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var item in top.ToolbarItems)
                 Add(output, item, "Button", item.Text, tap: ((IMenuItemController)item).Activate);
             Walk(output, top, false);
+        }
+
+        /// <summary>Page.DisplayAlert and DisplayActionSheet open a dialog over the screen, as Android's alert dialog.</summary>
+        internal static void SubscribeToAlerts()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(alerts, Page.ActionSheetSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (page, args) => alerts.Add(args));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(alerts, Page.ActionSheetSignalName, (page, args) => alerts.Add(args));
+        }
+
+        private static void PrintAlert(TextWriter output, object alert)
+        {
+            if (alert is AlertArguments args)
+            {
+                output.WriteLine("== " + args.Title + " ==");
+                Add(output, args, "Label", args.Message);
+                if (args.Cancel != null)
+                    Add(output, args, "Button", args.Cancel, tap: () => Close(args, false));
+                if (args.Accept != null)
+                    Add(output, args, "Button", args.Accept, tap: () => Close(args, true));
+            }
+            else if (alert is ActionSheetArguments sheet)
+            {
+                output.WriteLine("== " + sheet.Title + " ==");
+                foreach (var button in new[] { sheet.Destruction }.Concat(sheet.Buttons ?? new string[0]).Concat(new[] { sheet.Cancel }).Where(b => b != null))
+                    Add(output, sheet, "Button", button, tap: () => Close(sheet, button));
+            }
+        }
+
+        /// <summary>Closes a dialog with the answer; back (null) cancels it.</summary>
+        private static void Close(object alert, object answer)
+        {
+            alerts.Remove(alert);
+            if (alert is AlertArguments args)
+                args.SetResult((bool?)answer ?? false);
+            else if (alert is ActionSheetArguments sheet)
+                sheet.SetResult((string)answer ?? sheet.Cancel);
         }
 
         private static void Walk(TextWriter output, Element element, bool inTappable)
@@ -296,7 +349,7 @@ namespace Xamarin.Forms.Platform.Android
                         int index = row++;
                         var content = (cell as ViewCell)?.View;
                         string texts = cell is TextCell textCell ? string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t))) : Texts(content);
-                        AddItem(output, cell, content, texts, () => list.NotifyRowTapped(index, cell));
+                        AddItem(output, cell, content, texts + (cell.BindingContext != null && Equals(cell.BindingContext, list.SelectedItem) ? " (selected)" : ""), () => list.NotifyRowTapped(index, cell));
                     }
                     if (controller.FooterElement != null)
                         Walk(output, controller.FooterElement, inTappable);
@@ -314,7 +367,8 @@ namespace Xamarin.Forms.Platform.Android
                     foreach (var item in source)
                     {
                         var content = ItemView(items, item);
-                        AddItem(output, content, content, Texts(content), () => Select(items, item));
+                        bool selected = items is SelectableItemsView selectable && (Equals(selectable.SelectedItem, item) || selectable.SelectedItems?.Contains(item) == true);
+                        AddItem(output, content, content, Texts(content) + (selected ? " (selected)" : ""), () => Select(items, item));
                     }
                     return;
                 case Layout<View> layout when BindableLayout.GetItemsSource(layout) != null:
