@@ -3,6 +3,7 @@
 using System.Linq;
 using Android.OS;
 using AndroidX.AppCompat.App;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific.AppCompat;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -36,12 +37,16 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnResume()
         {
             base.OnResume();
+            if (application != null && application.On<PlatformConfiguration.Android>().GetSendAppearingEventOnResume())
+                application.MainPage?.SendAppearing();
             SetState(LifecycleState.OnResume);
         }
 
         protected override void OnPause()
         {
             base.OnPause();
+            if (application != null && application.On<PlatformConfiguration.Android>().GetSendDisappearingEventOnPause())
+                application.MainPage?.SendDisappearing();
             SetState(LifecycleState.OnPause);
         }
 

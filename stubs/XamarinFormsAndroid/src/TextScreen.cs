@@ -49,7 +49,7 @@ namespace Xamarin.Forms.Platform.Android
                 if (command == "quit")
                     return;
                 if (command == "wait")
-                    Thread.Sleep(int.Parse(parts[1], CultureInfo.InvariantCulture));
+                    Thread.Sleep(parts.Length > 1 && int.TryParse(parts[1], out int ms) ? ms : 0);
                 else
                     OnUiThread(() => Execute(command, parts), output);
                 if (!Settle(output))
@@ -67,7 +67,7 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case "type":
                 case "set":
-                    // The value is the rest of the line after the number, spaces and all.
+                    // The value is the rest of the line after the number.
                     string value = parts.Length > 2 ? parts[2].Trim() : string.Empty;
                     Target(parts).Set(value);
                     break;
