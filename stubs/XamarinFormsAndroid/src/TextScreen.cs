@@ -139,11 +139,15 @@ namespace Xamarin.Forms.Platform.Android
             return true;
         }
 
-        /// <summary>Waits until the UI thread has had no queued work for QuietMilliseconds.</summary>
+        /// <summary>
+        /// Waits until the UI thread has had no queued work for QuietMilliseconds, or 5 s at most
+        /// (a timer may keep it busy).
+        /// </summary>
         private static bool Settle(TextWriter output)
         {
             var quiet = Stopwatch.StartNew();
-            while (quiet.ElapsedMilliseconds < QuietMilliseconds)
+            var longest = Stopwatch.StartNew();
+            while (quiet.ElapsedMilliseconds < QuietMilliseconds && longest.ElapsedMilliseconds < 5000)
             {
                 if (!OnUiThread(() => { }, output))
                     return false;
@@ -260,7 +264,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement visual)
             {
-                if (!visual.IsVisible)
+                if (!visual.IsVisible || visual.Opacity <= 0)
                     return;
                 visual.IsPlatformEnabled = true;
             }
@@ -372,7 +376,7 @@ namespace Xamarin.Forms.Platform.Android
                     }
                     return;
                 case Layout<View> layout when BindableLayout.GetItemsSource(layout) != null:
-                    foreach (var child in layout.Children.Where(c => c.IsVisible))
+                    foreach (var child in layout.Children.Where(c => c.IsVisible && c.Opacity > 0))
                         AddItem(output, child, child, Texts(child), () => { });
                     return;
             }
@@ -430,7 +434,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             yield return element;
             foreach (var child in ((IElementController)element).LogicalChildren)
-                if (!(child is VisualElement v) || v.IsVisible)
+                if (!(child is VisualElement v) || v.IsVisible && v.Opacity > 0)
                     foreach (var d in Descendants(child))
                         yield return d;
         }
