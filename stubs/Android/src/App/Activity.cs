@@ -33,8 +33,25 @@ namespace Android.App
         public void StartActivityForResult(Intent intent, int requestCode) => ActivityThread.StartActivityForResult(this, intent, requestCode);
         public void RequestPermissions(string[] permissions, int requestCode) => ActivityThread.RequestPermissions(this, permissions, requestCode);
 
-        public void Finish() { IsFinishing = true; }
-        public void FinishAffinity() { IsFinishing = true; }
+        /// <summary>The default back action finishes the activity.</summary>
+        public virtual void OnBackPressed() => Finish();
+
+        /// <summary>The system then pauses, stops and destroys the activity.</summary>
+        public void Finish()
+        {
+            if (IsFinishing)
+                return;
+            IsFinishing = true;
+            ActivityThread.Post(() =>
+            {
+                var instrumentation = new Instrumentation();
+                instrumentation.CallActivityOnPause(this);
+                instrumentation.CallActivityOnStop(this);
+                instrumentation.CallActivityOnDestroy(this);
+            });
+        }
+
+        public void FinishAffinity() => Finish();
 
         public bool MoveTaskToBack(bool nonRoot) => true;
     }

@@ -31,6 +31,16 @@ namespace Android.Content
             }
         }
 
+        public virtual Java.IO.File CacheDir
+        {
+            get
+            {
+                var dir = new Java.IO.File(Path.Combine(ActivityThread.DataDir, "cache"));
+                dir.Mkdirs();
+                return dir;
+            }
+        }
+
         public virtual Stream OpenFileOutput(string name, FileCreationMode mode)
         {
             return new FileStream(Path.Combine(FilesDir.Path, name), mode == FileCreationMode.Append ? FileMode.Append : FileMode.Create);
@@ -109,6 +119,7 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
+        public const string ActionSend = "android.intent.action.SEND";
         public const string ActionView = "android.intent.action.VIEW";
 
         private readonly Dictionary<string, object> extras = new Dictionary<string, object>();
