@@ -69,7 +69,7 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>An open menu closes first; then the page on top (a modal page, else the main page) handles back.</summary>
-        public virtual void OnBackPressed()
+        public override void OnBackPressed()
         {
             var top = application?.NavigationProxy.ModalStack.LastOrDefault() ?? application?.MainPage;
             if (top is FlyoutPage flyout && flyout.IsPresented)
@@ -79,7 +79,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             if (top != null && top.SendBackButtonPressed())
                 return;
-            Finish();
+            base.OnBackPressed();
         }
 
         private void SetState(LifecycleState state)

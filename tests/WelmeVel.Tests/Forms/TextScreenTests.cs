@@ -75,7 +75,6 @@ namespace WelmeVel.Tests.Forms
         }
 
         /// <summary>As Android does: a main looper, then the activity created and started on it.</summary>
-        internal static LoggingApplication Start(Func<Page> mainPage) => StartActivity(mainPage);
         private static LoggingApplication StartActivity(Func<Page> mainPage)
         {
             AndroidApp.Install();
@@ -119,7 +118,7 @@ namespace WelmeVel.Tests.Forms
             }
         }
 
-        internal class LoggingApplication : Xamarin.Forms.Application
+        private class LoggingApplication : Xamarin.Forms.Application
         {
             public List<string> Log { get; } = new List<string>();
 
