@@ -30,14 +30,22 @@ namespace WelmeVel.Tests.Forms
   </StackLayout>
 </ContentPage>";
 
+        private static readonly List<string> Log = new List<string>();
+
         [Fact]
         public void ScriptTypesTapsOpensAModalPageAndGoesBackWhileTheActivityStartsSleepsAndResumesTheApp()
         {
-            var app = StartActivity(() =>
+            Log.Clear();
+            StartActivity(() =>
             {
                 var model = new GreeterModel();
-                model.DetailsCommand = new Command(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new ContentPage { Title = "Details", Content = new Label { Text = "More about " + model.Name } }));
-                return new ContentPage { BindingContext = model }.LoadFromXaml(PageXaml);
+                var details = new ContentPage { Title = "Details", Content = new Label { Text = "More about Ada" } };
+                details.Appearing += (s, e) => Log.Add("details appear");
+                model.DetailsCommand = new Command(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(details));
+                var page = new ContentPage { BindingContext = model }.LoadFromXaml(PageXaml);
+                page.Appearing += (s, e) => Log.Add("hello appear");
+                page.Disappearing += (s, e) => Log.Add("hello disappear");
+                return page;
             });
             var output = new StringWriter();
 
@@ -50,7 +58,7 @@ namespace WelmeVel.Tests.Forms
             Assert.Contains("[3] Label: Hello Ada\n[4] Item: Ada\n[5] Button: Details", screens[2].Replace("\r", ""));
             Assert.Contains("== Details ==\n[1] Label: More about Ada", screens[3].Replace("\r", ""));
             Assert.Contains("== Hello ==", screens[4]);
-            Assert.Equal(new[] { "start", "sleep", "resume" }, app.Log);
+            Assert.Equal(new[] { "start", "hello appear", "hello disappear", "details appear", "hello appear", "hello disappear", "sleep", "resume", "hello appear" }, Log);
         }
 
         [Fact]
@@ -75,7 +83,7 @@ namespace WelmeVel.Tests.Forms
         }
 
         /// <summary>As Android does: a main looper, then the activity created and started on it.</summary>
-        private static LoggingApplication StartActivity(Func<Page> mainPage)
+        private static void StartActivity(Func<Page> mainPage)
         {
             AndroidApp.Install();
             if (Looper.MainLooper == null)
@@ -98,7 +106,6 @@ namespace WelmeVel.Tests.Forms
                 });
                 started.Wait();
             }
-            return (LoggingApplication)Xamarin.Forms.Application.Current;
         }
 
         private class TestActivity : FormsAppCompatActivity
@@ -120,8 +127,6 @@ namespace WelmeVel.Tests.Forms
 
         private class LoggingApplication : Xamarin.Forms.Application
         {
-            public List<string> Log { get; } = new List<string>();
-
             protected override void OnStart() => Log.Add("start");
             protected override void OnSleep() => Log.Add("sleep");
             protected override void OnResume() => Log.Add("resume");
