@@ -66,7 +66,7 @@ namespace WelmeVel.Tests.Droid
         }
     }
 
-    /// <summary>Installs the app's manifest on the Android stand-in once, with a fresh data folder.</summary>
+    /// <summary>Installs the app's manifest on the Android stand-in (once, with a fresh data folder) and a container with the trace.</summary>
     internal static class AndroidApp
     {
         private static readonly object sync = new object();
@@ -86,12 +86,11 @@ namespace WelmeVel.Tests.Droid
         {
             lock (sync)
             {
-                if (Application.Context != null)
-                    return;
                 BluetoothAdapter.DiscoveryDuration = TimeSpan.FromMilliseconds(300);
-                ActivityThread.Start(Path.Combine(RepoRoot, "009_WelmeVelDroid", "Properties", "AndroidManifest.xml"),
-                    Path.Combine(Path.GetTempPath(), "welmevel-test-" + Guid.NewGuid().ToString("N")));
                 DIProvider.Init(new Container());
+                if (Application.Context == null)
+                    ActivityThread.Start(Path.Combine(RepoRoot, "009_WelmeVelDroid", "Properties", "AndroidManifest.xml"),
+                        Path.Combine(Path.GetTempPath(), "welmevel-test-" + Guid.NewGuid().ToString("N")));
             }
         }
 
