@@ -71,15 +71,19 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>An open menu closes first; then the page on top (a modal page, else the main page) handles back.</summary>
         public override void OnBackPressed()
         {
+            if (!SendBackButtonPressed(application))
+                base.OnBackPressed();
+        }
+
+        internal static bool SendBackButtonPressed(Application application)
+        {
             var top = application?.NavigationProxy.ModalStack.LastOrDefault() ?? application?.MainPage;
             if (top is FlyoutPage flyout && flyout.IsPresented)
             {
                 flyout.IsPresented = false;
-                return;
+                return true;
             }
-            if (top != null && top.SendBackButtonPressed())
-                return;
-            base.OnBackPressed();
+            return top != null && top.SendBackButtonPressed();
         }
 
         private void SetState(LifecycleState state)

@@ -77,7 +77,7 @@ namespace Xamarin.Forms.Platform.Android
                     else if (Forms.Context is FormsAppCompatActivity activity)
                         activity.OnBackPressed();
                     else
-                        (Application.Current?.NavigationProxy.ModalStack.LastOrDefault() ?? Application.Current?.MainPage)?.SendBackButtonPressed();
+                        FormsAppCompatActivity.SendBackButtonPressed(Application.Current);
                     break;
                 case "menu":
                     var flyout = Shown().OfType<FlyoutPage>().LastOrDefault();
@@ -198,10 +198,7 @@ namespace Xamarin.Forms.Platform.Android
             shown.Clear();
             shown.AddRange(now);
             foreach (var page in appearing)
-            {
-                page.IsPlatformEnabled = true;
                 page.SendAppearing();
-            }
             lines.Clear();
             if (alerts.Count > 0)
             {
@@ -213,8 +210,12 @@ namespace Xamarin.Forms.Platform.Android
                 output.WriteLine("== (no page) ==");
                 return;
             }
-            var size = Device.Info.ScaledScreenSize;
-            now[0].Layout(new Rectangle(0, 0, size.Width, size.Height));
+            // As the renderers do: every element is on the platform, and the page fills the screen.
+            var screen = new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
+            OnPlatform(now[0]);
+            foreach (var flyout in Descendants(now[0]).OfType<IFlyoutPageController>())
+                flyout.FlyoutBounds = flyout.DetailBounds = screen;
+            now[0].Layout(screen);
             var top = Top(now);
             output.WriteLine("== " + (string.IsNullOrEmpty(top.Title) ? top.GetType().Name : top.Title) + " ==");
             foreach (var item in top.ToolbarItems)
@@ -266,7 +267,6 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (!visual.IsVisible || visual.Opacity <= 0)
                     return;
-                visual.IsPlatformEnabled = true;
             }
             bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
             switch (element)
@@ -352,6 +352,8 @@ namespace Xamarin.Forms.Platform.Android
                     {
                         int index = row++;
                         var content = (cell as ViewCell)?.View;
+                        if (content != null)
+                            OnPlatform(content);
                         string texts = cell is TextCell textCell ? string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t))) : Texts(content);
                         AddItem(output, cell, content, texts + (cell.BindingContext != null && Equals(cell.BindingContext, list.SelectedItem) ? " (selected)" : ""), () => list.NotifyRowTapped(index, cell));
                     }
@@ -430,6 +432,12 @@ namespace Xamarin.Forms.Platform.Android
             output.WriteLine("[" + lines.Count + "] Item: " + texts);
         }
 
+        private static void OnPlatform(Element element)
+        {
+            foreach (var visual in Descendants(element).OfType<VisualElement>())
+                visual.IsPlatformEnabled = true;
+        }
+
         private static IEnumerable<Element> Descendants(Element element)
         {
             yield return element;
@@ -452,6 +460,7 @@ namespace Xamarin.Forms.Platform.Android
                 view.Parent = items;
                 views[item ?? items] = view;
             }
+            OnPlatform(view);
             var size = Device.Info.ScaledScreenSize;
             view.Layout(new Rectangle(0, 0, items.Width > 0 ? items.Width : size.Width, items.Height > 0 ? items.Height : size.Height));
             return view;
