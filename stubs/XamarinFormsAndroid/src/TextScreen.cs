@@ -34,9 +34,10 @@ namespace Xamarin.Forms.Platform.Android
             var starting = Stopwatch.StartNew();
             bool hasPage = false;
             while (!hasPage && starting.Elapsed < TimeSpan.FromSeconds(30))
-                if (!OnUiThread(() => hasPage = Application.Current?.MainPage != null, output) || !Settle(output))
+                if (!Settle(output) || !OnUiThread(() => hasPage = Application.Current?.MainPage != null, output))
                     return;
-            OnUiThread(() => Print(output), output);
+            if (!Show(output))
+                return;
             string line;
             while ((line = input.ReadLine()) != null)
             {
@@ -52,9 +53,8 @@ namespace Xamarin.Forms.Platform.Android
                     Thread.Sleep(parts.Length > 1 && int.TryParse(parts[1], out int ms) ? ms : 0);
                 else
                     OnUiThread(() => Execute(command, parts), output);
-                if (!Settle(output))
+                if (!Show(output))
                     return;
-                OnUiThread(() => Print(output), output);
             }
         }
 
@@ -188,17 +188,45 @@ namespace Xamarin.Forms.Platform.Android
             return flyout?.Flyout ?? shown[shown.Count - 1];
         }
 
-        private static void Print(TextWriter output)
+        /// <summary>
+        /// Once the UI thread settles, puts the pages now on top on screen as the renderers do (they
+        /// appear and are laid out), until no page changes; then prints the screen.
+        /// </summary>
+        private static bool Show(TextWriter output)
+        {
+            bool changed = true;
+            for (int round = 0; changed && round < 10; round++)
+                if (!Settle(output) || !OnUiThread(() => changed = PutOnScreen(), output))
+                    return false;
+            return OnUiThread(() => Print(output), output);
+        }
+
+        /// <summary>Pages leaving the screen disappear, innermost first; new ones appear, outermost first. True if any did.</summary>
+        private static bool PutOnScreen()
         {
             var now = Shown();
-            // Pages leaving the screen disappear, innermost first; new ones appear, outermost first.
-            foreach (var page in shown.AsEnumerable().Reverse().Except(now).ToList())
-                page.SendDisappearing();
+            var leaving = shown.AsEnumerable().Reverse().Except(now).ToList();
             var appearing = now.Except(shown).ToList();
+            foreach (var page in leaving)
+                page.SendDisappearing();
             shown.Clear();
             shown.AddRange(now);
             foreach (var page in appearing)
                 page.SendAppearing();
+            if (now.Count > 0)
+            {
+                var screen = new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
+                OnPlatform(now[0]);
+                foreach (var flyout in Descendants(now[0]).OfType<IFlyoutPageController>())
+                    flyout.FlyoutBounds = flyout.DetailBounds = screen;
+                now[0].Layout(screen);
+            }
+            return leaving.Count + appearing.Count > 0;
+        }
+
+        private static void Print(TextWriter output)
+        {
+            var now = Shown();
             lines.Clear();
             if (alerts.Count > 0)
             {
@@ -210,12 +238,6 @@ namespace Xamarin.Forms.Platform.Android
                 output.WriteLine("== (no page) ==");
                 return;
             }
-            // As the renderers do: every element is on the platform, and the page fills the screen.
-            var screen = new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
-            OnPlatform(now[0]);
-            foreach (var flyout in Descendants(now[0]).OfType<IFlyoutPageController>())
-                flyout.FlyoutBounds = flyout.DetailBounds = screen;
-            now[0].Layout(screen);
             var top = Top(now);
             output.WriteLine("== " + (string.IsNullOrEmpty(top.Title) ? top.GetType().Name : top.Title) + " ==");
             foreach (var item in top.ToolbarItems)
