@@ -536,7 +536,7 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        /// <summary>The texts a view shows, joined: labels, buttons, entries, switches.</summary>
+        /// <summary>The texts a view shows, joined: labels, buttons, images, entries, switches.</summary>
         private static string Texts(Element element)
         {
             if (element == null)
@@ -544,7 +544,7 @@ namespace Xamarin.Forms.Platform.Android
             var texts = new List<string>();
             foreach (var e in Descendants(element))
             {
-                string text = e is Button b ? b.Text : e is Switch s ? (s.IsToggled ? "on" : "off") : e is CheckBox c ? (c.IsChecked ? "on" : "off") : Text(e);
+                string text = e is Button b ? b.Text : e is Image i ? Source(i.Source) : e is Switch s ? (s.IsToggled ? "on" : "off") : e is CheckBox c ? (c.IsChecked ? "on" : "off") : Text(e);
                 if (!string.IsNullOrEmpty(text))
                     texts.Add(text);
             }
@@ -557,7 +557,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 case FileImageSource file: return file.File;
                 case UriImageSource uri: return uri.Uri?.ToString();
-                case FontImageSource font: return font.Glyph;
+                case FontImageSource font: return "icon " + string.Join(" ", (font.Glyph ?? "").Select(c => "U+" + ((int)c).ToString("X4")));
                 case null: return string.Empty;
                 default: return source.GetType().Name;
             }
