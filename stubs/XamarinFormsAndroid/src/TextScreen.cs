@@ -134,8 +134,10 @@ namespace Xamarin.Forms.Platform.Android
                     return false;
                 }
             }
+            while (error?.InnerException != null && (error is System.Reflection.TargetInvocationException || error is AggregateException))
+                error = error.InnerException;
             if (error != null)
-                output.WriteLine("! " + error.GetType().Name + ": " + error.Message);
+                output.WriteLine("! " + error.GetType().Name + ": " + error.Message + " " + error.StackTrace?.Split('\n')[0].Trim());
             return true;
         }
 
