@@ -137,7 +137,7 @@ namespace Xamarin.Forms.Platform.Android
             while (error?.InnerException != null && (error is System.Reflection.TargetInvocationException || error is AggregateException))
                 error = error.InnerException;
             if (error != null)
-                output.WriteLine("! " + error.GetType().Name + ": " + error.Message + " " + error.StackTrace?.Split('\n')[0].Trim());
+                output.WriteLine("! " + error.GetType().Name + ": " + error.Message + " " + error.StackTrace?.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => !l.StartsWith("at System.")));
             return true;
         }
 
