@@ -82,7 +82,7 @@ namespace Xamarin.Forms.Platform.Android
                 case "menu":
                     var flyout = Shown().OfType<FlyoutPage>().LastOrDefault();
                     if (flyout == null)
-                        throw new InvalidOperationException("this screen has no menu");
+                        throw new CommandException("this screen has no menu");
                     flyout.IsPresented = !flyout.IsPresented;
                     break;
                 case "sleep":
@@ -105,14 +105,14 @@ namespace Xamarin.Forms.Platform.Android
                         Application.Current.SendResume();
                     break;
                 default:
-                    throw new InvalidOperationException("unknown command: " + command);
+                    throw new CommandException("unknown command: " + command);
             }
         }
 
         private static Line Target(string[] parts)
         {
             if (parts.Length < 2 || !int.TryParse(parts[1], out int n) || n < 1 || n > lines.Count)
-                throw new InvalidOperationException("no element " + (parts.Length > 1 ? parts[1] : ""));
+                throw new CommandException("no element " + (parts.Length > 1 ? parts[1] : ""));
             return lines[n - 1];
         }
 
@@ -136,7 +136,9 @@ namespace Xamarin.Forms.Platform.Android
             }
             while (error?.InnerException != null && (error is System.Reflection.TargetInvocationException || error is AggregateException))
                 error = error.InnerException;
-            if (error != null)
+            if (error is CommandException)
+                output.WriteLine("! " + error.Message);
+            else if (error != null)
                 output.WriteLine("! " + error.GetType().Name + ": " + error.Message + " " + error.StackTrace?.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => !l.StartsWith("at System.")));
             return true;
         }
@@ -241,10 +243,18 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             var top = Top(now);
-            output.WriteLine("== " + (string.IsNullOrEmpty(top.Title) ? top.GetType().Name : top.Title) + " ==");
+            output.WriteLine("== " + Title(top) + " ==");
             foreach (var item in top.ToolbarItems)
                 Add(output, item, "Button", item.Text, tap: ((IMenuItemController)item).Activate);
             Walk(output, top, false);
+        }
+
+        /// <summary>The page's title, else its name; a page that only hosts a view (a dialog's) is named after the view.</summary>
+        private static string Title(Page page)
+        {
+            if (!string.IsNullOrEmpty(page.Title))
+                return page.Title;
+            return !page.GetType().IsPublic && page is ContentPage host && host.Content != null ? host.Content.GetType().Name : page.GetType().Name;
         }
 
         /// <summary>Page.DisplayAlert and DisplayActionSheet open a dialog over the screen, as Android's alert dialog.</summary>
@@ -417,8 +427,8 @@ namespace Xamarin.Forms.Platform.Android
             bool enabled = !(element is VisualElement visual) || visual.IsEnabled;
             lines.Add(new Line
             {
-                Tap = () => { if (enabled) (tap ?? throw new InvalidOperationException(kind + " cannot be tapped"))(); },
-                Set = v => { if (enabled) (set ?? throw new InvalidOperationException(kind + " takes no value"))(v); },
+                Tap = () => { if (enabled) (tap ?? throw new CommandException(kind + " cannot be tapped"))(); },
+                Set = v => { if (enabled) (set ?? throw new CommandException(kind + " takes no value"))(v); },
             });
             output.WriteLine("[" + lines.Count + "] " + kind + ": " + text + (enabled ? "" : " (disabled)"));
         }
@@ -450,7 +460,7 @@ namespace Xamarin.Forms.Platform.Android
                     else if (settable is Stepper stepper) stepper.Value = double.Parse(v, CultureInfo.InvariantCulture);
                     else if (settable is Picker picker) picker.SelectedIndex = picker.Items.IndexOf(v);
                     else if (settable is InputView input) Type(input, v);
-                    else throw new InvalidOperationException("the item takes no value");
+                    else throw new CommandException("the item takes no value");
                 },
             });
             output.WriteLine("[" + lines.Count + "] Item: " + texts);
@@ -563,6 +573,12 @@ namespace Xamarin.Forms.Platform.Android
                 case null: return string.Empty;
                 default: return source.GetType().Name;
             }
+        }
+
+        /// <summary>A command that does not fit the screen.</summary>
+        private sealed class CommandException : Exception
+        {
+            public CommandException(string message) : base(message) { }
         }
 
         private sealed class Line
