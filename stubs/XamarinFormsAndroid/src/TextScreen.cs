@@ -7,6 +7,8 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.OS;
@@ -542,6 +544,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             switch (element)
             {
+                case Label label when label.TextType == TextType.Html && label.Text != null:
+                    // Shown as Android shows HTML: its text without the tags.
+                    return WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(label.Text, "<[^>]+>", " "), @"\s+", " ").Trim());
                 case Label label: return label.Text ?? label.FormattedText?.ToString();
                 case InputView input: return input.Text;
                 default: return null;
