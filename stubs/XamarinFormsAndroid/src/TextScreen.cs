@@ -432,7 +432,7 @@ namespace Xamarin.Forms.Platform.Android
                 Tap = () => { if (enabled) (tap ?? throw new CommandException(kind + " cannot be tapped"))(); },
                 Set = v => { if (enabled) (set ?? throw new CommandException(kind + " takes no value"))(v); },
             });
-            output.WriteLine("[" + lines.Count + "] " + kind + ": " + text + (enabled ? "" : " (disabled)"));
+            output.WriteLine("[" + lines.Count + "] " + kind + ": " + OneLine(text) + (enabled ? "" : " (disabled)"));
         }
 
         /// <summary>
@@ -465,7 +465,7 @@ namespace Xamarin.Forms.Platform.Android
                     else throw new CommandException("the item takes no value");
                 },
             });
-            output.WriteLine("[" + lines.Count + "] Item: " + texts);
+            output.WriteLine("[" + lines.Count + "] Item: " + OneLine(texts));
         }
 
         private static void OnPlatform(Element element)
@@ -535,6 +535,8 @@ namespace Xamarin.Forms.Platform.Android
             input.Text = text;
             ((IVisualElementController)input).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
+
+        private static string OneLine(string text) => text?.Replace("\r\n", " ").Replace('\n', ' ');
 
         private static bool On(string value) => value == "on" || value == "1" || bool.TryParse(value, out bool b) && b;
 
