@@ -354,7 +354,7 @@ namespace Xamarin.Forms.Platform.Android
                     Add(output, stepper, "Stepper", Number(stepper.Value), set: v => stepper.Value = double.Parse(v, CultureInfo.InvariantCulture));
                     return;
                 case Picker picker:
-                    Add(output, picker, "Picker(" + picker.Title + ")", picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "",
+                    Add(output, picker, string.IsNullOrEmpty(picker.Title) ? "Picker" : "Picker(" + picker.Title + ")", picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "",
                         set: v => picker.SelectedIndex = picker.Items.IndexOf(v) >= 0 || !int.TryParse(v, out int i) ? picker.Items.IndexOf(v) : i);
                     return;
                 case DatePicker date:
