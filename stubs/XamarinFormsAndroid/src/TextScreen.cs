@@ -304,7 +304,7 @@ namespace Xamarin.Forms.Platform.Android
                 if (!visual.IsVisible || visual.Opacity <= 0)
                     return;
             }
-            bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+            bool tappable = element is View view && !view.InputTransparent && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
             switch (element)
             {
                 case Label label:
@@ -441,8 +441,9 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         private static void AddItem(TextWriter output, object element, View content, string texts, Action select)
         {
-            var inner = content == null ? null : Descendants(content).FirstOrDefault(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
-            var settable = content == null ? null : Descendants(content).FirstOrDefault(e => e is Switch || e is CheckBox || e is Slider || e is Stepper || e is Picker || e is InputView);
+            var touchable = content == null ? new Element[0] : Descendants(content, true).ToList();
+            var inner = touchable.FirstOrDefault(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+            var settable = touchable.FirstOrDefault(e => e is Switch || e is CheckBox || e is Slider || e is Stepper || e is Picker || e is InputView);
             lines.Add(new Line
             {
                 Tap = () =>
@@ -474,12 +475,15 @@ namespace Xamarin.Forms.Platform.Android
                 visual.IsPlatformEnabled = true;
         }
 
-        private static IEnumerable<Element> Descendants(Element element)
+        /// <summary>The element and the visible ones below it; with touchable, none that lets touches through.</summary>
+        private static IEnumerable<Element> Descendants(Element element, bool touchable = false)
         {
+            if (touchable && element is VisualElement transparent && transparent.InputTransparent)
+                yield break;
             yield return element;
             foreach (var child in ((IElementController)element).LogicalChildren)
                 if (!(child is VisualElement v) || v.IsVisible && v.Opacity > 0)
-                    foreach (var d in Descendants(child))
+                    foreach (var d in Descendants(child, touchable))
                         yield return d;
         }
 
