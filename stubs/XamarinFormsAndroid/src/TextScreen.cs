@@ -441,7 +441,7 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         private static void AddItem(TextWriter output, object element, View content, string texts, Action select)
         {
-            var touchable = content == null ? new Element[0] : Descendants(content, true).ToList();
+            var touchable = content == null ? new List<Element>() : Descendants(content, true).ToList();
             var inner = touchable.FirstOrDefault(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
             var settable = touchable.FirstOrDefault(e => e is Switch || e is CheckBox || e is Slider || e is Stepper || e is Picker || e is InputView);
             lines.Add(new Line
