@@ -11,7 +11,6 @@ using BrivaNex.TaskHandling;
 using MELTAZA.LANLEBEX.DeviceRemoting.Authentication;
 using MELTAZA.LANLEBEX.DeviceRemoting.Channel;
 using MELTAZA.LANLEBEX.DeviceRemoting.ProtocolHandling;
-using MELTAZA.LANLEBEX.DeviceRemoting.Serialization;
 using MELTAZA.LANLEBEX.DeviceRemoting.VirtualDevice;
 using MELTAZA.LANLEBEX.DeviceRemoting.ViennaRemoting;
 
@@ -34,7 +33,7 @@ namespace BrivaNex
         /// received response is taken as the answer to the pending command.
         /// </summary>
         private readonly SemaphoreSlim sendCommandSemaphoreSlim = new SemaphoreSlim(1, 1);
-        private readonly MyonicCommand aliveCommand = new MyonicCommand { CommandType = "v" };
+        private readonly IxravanCommand aliveCommand = new IxravanCommand { CommandType = "v" };
         #endregion
 
         #region Events
@@ -85,7 +84,7 @@ namespace BrivaNex
         public virtual async Task<SendCommandResult<TMyonicCommand>> SendCommandAsync<TMyonicCommand>(
             TMyonicCommand command,
             int timeoutInMilliseconds = GENERAL_TRANSMISSION_TIMEOUT_IN_MILLISECONDS)
-            where TMyonicCommand : MyonicCommand
+            where TMyonicCommand : IxravanCommand
         {
             await sendCommandSemaphoreSlim.WaitAsync();
 
@@ -130,7 +129,7 @@ namespace BrivaNex
                     // ErrorReceived rather than Success.
                     var resultType = command.ResponseMatches(response)
                         ? SendCommandResultType.Success
-                        : SendCommandResultType.UnexpectedResponseReceived;
+                        : SendCommandResultType.ResponseMismatch;
 
                     //if error is not explicitly handled earlier and when error code !=0, "ErrorReceived" is set
                     if (resultType == SendCommandResultType.Success && response.HasError)
@@ -141,7 +140,7 @@ namespace BrivaNex
                     command.Response = response;
 
                     tcs.TrySetResult(new SendCommandResult<TMyonicCommand>
-                        { MyonicCommand = command, ResultType = resultType });
+                        { IxravanCommand = command, ResultType = resultType });
                     sendCommandSemaphoreSlim.Release();
                 };
                 // The handler is subscribed before sending, so a very fast reply cannot arrive
@@ -221,18 +220,18 @@ namespace BrivaNex
 
         public async Task StartDumpingAsync()
         {
-            await SendCommandAsync(new MyonicCommand { CommandType = "dd" },
+            await SendCommandAsync(new IxravanCommand { CommandType = "dd" },
                 GENERAL_TRANSMISSION_TIMEOUT_IN_MILLISECONDS);
         }
         public async Task StopDumpingAsync()
         {
-            await SendCommandAsync(new MyonicCommand { CommandType = "de" },
+            await SendCommandAsync(new IxravanCommand { CommandType = "de" },
                 GENERAL_TRANSMISSION_TIMEOUT_IN_MILLISECONDS);
         }
 
         public async Task<TaskResult> FactoryResetAsync()
         {
-            return TaskResult.FromSendCommandResult(await SendCommandAsync(new MyonicCommand {CommandType = "!reset"},
+            return TaskResult.FromSendCommandResult(await SendCommandAsync(new IxravanCommand {CommandType = "!reset"},
                 GENERAL_TRANSMISSION_TIMEOUT_IN_MILLISECONDS));
         }
 
@@ -326,7 +325,7 @@ namespace BrivaNex
             const string commandName = "di";
             // Parameter list for the "di" command, sent as is.
             var parameter = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 13, 10, 11, 12, 19, 68, 100, 101, 102, 103, 255 };
-            var sendCommandResult = await SendCommandAsync(new MyonicCommand { CommandType = commandName, Parameter = parameter},
+            var sendCommandResult = await SendCommandAsync(new IxravanCommand { CommandType = commandName, Parameter = parameter},
                 GENERAL_TRANSMISSION_TIMEOUT_IN_MILLISECONDS);
             return sendCommandResult.ResultType == SendCommandResultType.Success;
         }

@@ -49,7 +49,7 @@ namespace BrivaNex.LogFile
 
         /// <summary>
         /// The parsed data is kept by the subclass, not returned. Payload stays null, and
-        /// NotSupported means the subclass rejected the format.
+        /// Failed means the subclass rejected the format.
         /// </summary>
         public async Task<TaskResult<byte[]>> ReadLogFileEntryAsync(int logfile, int entry)
         {
@@ -91,7 +91,7 @@ namespace BrivaNex.LogFile
             if (productRequestResult.ResultType == SendCommandResultType.Success)
             {
                 var parameter = productRequestResult.IxravanCommand.Response.Payload;
-                TaskResultType readResult =  ParseReceivedLogFileData(parameter) ? TaskResultType.Success : TaskResultType.NotSupported;
+                TaskResultType readResult =  ParseReceivedLogFileData(parameter) ? TaskResultType.Success : TaskResultType.Failed;
 
                 return new TaskResult<byte[]> { ResultType = readResult };
             }
