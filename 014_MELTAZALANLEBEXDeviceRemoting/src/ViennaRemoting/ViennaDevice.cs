@@ -10,8 +10,9 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ViennaRemoting
     public enum CheckAliveMethod
     {
         /// <summary>
-        /// The device times out only while commands are pending: sent, with no frame received
-        /// since, for longer than AliveTimeoutInterval.
+        /// The device times out only while alive commands are pending: sent, with no frame
+        /// received since, for longer than AliveTimeoutInterval. Other commands may take as long
+        /// as they need.
         /// </summary>
         OnlyWithPendingAliveCommands
     }
@@ -21,8 +22,8 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ViennaRemoting
     /// the pairing exchange of the Authenticator and VIENNAPROTOCOL for commands and responses;
     /// with SupportsSimpleAuthentication only the basic one is enabled when the channel is
     /// accepted, until the driver switches. While connected, OnSendAliveCommand is called every
-    /// SendAliveInterval; with AutoDeviceTimeoutDetection a device that leaves commands unanswered
-    /// for AliveTimeoutInterval is marked Disconnected.
+    /// SendAliveInterval; with AutoDeviceTimeoutDetection a device that leaves alive commands
+    /// unanswered for AliveTimeoutInterval is marked Disconnected.
     /// </summary>
     public class ViennaDevice : VirtualDevice.VirtualDevice
     {
@@ -32,6 +33,8 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ViennaRemoting
         public const byte VIENNA_PROTOCOL_ID = 0x56;
 
         private readonly object aliveLock = new object();
+        // True in OnSendAliveCommand and in what it goes on with after an await.
+        private readonly AsyncLocal<bool> sendingAlive = new AsyncLocal<bool>();
         private Timer aliveTimer;
         private DateTime? pendingSince;
 
@@ -104,7 +107,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ViennaRemoting
         {
             lock (aliveLock)
             {
-                if (pendingSince == null)
+                if (sendingAlive.Value && pendingSince == null)
                 {
                     pendingSince = DateTime.UtcNow;
                 }
@@ -184,6 +187,7 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.ViennaRemoting
                 return;
             }
 
+            sendingAlive.Value = true;
             OnSendAliveCommand(channel);
         }
 

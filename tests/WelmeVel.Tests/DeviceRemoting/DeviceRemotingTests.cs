@@ -33,11 +33,12 @@ namespace WelmeVel.Tests.DeviceRemoting
                 Channel.Protocols["VIENNAPROTOCOL"].Enabled = !enabled;
             }
 
-            protected override void OnSendAliveCommand(IChannel channel)
+            protected override async void OnSendAliveCommand(IChannel channel)
             {
                 base.OnSendAliveCommand(channel);
                 if (IsInitialized)
                 {
+                    await Task.Yield();
                     SendCommand("v", null);
                 }
             }
