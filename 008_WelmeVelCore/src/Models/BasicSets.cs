@@ -56,7 +56,7 @@ namespace WelmeVel.Core.Models
       {
         switch (orderedRecording.HandPosition)
         {
-          case HandPosition.Relaxed:
+          case HandPosition.Neutral:
             // Position numbers map to slots: 0 and 1 are neutral, 2 and 3 are bend, 4 and 5 are
             // extended. A position that does not match its hand position is silently dropped.
             if (orderedRecording.Position == 0)
@@ -80,7 +80,7 @@ namespace WelmeVel.Core.Models
             }
 
             break;
-          case HandPosition.Bent:
+          case HandPosition.ArmBended:
             if (orderedRecording.Position == 2)
             {
               result.ArmBendPositionRecordings[0].AddRecording(orderedRecording);

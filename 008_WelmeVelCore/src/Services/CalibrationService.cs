@@ -39,16 +39,16 @@ namespace WelmeVel.Core.Services
         public int SelectedSetToCalibrateIndex { get; set; }
 
         /// <summary>
-        /// Sets 0 and 1 are neutral, 2 and 3 supination, 4 and 5 pronation; any other index gives
-        /// Unknown, and negatives also give Neutral.
+        /// Sets 0 and 1 are neutral, 2 and 3 arm bent, 4 and 5 extended; any other index gives
+        /// Dummy, and negatives also give Neutral.
         /// </summary>
         public HandPosition GetHandPositionForSelectedSetToCalibrate()
         {
             if (SelectedSetToCalibrateIndex <= 1) return HandPosition.Neutral;
-            if (SelectedSetToCalibrateIndex <= 3) return HandPosition.Supination;
-            if (SelectedSetToCalibrateIndex <= 5) return HandPosition.Pronation;
+            if (SelectedSetToCalibrateIndex <= 3) return HandPosition.ArmBended;
+            if (SelectedSetToCalibrateIndex <= 5) return HandPosition.Extended;
 
-            return HandPosition.Unknown;
+            return HandPosition.Dummy;
         }
 
         public async Task<TaskResult> ContinueRecordingAsync(Recording recording)

@@ -9,7 +9,6 @@ using WelmeVel.Core.Services.Interfaces;
 using BrivaNex;
 using BrivaNex.Enumerations;
 using BrivaNex.LogFile;
-using BrivaNex.Options;
 using BrivaNex.Prosthesis.Hand;
 using BrivaNex.TaskHandling;
 using Newtonsoft.Json;
@@ -316,17 +315,17 @@ namespace WelmeVel.Core.Services
             // the device log cannot be used.
             deviceData.ActivityCounter = new Dictionary<string, uint>()
             {
-                { MotionId.AllMovements.ToString(), 0 },
-                { MotionId.HandOpen.ToString(), 0 },
-                { MotionId.HandClose.ToString(), 0 },
-                { MotionId.Neutral.ToString(), 0 },
-                { MotionId.WristFlexion.ToString(), 0 },
-                { MotionId.WristExtension.ToString(), 0 },
-                { MotionId.HandSupination.ToString(), 0 },
-                { MotionId.HandPronation.ToString(), 0 },
+                { MotionId.GloveMode.ToString(), 0 },
+                { MotionId.MbFutureMot1.ToString(), 0 },
+                { MotionId.OpenHand.ToString(), 0 },
+                { MotionId.TripodGrip.ToString(), 0 },
+                { MotionId.MbFutureMot3.ToString(), 0 },
+                { MotionId.ActiveIndex.ToString(), 0 },
+                { MotionId.PrecisionOpen.ToString(), 0 },
+                { MotionId.PrecisionClose.ToString(), 0 },
                 { MotionId.PowerGrip.ToString(), 0 },
-                { MotionId.Pinch.ToString(), 0 },
-                { MotionId.Finger1.ToString(), 0 }
+                { MotionId.RotateLeft.ToString(), 0 },
+                { MotionId.RotateRight.ToString(), 0 }
             };
         }
 
@@ -343,13 +342,13 @@ namespace WelmeVel.Core.Services
             // The activity log is entry 1; on failure, or when every counter is zero, the zeroed
             // defaults are kept.
             var readResult = await activityLog.ReadLogFileEntryAsync(1, 0);
-            if (readResult.ResultType == TaskResultType.Successful)
+            if (readResult.ResultType == TaskResultType.Success)
             {
                 if (activityLog.ActivityCounter.Sum(x => x.Value) > 0)
                 {
                     // clear activity log
                     var clearResult = await activityLog.ClearLogFileEntryAsync(1);
-                    if (clearResult.ResultType == TaskResultType.Successful)
+                    if (clearResult.ResultType == TaskResultType.Success)
                     {
                         deviceData.ActivityCounter = activityLog.ActivityCounter;
                     }
@@ -367,7 +366,7 @@ namespace WelmeVel.Core.Services
             var errorLogFile = new ErrorLog(myonicDeviceService.Driver);
 
             var entryCount = await errorLogFile.ReadNumberOfLogFileEntriesAsync(0);
-            if (entryCount.ResultType == TaskResultType.Successful)
+            if (entryCount.ResultType == TaskResultType.Success)
             {
                 // Entries are read one by one into the ErrorLog object; the result of each read is
                 // not checked, so a failed read only leaves that entry out.

@@ -21,7 +21,6 @@ namespace WelmeVel.Core.Services
 	using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 	using MELTAZA.LANLEBEX.Core.Trace;
 	using MELTAZA.LANLEBEX.Storage.Core.Services;
-	using MELTAZA.LANLEBEX.ViennaDriverServicePattern.Bluetooth;
 	using StandardControls.Models;
 	using Vienna.Core.Model;
 	using Vienna.Core.Services;
@@ -206,7 +205,7 @@ namespace WelmeVel.Core.Services
 			}
 
 			// On failure the classifier state is left as it was and nothing is raised.
-			if (result.ResultType == TaskResultType.Successfull)
+			if (result.ResultType == TaskResultType.Success)
 			{
 				// The flag is cleared only around this call so that InitializeDriverAsync does not
 				// switch the standard classifier straight back off after it was just loaded; it is
@@ -299,7 +298,7 @@ namespace WelmeVel.Core.Services
 				{
 					result = await movement.EnableAsync();
 				}
-				if (result.ResultType == TaskResultType.Successfull)
+				if (result.ResultType == TaskResultType.Success)
 				{
 					return true;
 				}
@@ -621,13 +620,13 @@ namespace WelmeVel.Core.Services
 			// The steps run in order and the first one that does not succeed ends the method, so
 			// the overlays and the event are updated only when the full chain succeeds.
 			TaskResult result = await this.Driver.Prosthesis.MyoPlusMaster.Classifier.BuildClassifierAsync(recordings, isStoredClassifier);
-			if (result.ResultType != TaskResultType.Successfull)
+			if (result.ResultType != TaskResultType.Success)
 			{
 				return result;
 			}
 
 			result = await this.Driver.Prosthesis.MyoPlusMaster.Classifier.ReadTrainedClassificationsAsync();
-			if (result.ResultType != TaskResultType.Successfull)
+			if (result.ResultType != TaskResultType.Success)
 			{
 				return result;
 			}
@@ -635,7 +634,7 @@ namespace WelmeVel.Core.Services
 			foreach (var classifierClass in this.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierClasses)
 			{
 				result = await classifierClass.ReadElectrodePatternTemplateAsync();
-				if (result.ResultType != TaskResultType.Successfull)
+				if (result.ResultType != TaskResultType.Success)
 				{
 					return result;
 				}
@@ -646,7 +645,7 @@ namespace WelmeVel.Core.Services
 			// default for the current side.
 			result = await this.Driver.Prosthesis.MyoPlusMaster.Classifier.MotionMapping.WriteDefaultMappingAsync(
 						 Driver.Prosthesis.AmputationSide == AmputationSide.Left, true, true);
-			if (result.ResultType != TaskResultType.Successfull)
+			if (result.ResultType != TaskResultType.Success)
 			{
 				return result;
 			}

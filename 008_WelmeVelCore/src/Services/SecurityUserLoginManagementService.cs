@@ -51,7 +51,7 @@ namespace WelmeVel.Core.Services
 			if (user != null)
 			{
 				userLogin.Users.Remove(user);
-				return (await userLogin.WriteAsync(6000)).ResultType == TaskResultType.Successfull;
+				return (await userLogin.WriteAsync(6000)).ResultType == TaskResultType.Success;
 			}
 
 			return false;

@@ -11,7 +11,7 @@ using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
 using Vienna.Core.Model;
 using Vienna.Core.Services;
-using Vienna.Core.Services.DeviceService;
+using static Vienna.Core.Services.DeviceService;
 using Xamarin.Essentials;
 
 namespace WelmeVel.Core.ViewModels

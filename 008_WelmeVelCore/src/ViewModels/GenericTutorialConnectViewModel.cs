@@ -159,7 +159,7 @@ namespace WelmeVel.Core.ViewModels
             {
                 var taskResult = await deviceService.Driver.Prosthesis.GetAttachedProsthesisHandFirmwareVersionAsync();
 
-                if (taskResult.ResultType == TaskResultType.SuccessfullyExecuted)
+                if (taskResult.ResultType == TaskResultType.Success)
                 {
                     var initSuccess = await deviceService.Driver.Prosthesis.InitializeAsync();
 

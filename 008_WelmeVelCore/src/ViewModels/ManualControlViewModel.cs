@@ -142,11 +142,11 @@ namespace WelmeVel.Core.ViewModels
             {
                 manualPowerGripMoveCommand = manualPowerGripMoveCommand ?? new AsyncCommand(async () =>
                 {
-                    // PowerGrip has no pattern object in this class, so it is started by its class
+                    // PowerGrip has no pattern object in this class, so it is started by its motion
                     // id.
                     await MovementPattern.DoMovementByIdAsync(
                         deviceService.Driver,
-                        (int) ClassId.PowerGrip,
+                        (int) MotionId.PowerGrip,
                         BUTTON_MOVE_SPEED);
                 }, null, DebugExceptionHelper.OnException);
                 return manualPowerGripMoveCommand;
@@ -373,7 +373,7 @@ namespace WelmeVel.Core.ViewModels
             {
                 await MovementPattern.DoMovementByIdAsync(
                     deviceService.Driver,
-                    (int) ClassId.PowerGrip,
+                    (int) MotionId.PowerGrip,
                     -manualSpeed);
             }
             else
@@ -386,7 +386,7 @@ namespace WelmeVel.Core.ViewModels
         {
             // NoMovement at speed 0 is the single stop command used for every slider that returns
             // to zero.
-            await MovementPattern.DoMovementByIdAsync(deviceService.Driver, (int) ClassId.NoMovement, 0);
+            await MovementPattern.DoMovementByIdAsync(deviceService.Driver, (int) MotionId.NoMovement, 0);
         }
 
         /// <summary>
@@ -426,7 +426,7 @@ namespace WelmeVel.Core.ViewModels
             RaisePropertyChanged(() => ManualSpeed);
 
             var resultmessage =
-                await MovementPattern.DoMovementByIdAsync(deviceService.Driver, (int) ClassId.NoMovement, 0);
+                await MovementPattern.DoMovementByIdAsync(deviceService.Driver, (int) MotionId.NoMovement, 0);
             return resultmessage.ErrorCode;
         }
         #endregion

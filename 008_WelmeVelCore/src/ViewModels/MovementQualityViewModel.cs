@@ -159,7 +159,7 @@ namespace WelmeVel.Core.ViewModels
         {
             // With no trained classifier there is nothing to rate, so the user is sent to training
             // instead.
-            if (deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierType == ClassifierType.None)
+            if (deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierType == ClassifierType.Undefined)
             {
                 await navigationService.NavigateTo("User Training");
                 return;
@@ -179,7 +179,7 @@ namespace WelmeVel.Core.ViewModels
             });
             var taskResult = await deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.CalculateMovementQualityAsync();
             // On failure the old list is kept and the loader is still hidden.
-            if (taskResult.ResultType == TaskResultType.Successful)
+            if (taskResult.ResultType == TaskResultType.Success)
             {
                 UpdateUiWithQualityResult(taskResult.Payload);
             }
@@ -194,8 +194,8 @@ namespace WelmeVel.Core.ViewModels
                 {
                     // These two classes are excluded from the star list and from the per-template
                     // snapshots.
-                    if (classIdResultPair.Key == ClassId.NoMovement ||
-                        classIdResultPair.Key == ClassId.NoMotionButFullContraction) continue;
+                    if (classIdResultPair.Key == ClassId.Unknown ||
+                        classIdResultPair.Key == ClassId.Relax) continue;
                     MovementQualityItemViewModels.Add(new MovementQualityItemViewModel
                     {
                         IsBebionic = IsBeBionic,

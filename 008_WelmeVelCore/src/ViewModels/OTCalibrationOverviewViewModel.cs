@@ -9,7 +9,6 @@ using BrivaNex;
 using BrivaNex.Enumerations;
 using BrivaNex.Recordings;
 using BrivaNex.TaskHandling;
-using BrivaNex.Z_other.Parameter;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
@@ -231,7 +230,7 @@ namespace WelmeVel.Core.ViewModels
         /// </summary>
         public bool AdditionalRecordingsExist => ((CalibrationSet)deviceService.Driver.Prosthesis.MyoPlusMaster.UserSet).Recordings.Any();
         public bool IsTestClassifierActive => deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierType ==
-                                              ClassifierType.Test;
+                                              ClassifierType.TestClassifier;
 
         protected override void OnDriverInitialized()
         {
@@ -279,7 +278,7 @@ namespace WelmeVel.Core.ViewModels
 
             // The default mapping is written only after a successful read of the current mapping.
             if ((await deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.MotionMapping.ReadAsync())
-                .ResultType == TaskResultType.Successful)
+                .ResultType == TaskResultType.Success)
             {
                 await deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.MotionMapping
                     .WriteDefaultMappingAsync(
@@ -541,7 +540,7 @@ namespace WelmeVel.Core.ViewModels
 
                     RaisePropertyChanged(nameof(IsTestClassifierActive));
 
-                    if (result.ResultType == TaskResultType.Successful)
+                    if (result.ResultType == TaskResultType.Success)
                     {
                         // The loader is hidden in both branches before any dialog, so it never
                         // covers a dialog.
@@ -587,7 +586,7 @@ namespace WelmeVel.Core.ViewModels
                 var recordings = GetSelectedAndUserRecordingsCombined();
                 var result = await deviceService.CreateFinalSetAsync(recordings);
 
-                if (result.ResultType == TaskResultType.Successful)
+                if (result.ResultType == TaskResultType.Success)
                 {
                     HideLoader();
 

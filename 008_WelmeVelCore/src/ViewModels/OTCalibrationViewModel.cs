@@ -106,7 +106,7 @@ namespace WelmeVel.Core.ViewModels
                                                                                                       .CustomInformation
                                                                                                       .RotationIsDeactivated),
                                           this.calibrationService.SelectedSetToCalibrateIndex,
-                                          Issuer.App);
+                                          Issuer.OT);
             this.CalibrationRecordingViewModel.OnResume(recording);
         }
 

@@ -192,7 +192,7 @@ namespace WelmeVel.Core.ViewModels
                                                             new AsyncCommand(this
                                                                               .ShowNumberOfElectrodesInfoDialogAsync);
 
-        private TerminalDeviceType terminalDevice = TerminalDeviceType.Undefined;
+        private TerminalDeviceType terminalDevice = TerminalDeviceType.NotDefined;
         private RotationState rotation = RotationState.NotDefined;
 
         public TerminalDeviceType TerminalDevice {
@@ -228,15 +228,15 @@ namespace WelmeVel.Core.ViewModels
             if (!this.deviceService.Driver.Prosthesis.MyoPlusMaster
                      .IsDigitalHandAttached) // set default terminal device if there is no digital hand attached.
             {
-                this.TerminalDevice = TerminalDeviceType.Undefined;
+                this.TerminalDevice = TerminalDeviceType.NotDefined;
             }
             else if (this.deviceService.Driver.Prosthesis.ProstheticHand is BebionicHand)
             {
-                this.TerminalDevice = TerminalDeviceType.Bebionic3;
+                this.TerminalDevice = TerminalDeviceType.Bebionic;
             }
             else
             {
-                this.TerminalDevice = TerminalDeviceType.MyoBockHand;
+                this.TerminalDevice = TerminalDeviceType.Myobock;
             }
 
             // An attached rotator selects rotation; otherwise NotDefined forces the user to
@@ -272,7 +272,7 @@ namespace WelmeVel.Core.ViewModels
             return !this.ProsthesisNameHasError &&
                    (this.IsLeftHandAmputation || this.IsRightHandAmputation) &&
                    this.Rotation != RotationState.NotDefined &&
-                   this.TerminalDevice != TerminalDeviceType.Undefined;
+                   this.TerminalDevice != TerminalDeviceType.NotDefined;
         }
 
         private void DeviceService_OnNumbersOfActiveElectrodesChanged(object sender, int numberOfActiveElectrodes)
@@ -362,7 +362,7 @@ namespace WelmeVel.Core.ViewModels
                                    .WriteDefaultMappingAsync(this.deviceService.Driver.Prosthesis.AmputationSide ==
                                                              AmputationSide.Right,
                                                              isRotationAvailable,
-                                                             isMirroringActive: true);
+                                                             isPermanent: true);
             // The rotation flag is written only if the mapping was written, so the two stay
             // consistent.
             if (result.ResultType == TaskResultType.Success)
@@ -380,10 +380,10 @@ namespace WelmeVel.Core.ViewModels
             // the chosen type is still stored in custom information.
             switch (this.TerminalDevice)
             {
-                case TerminalDeviceType.MyoBockHand:
+                case TerminalDeviceType.Myobock:
                     await this.deviceService.Driver.Prosthesis.InitializeProstheticHandAsync<MyoBockHand>();
                     break;
-                case TerminalDeviceType.Bebionic3:
+                case TerminalDeviceType.Bebionic:
                     await this.deviceService.Driver.Prosthesis.InitializeProstheticHandAsync<BebionicHand>();
                     break;
             }

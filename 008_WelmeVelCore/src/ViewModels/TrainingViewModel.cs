@@ -257,7 +257,7 @@ namespace WelmeVel.Core.ViewModels
             }
         }
 
-        public bool ShowMovements { get => (deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierType == ClassifierType.Version11 || deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierType == ClassifierType.Version14) && IsNotStandardClassifier; }
+        public bool ShowMovements { get => (deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierType == ClassifierType.TestClassifier || deviceService.Driver.Prosthesis.MyoPlusMaster.Classifier.ClassifierType == ClassifierType.StoredClassifier) && IsNotStandardClassifier; }
 
         public bool MovementDisplayIsVisible { get { return this.movementDisplayIsVisible; } set { Set(ref movementDisplayIsVisible, value); } }
 

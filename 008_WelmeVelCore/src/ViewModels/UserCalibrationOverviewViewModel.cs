@@ -141,7 +141,7 @@ namespace WelmeVel.Core.ViewModels
         /// <c>true</c> if this instance is right hand; otherwise, <c>false</c>.
         /// </value>
         public bool IsRightHand =>
-            deviceService.Driver.Prosthesis.AmputationSide == AmputationSide.RightHand;
+            deviceService.Driver.Prosthesis.AmputationSide == AmputationSide.Right;
 
         /// <summary>
         /// Inverts the stored flag, so the rotation movements count as active unless the

@@ -166,7 +166,7 @@ namespace WelmeVel.Core.ViewModels
             // A new user recording of the movements selected on the overview; the 0 is passed as
             // given to Recording.
             var recording
-                = new Recording(HandPosition.NA, calibrationService.DesiredMovements, 0, Issuer.User);
+                = new Recording(HandPosition.Dummy, calibrationService.DesiredMovements, 0, Issuer.User);
             CalibrationRecordingViewModel.OnResume(recording);
         }
 

@@ -72,19 +72,19 @@ namespace WelmeVel.Core.ViewModels
             this.rotationListWithColor = new Dictionary<string, ChartModel>
             {
                 {
-                    "last" + BrivaNex.Enumerations.MotionId.ROTATE_LEFT.ToString(),
+                    "last" + BrivaNex.Enumerations.MotionId.RotateLeft.ToString(),
                     new ChartModel
                     {
                         Name = translationService.Translate("user_statistics_RotateLeft"), Number = 0,
-                        ChartColor = BrivaNex.Enumerations.MotionId.ROTATE_LEFT.ToMotionClassColor()
+                        ChartColor = BrivaNex.Enumerations.MotionId.RotateLeft.ToMotionClassColor()
                     }
                 },
                 {
-                    "last" + BrivaNex.Enumerations.MotionId.ROTATE_RIGHT.ToString(),
+                    "last" + BrivaNex.Enumerations.MotionId.RotateRight.ToString(),
                     new ChartModel
                     {
                         Name = translationService.Translate("user_statistics_RotateRight"), Number = 0,
-                        ChartColor = BrivaNex.Enumerations.MotionId.ROTATE_RIGHT.ToMotionClassColor()
+                        ChartColor = BrivaNex.Enumerations.MotionId.RotateRight.ToMotionClassColor()
                     }
                 }
             };
@@ -93,43 +93,43 @@ namespace WelmeVel.Core.ViewModels
             this.gripListWithColor = new Dictionary<string, ChartModel>
             {
                 {
-                    "last" + BrivaNex.Enumerations.MotionId.GRIP_2_OPEN.ToString(),
+                    "last" + BrivaNex.Enumerations.MotionId.PowerGrip.ToString(),
                     new ChartModel
                     {
                         Name = translationService.Translate("user_statistics_PowerGrip"), Number = 0,
-                        ChartColor = BrivaNex.Enumerations.MotionId.GRIP_2_OPEN.ToMotionClassColor()
+                        ChartColor = BrivaNex.Enumerations.MotionId.PowerGrip.ToMotionClassColor()
                     }
                 },
                 {
-                    "last" + BrivaNex.Enumerations.MotionId.GRIP_3_OPEN.ToString(),
+                    "last" + BrivaNex.Enumerations.MotionId.TripodGrip.ToString(),
                     new ChartModel
                     {
                         Name = translationService.Translate("user_statistics_TripodGrip"), Number = 0,
-                        ChartColor = BrivaNex.Enumerations.MotionId.GRIP_3_OPEN.ToMotionClassColor()
+                        ChartColor = BrivaNex.Enumerations.MotionId.TripodGrip.ToMotionClassColor()
                     }
                 },
                 {
-                    "last" + BrivaNex.Enumerations.MotionId.LIGHT.ToString(),
+                    "last" + BrivaNex.Enumerations.MotionId.ActiveIndex.ToString(),
                     new ChartModel
                     {
                         Name = translationService.Translate("user_statistics_ActiveIndex"), Number = 0,
-                        ChartColor = BrivaNex.Enumerations.MotionId.LIGHT.ToMotionClassColor()
+                        ChartColor = BrivaNex.Enumerations.MotionId.ActiveIndex.ToMotionClassColor()
                     }
                 },
                 {
-                    "last" + BrivaNex.Enumerations.MotionId.PRECISON_OPEN.ToString(),
+                    "last" + BrivaNex.Enumerations.MotionId.PrecisionOpen.ToString(),
                     new ChartModel
                     {
                         Name = translationService.Translate("user_statistics_PrecisionOpen"), Number = 0,
-                        ChartColor = BrivaNex.Enumerations.MotionId.PRECISON_OPEN.ToMotionClassColor()
+                        ChartColor = BrivaNex.Enumerations.MotionId.PrecisionOpen.ToMotionClassColor()
                     }
                 },
                 {
-                    "last" + BrivaNex.Enumerations.MotionId.PRECISON_CLOSE.ToString(),
+                    "last" + BrivaNex.Enumerations.MotionId.PrecisionClose.ToString(),
                     new ChartModel
                     {
                         Name = translationService.Translate("user_statistics_PrecisionClose"), Number = 0,
-                        ChartColor = BrivaNex.Enumerations.MotionId.PRECISON_CLOSE.ToMotionClassColor()
+                        ChartColor = BrivaNex.Enumerations.MotionId.PrecisionClose.ToMotionClassColor()
                     }
                 }
             };

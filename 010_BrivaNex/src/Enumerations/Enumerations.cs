@@ -16,7 +16,11 @@ namespace BrivaNex.Enumerations
 		/// Above elbow amputation.
 		/// </summary>
 		[Description("Transhumeraler Armamputation")]
-		Transhumeral = 1
+		Transhumeral = 1,
+		/// <summary>
+		/// No amputation level known.
+		/// </summary>
+		None = 2
 	}
 
 	/// <summary>

@@ -3,7 +3,6 @@ using WelmeVel.Core.CachedData;
 using WelmeVel.Core.Extensions;
 using WelmeVel.Core.ViewModels;
 using WelmeVel.Extensions;
-using BrivaNex.Automation.IxravanExceptions;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

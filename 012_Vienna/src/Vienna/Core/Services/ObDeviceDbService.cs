@@ -25,6 +25,7 @@ namespace Vienna.Core.Services
         {
             // The stored rows are materialized before mapping, so the returned collection is a
             // snapshot and does not track later database changes.
+            await EnsureTableAsync();
             return new ObservableCollection<ObDevice>((await databaseService.GetAllAsync<ObDeviceEntity>()).ToList().Select(ObDevice.FromEntity));
         }
 
@@ -34,6 +35,7 @@ namespace Vienna.Core.Services
         /// </summary>
         public async Task SaveDeviceAsync(ObDevice device)
         {
+            await EnsureTableAsync();
             var deviceEntity = await GetEntityForDeviceAsync(device);
             if (deviceEntity != null)
             {
@@ -48,10 +50,17 @@ namespace Vienna.Core.Services
 
         public async Task<bool> DeleteDeviceAsync(ObDevice device)
         {
+            await EnsureTableAsync();
             var deviceEntity = await GetEntityForDeviceAsync(device);
             // Returns false without touching the database when no row has this address; otherwise
             // returns whatever DeleteAsync reports.
             return deviceEntity != null && await databaseService.DeleteAsync<ObDeviceEntity>(deviceEntity);
+        }
+
+        // Creates the device table if the open database lacks it (also after the database was recreated).
+        private Task<bool> EnsureTableAsync()
+        {
+            return databaseService.CreateTableAsync<ObDeviceEntity>();
         }
 
         private async Task<ObDeviceEntity> GetEntityForDeviceAsync(ObDevice device)
