@@ -24,18 +24,23 @@ namespace WelmeVel.Tests.Device
         private const string PIN = "4711";
         private readonly SimulatedProsthesis prosthesis = new SimulatedProsthesis("MyoPlus_SIM0001", PIN);
         private readonly PipeDataSource dataSource;
+        private readonly AnonymousPipeServerStream fromDevice = new AnonymousPipeServerStream(PipeDirection.Out);
         private readonly BrivaNex.BrivaNex driver = new BrivaNex.BrivaNex();
 
         public BrivaNexTests()
         {
             var toDevice = new AnonymousPipeServerStream(PipeDirection.Out);
-            var fromDevice = new AnonymousPipeServerStream(PipeDirection.Out);
             _ = prosthesis.ServeAsync(new AnonymousPipeClientStream(PipeDirection.In, toDevice.ClientSafePipeHandle),
                 fromDevice);
-            dataSource = new PipeDataSource(new AnonymousPipeClientStream(PipeDirection.In, fromDevice.ClientSafePipeHandle), toDevice);
+            dataSource = new PipeDataSource(new AnonymousPipeClientStream(PipeDirection.In,
+                fromDevice.ClientSafePipeHandle), toDevice);
         }
 
-        public void Dispose() => dataSource.StopAsync().Wait();
+        public void Dispose()
+        {
+            dataSource.StopAsync().Wait();
+            fromDevice.Dispose();
+        }
 
         private async Task<AuthenticationResult> ConnectAsync(string pin)
         {
