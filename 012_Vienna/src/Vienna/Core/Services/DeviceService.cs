@@ -305,7 +305,7 @@ namespace Vienna.Core.Services
             device.ConnectionState = ConnectionState.Initializing;
             var initialized = await InitializeDriverAsync(device);
             cancellationToken.ThrowIfCancellationRequested();
-            if (Driver.Prosthesis.MyoPlusMaster.FirmwareVersion.Major < MIN_SUPPORTED_FIRMWARE_MAJOR_VERSION)
+            if (initialized && Driver.Prosthesis.MyoPlusMaster.FirmwareVersion.Major < MIN_SUPPORTED_FIRMWARE_MAJOR_VERSION)
             {
                 return ConnectToDeviceResult.FirmwareNotSupported;
             }
