@@ -1,0 +1,4 @@
+namespace MELTAZA.LANLEBEX.Core.Services.Dialogs
+{
+    public delegate void DialogResultEventHandler(DialogResult result);
+}
