@@ -124,32 +124,9 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
                     dialog.DialogResultAvailable -= onResult;
                 }
 
-                await Device.InvokeOnMainThreadAsync(() => Close(page));
+                await Device.InvokeOnMainThreadAsync(() => ModalPages.Remove(Navigation, page));
                 return dialogResult;
             });
-        }
-
-        /// <summary>
-        /// Removes the dialog's page from the modal stack; pages opened above it stay open.
-        /// </summary>
-        private static async Task Close(Page page)
-        {
-            if (!Navigation.ModalStack.Contains(page))
-            {
-                return;
-            }
-
-            var above = new Stack<Page>();
-            while (Navigation.ModalStack.Last() != page)
-            {
-                above.Push(await Navigation.PopModalAsync(false));
-            }
-
-            await Navigation.PopModalAsync(false);
-            while (above.Count > 0)
-            {
-                await Navigation.PushModalAsync(above.Pop(), false);
-            }
         }
     }
 
@@ -179,6 +156,32 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
             }
 
             return true;
+        }
+    }
+
+    internal static class ModalPages
+    {
+        /// <summary>
+        /// Takes a page out of the modal stack; the pages above it stay open.
+        /// </summary>
+        public static async Task Remove(INavigation navigation, Page page)
+        {
+            if (!navigation.ModalStack.Contains(page))
+            {
+                return;
+            }
+
+            var above = new Stack<Page>();
+            while (navigation.ModalStack.Last() != page)
+            {
+                above.Push(await navigation.PopModalAsync(false));
+            }
+
+            await navigation.PopModalAsync();
+            while (above.Count > 0)
+            {
+                await navigation.PushModalAsync(above.Pop(), false);
+            }
         }
     }
 }

@@ -61,16 +61,16 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
         }
 
         /// <summary>
-        /// Closes the top modal page if there is one (open dialogs excepted), else pops the detail stack.
+        /// Closes the top modal page if there is one (open dialogs stay open), else pops the detail stack.
         /// </summary>
         public virtual Task GoBack()
         {
             return Device.InvokeOnMainThreadAsync(async () =>
             {
-                var topModal = ModalNavigation.ModalStack.LastOrDefault();
-                if (topModal != null && !(topModal is DialogPage))
+                var modalPage = ModalNavigation.ModalStack.LastOrDefault(page => !(page is DialogPage));
+                if (modalPage != null)
                 {
-                    await ModalNavigation.PopModalAsync();
+                    await ModalPages.Remove(ModalNavigation, modalPage);
                 }
                 else if (DetailNavigation.NavigationStack.Count > 1)
                 {
