@@ -102,15 +102,16 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
             return Device.InvokeOnMainThreadAsync(async () =>
             {
                 var view = (View)Activator.CreateInstance(dialogType, constructorArgs);
-                if (viewModel != null)
-                {
-                    view.BindingContext = viewModel;
-                }
-
                 var dialog = (IOBDialog)view;
                 var answered = new TaskCompletionSource<DialogResult>();
                 DialogResultEventHandler onResult = result => answered.TrySetResult(result);
                 dialog.DialogResultAvailable += onResult;
+
+                // Set after subscribing: a result the view model already holds is an answer too.
+                if (viewModel != null)
+                {
+                    view.BindingContext = viewModel;
+                }
 
                 var page = new DialogPage(view, dialog, cancelOnBack);
                 DialogResult dialogResult;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WelmeVel.Tests.Controls
 {
-    [Collection("Forms")]
+    [Collection("Android")]
     public class DialogTests
     {
         /// <summary>
@@ -32,10 +32,10 @@ namespace WelmeVel.Tests.Controls
             public void OnDialogResultAvailable(DialogResult result) => DialogResultAvailable?.Invoke(result);
         }
 
-        private static OBDialogService Start()
+        private static async Task<OBDialogService> Start()
         {
-            FormsPlatform.Init();
-            new Application { MainPage = new NavigationPage(new ContentPage()) };
+            FormsUi.Init();
+            await FormsUi.Run(() => new Application { MainPage = new NavigationPage(new ContentPage()) });
             var dialogService = new OBDialogService();
             dialogService.RegisterDialog("consent", typeof(AnswerDialog));
             dialogService.RegisterDialog("infodialog", typeof(AnswerDialog));
@@ -49,23 +49,24 @@ namespace WelmeVel.Tests.Controls
         [Fact]
         public async Task ADialogsAnswerIsAwaitedAndTheDialogClosed()
         {
-            var dialogService = Start();
+            var dialogService = await Start();
             var viewModel = new object();
 
             var consent = dialogService.ShowCustomDialogWithViewModel("consent", viewModel);
             var confirm = dialogService.ShowConfirmDialog("Delete?", new List<string> { "line 1", "line 2" }, "Yes", "No");
+            await FormsUi.Run(() => { });
             Assert.Equal(2, Modals.Count);
             Assert.Same(viewModel, OpenDialog(0).BindingContext);
             Assert.Equal("line 1\nline 2", OpenDialog(1).Configuration.Body.Replace("\r", ""));
 
             // The lower dialog answers first: it closes, the upper one stays open.
-            OpenDialog(0).OnDialogResultAvailable(DialogResult.Success);
+            await FormsUi.Run(() => OpenDialog(0).OnDialogResultAvailable(DialogResult.Success));
             Assert.Equal(DialogResult.Confirmed, await consent);
             Assert.Single(Modals);
             Assert.False(confirm.IsCompleted);
 
             // The back button cancels a confirm dialog.
-            Assert.True(Modals[0].SendBackButtonPressed());
+            Assert.True(await FormsUi.Run(() => Modals[0].SendBackButtonPressed()));
             Assert.Equal(DialogResult.Cancel, await confirm);
             Assert.Empty(Modals);
         }

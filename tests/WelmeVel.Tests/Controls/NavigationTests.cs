@@ -11,7 +11,7 @@ using Xunit;
 
 namespace WelmeVel.Tests.Controls
 {
-    [Collection("Forms")]
+    [Collection("Android")]
     public class NavigationTests
     {
         private class App : MasterDetailApplication
@@ -46,10 +46,10 @@ namespace WelmeVel.Tests.Controls
             public ConsentPage() { TransitionType = TransitionType.ModalPush; }
         }
 
-        private static (App, OBNavigationService, MasterDetailPage) Start(string startupPageKey)
+        private static async Task<(App, OBNavigationService, MasterDetailPage)> Start(string startupPageKey)
         {
-            FormsPlatform.Init();
-            var app = new App();
+            FormsUi.Init();
+            var app = await FormsUi.Run(() => new App());
             var navigationService = new OBNavigationService
             {
                 Pages = new Dictionary<string, Type>
@@ -71,7 +71,7 @@ namespace WelmeVel.Tests.Controls
             navigation.NavigationSections.Add(device);
             navigation.NavigationSections.Add(clinician);
 
-            app.Start(navigation, navigationService).Wait();
+            await FormsUi.Run(() => app.Start(navigation, navigationService));
             return (app, navigationService, (MasterDetailPage)app.MainPage);
         }
 
@@ -80,7 +80,7 @@ namespace WelmeVel.Tests.Controls
         [Fact]
         public async Task PagesArePushedReplacedAsRootShownModallyAndClosedWithGoBack()
         {
-            var (app, navigationService, main) = Start("Home");
+            var (app, navigationService, main) = await Start("Home");
             Assert.IsType<HomePage>(Assert.Single(Stack(main)));
 
             await navigationService.NavigateTo("Detail", 42);
@@ -111,19 +111,23 @@ namespace WelmeVel.Tests.Controls
         }
 
         [Fact]
-        public void ChoosingAMenuLineNavigatesToItsPageAndHidesTheMenu()
+        public async Task ChoosingAMenuLineNavigatesToItsPageAndHidesTheMenu()
         {
-            var (app, navigationService, main) = Start("Detail");
+            var (app, navigationService, main) = await Start("Detail");
             var menu = Assert.IsType<MasterPage>(main.Master);
             Assert.Equal(new[] { "Home", "Other Root", "Detail" }, app.SelectionLines.Select(line => line.PageKey));
 
-            main.IsPresented = true;
-            app.SelectionLines.Single(line => line.PageKey == "Other Root").Button.SendClicked();
+            await FormsUi.Run(() =>
+            {
+                main.IsPresented = true;
+                app.SelectionLines.Single(line => line.PageKey == "Other Root").Button.SendClicked();
+            });
+            await FormsUi.Run(() => { });
 
             Assert.False(main.IsPresented);
             Assert.IsType<OtherRootPage>(Assert.Single(Stack(main)));
 
-            menu.MasterPageSectionIsVisible("CLINICIAN_SECTION", false);
+            await FormsUi.Run(() => menu.MasterPageSectionIsVisible("CLINICIAN_SECTION", false));
             Assert.False(menu.SectionElementList["CLINICIAN_SECTION"].Single().IsVisible);
             Assert.Equal(new[] { "device", "clinician" }, menu.SectionLabels.Select(label => label.Text));
         }
