@@ -46,6 +46,13 @@ namespace WelmeVel.Tests.Controls
             public ConsentPage() { TransitionType = TransitionType.ModalPush; }
         }
 
+        private class ListeningViewModel : IPageLifeCycleListener
+        {
+            public List<string> Calls { get; } = new List<string>();
+            public void OnAppearing() => Calls.Add("appearing");
+            public void OnDisappearing() => Calls.Add("disappearing");
+        }
+
         private static async Task<(App, OBNavigationService, MasterDetailPage)> Start(string startupPageKey)
         {
             FormsUi.Init();
@@ -130,6 +137,22 @@ namespace WelmeVel.Tests.Controls
             await FormsUi.Run(() => menu.MasterPageSectionIsVisible("CLINICIAN_SECTION", false));
             Assert.False(menu.SectionElementList["CLINICIAN_SECTION"].Single().IsVisible);
             Assert.Equal(new[] { "device", "clinician" }, menu.SectionLabels.Select(label => label.Text));
+        }
+
+        [Fact]
+        public async Task APageTellsTheViewModelOfItsContentWhenItAppearsAndDisappears()
+        {
+            FormsUi.Init();
+            var viewModel = new ListeningViewModel();
+
+            await FormsUi.Run(() =>
+            {
+                var page = new BasicPage { MainContentView = new ContentView { BindingContext = viewModel } };
+                page.SendAppearing();
+                page.SendDisappearing();
+            });
+
+            Assert.Equal(new[] { "appearing", "disappearing" }, viewModel.Calls);
         }
     }
 }
