@@ -472,7 +472,7 @@ namespace WelmeVel
                 // A new HttpClient is created each time the container runs this factory.
                 var consentApiClient = new ConsentApiClient(new System.Net.Http.HttpClient()
                 {
-                    BaseAddress = new Uri("https://consent-api.example"),
+                    BaseAddress = new Uri(WelmeVel.Api.ApiOrigin.Apply("https://consent-api.example")),
                 }, new StaticApiKeyProvider(string.Empty), SimpleIoc.Default.GetInstance<ITokenProvider>());
 
                 return consentApiClient;

@@ -5,7 +5,7 @@ namespace WelmeVel.Api.ActivityDataService
     /// </summary>
     public class ActivityDataServiceConfig : IActivityDataServiceConfig
     {
-        public string BaseUrl => ApiUrls.ACTIVITY_DATA_SERVICE_BASE_URL;
+        public string BaseUrl => ApiOrigin.Apply(ApiUrls.ACTIVITY_DATA_SERVICE_BASE_URL);
 
         private const string GET_ACTIVITY_DATA_PATH = "/api/v1/myo-remote-diagnostics/get-activity/{userId}/{deviceId}";
 

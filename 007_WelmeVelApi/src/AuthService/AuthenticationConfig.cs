@@ -17,7 +17,7 @@ namespace WelmeVel.Api.AuthService
 
         public AuthenticationConfig() { }
 
-        public string BaseUrl => @"https://auth.service.example";
+        public string BaseUrl => ApiOrigin.Apply(@"https://auth.service.example");
 
         public string ClientId => TEST_CLIENT_ID;
 

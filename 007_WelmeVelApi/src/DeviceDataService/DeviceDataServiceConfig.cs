@@ -9,7 +9,7 @@ namespace WelmeVel.Api.DeviceDataService
         {
         }
 
-        public string BaseUrl => "https://devicedata.service.example";
+        public string BaseUrl => ApiOrigin.Apply("https://devicedata.service.example");
 
         /// <summary>
         /// Path for creating the device data.

@@ -18,7 +18,7 @@ namespace WelmeVel.Api.RestService
         /// <summary>
         /// Must be called before any request so that relative URLs resolve.
         /// </summary>
-        void SetUp(string baseUrl, Dictionary<string, string> headers = null);
+        void SetUp(string baseUrl = null, Dictionary<string, string> headers = null);
 
         Task<RestResponse> PutAsync(string url, HttpContent putContent, Dictionary<string, string> headers = null, CancellationToken? ct = null);
 

@@ -23,7 +23,7 @@ namespace WelmeVel.Core.Services
     /// </summary>
     public class ConsentHandlingService : IConsentHandlingService
     {
-        private const string CONSENT_BASE_URL = "https://consents.service.example";
+        private static readonly string CONSENT_BASE_URL = WelmeVel.Api.ApiOrigin.Apply("https://consents.service.example");
 
         private readonly IConsentApiClient consentApiClient;
         private readonly IAuthService authService;

@@ -81,7 +81,7 @@ namespace WelmeVel.Core.Services
 
                 var metadataResponse =
                     await this.metadataClient.PostAsync(
-                        "https://files.example/api/files?code=YOUR_FUNCTION_KEY",
+                        WelmeVel.Api.ApiOrigin.Apply("https://files.example/api/files?code=YOUR_FUNCTION_KEY"),
                         content);
                 // An unsuccessful or empty metadata response leaves the result as the empty
                 // string.

@@ -110,8 +110,8 @@ namespace WelmeVel.Core.ViewModels
                 // given.
                 var consent = new ConsentLayoutViewModel(systemService)
                 {
-                    PrivacyNoticeUri = "https://consents.example" + consentApiClient.GetAgreementDocumentContentBlobDownloadLinkAsync(currentConsent.PrivacyNoticeDocumentId, privacyNoticeContentResponse.Content.AgreementDocumentVersionId.ToString(), currentConsent.Language),
-                    FullContentUri = "https://consents.example" + consentApiClient.GetAgreementDocumentContentBlobDownloadLinkAsync(currentConsent.AgreementDocumentId, currentConsent.AgreementDocumentVersionId.ToString(), currentConsent.Language),
+                    PrivacyNoticeUri = WelmeVel.Api.ApiOrigin.Apply("https://consents.example") + consentApiClient.GetAgreementDocumentContentBlobDownloadLinkAsync(currentConsent.PrivacyNoticeDocumentId, privacyNoticeContentResponse.Content.AgreementDocumentVersionId.ToString(), currentConsent.Language),
+                    FullContentUri = WelmeVel.Api.ApiOrigin.Apply("https://consents.example") + consentApiClient.GetAgreementDocumentContentBlobDownloadLinkAsync(currentConsent.AgreementDocumentId, currentConsent.AgreementDocumentVersionId.ToString(), currentConsent.Language),
                     OpenPrivacyNoticeText = currentConsent.PrivacyNotice,
                     ShowContentText = translationService.Translate("lbl_display_full_text"),
                     Description = currentConsent.AgreementContextText,

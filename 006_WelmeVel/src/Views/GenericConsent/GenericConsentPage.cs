@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using WelmeVel.Core.ViewModels;
-using DaldeMex.ConsentService.Dtos;
+using OBApiClients.ConsentService.Dtos;
 using MELTAZA.LANLEBEX.StandardControls.Navigation;
 
 namespace WelmeVel.Views.GenericConsent

@@ -1,0 +1,9 @@
+namespace OBApiClients.ConsentService.Enums
+{
+    public enum AgreementStatus
+    {
+        Active,
+        Declined,
+        Revoked
+    }
+}
