@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Json;
 using System.Threading.Tasks;
 using ApiServer;
 using MELTAZA.LANLEBEX.Storage.Core;
@@ -27,15 +28,14 @@ namespace WelmeVel.Tests.Api
 {
     /// <summary>
     /// The API clients as the app builds them, pointed at the backend stand-in by WELMEVEL_API_URL.
-    /// Access tokens live 2 seconds, so a wait past that needs the refresh grant.
     /// </summary>
     public class ApiTests : IDisposable
     {
-        private readonly BackendServer server = BackendServer.Start(tokenSeconds: 2);
         private readonly string folder = Path.Combine(Path.GetTempPath(), "welmevel-api-" + Guid.NewGuid().ToString("N"));
         private readonly RestClientFactory factory = new RestClientFactory();
-        private readonly IPersistenceService persistence;
-        private readonly AuthenticationService auth;
+        private BackendServer server;
+        private IPersistenceService persistence;
+        private AuthenticationService auth;
 
         private sealed class FolderConnection : BaseDatabaseConnection
         {
@@ -46,9 +46,18 @@ namespace WelmeVel.Tests.Api
             protected override string ComposePathInternal(string databaseName) => Path.Combine(folder, databaseName + ".db3");
         }
 
-        public ApiTests()
+        public ApiTests() => Directory.CreateDirectory(folder);
+
+        public void Dispose()
         {
-            Directory.CreateDirectory(folder);
+            server?.Dispose();
+            SQLiteAsyncConnection.ResetPool();
+            Directory.Delete(folder, true);
+        }
+
+        private void Connect(int tokenSeconds = 3600)
+        {
+            server = BackendServer.Start(tokenSeconds: tokenSeconds);
             Environment.SetEnvironmentVariable("WELMEVEL_API_URL", server.BaseUrl);
             var storage = new OBStorageService(new OBDatabaseService(new FolderConnection(folder)));
             storage.Initialize().Wait();
@@ -57,25 +66,19 @@ namespace WelmeVel.Tests.Api
             auth = new AuthenticationService(factory, persistence, new AuthenticationConfig());
         }
 
-        public void Dispose()
+        private async Task<string> SignUpAndLogin(int tokenSeconds = 3600)
         {
-            server.Dispose();
-            SQLiteAsyncConnection.ResetPool();
-            Directory.Delete(folder, true);
-        }
-
-        private async Task<string> SignUpAndLogin(string email = "anna@example.org", string password = "secret1")
-        {
-            Assert.Equal(RegisterResult.Success, await auth.Register(email, password, "Anna", "Berg", "en", "de", "tests", new List<AcceptedAgreementDocument>()));
-            Assert.Equal(LoginResult.Success, await auth.Login(email, password));
-            await auth.SaveToken(email);
+            Connect(tokenSeconds);
+            Assert.Equal(RegisterResult.Success, await auth.Register("anna@example.org", "secret1", "Anna", "Berg", "en", "de", "tests", new List<AcceptedAgreementDocument>()));
+            Assert.Equal(LoginResult.Success, await auth.Login("anna@example.org", "secret1"));
+            await auth.SaveToken("anna@example.org");
             return await auth.GetCurrentUserId();
         }
 
         [Fact]
         public async Task LoginThenRefreshAfterExpiry()
         {
-            var userId = await SignUpAndLogin();
+            var userId = await SignUpAndLogin(tokenSeconds: 2);
             Assert.True(Guid.TryParse(userId, out _));
             var stored = await persistence.LoadAsync("AuthToken");
 
@@ -105,8 +108,29 @@ namespace WelmeVel.Tests.Api
         [Fact]
         public async Task RegisterTwiceWithOneEmail()
         {
+            Connect();
             Assert.Equal(RegisterResult.Success, await auth.Register("ben@example.org", "secret1", "Ben", "Cole", "en", "de", "tests", new List<AcceptedAgreementDocument>()));
             Assert.Equal(RegisterResult.EmailAlreadyInUse, await auth.Register("Ben@Example.org", "other12", "Ben", "Cole", "en", "de", "tests", new List<AcceptedAgreementDocument>()));
+        }
+
+        [Fact]
+        public async Task InvitationAcceptedThenPatientRemoved()
+        {
+            var userId = await SignUpAndLogin();
+            // The organisation invites through its own client (the stand-in's admin route).
+            var admin = new HttpClient { BaseAddress = new Uri(server.BaseUrl) };
+            var organisation = await (await admin.PostAsJsonAsync("/admin/organisations", new { Name = "Clinic North" })).Content.ReadFromJsonAsync<OrganisationDto>();
+            (await admin.PostAsJsonAsync($"/admin/organisations/{organisation.Id}/invitations", new { RecipientEmail = "anna@example.org", Text = "Share your data" })).EnsureSuccessStatusCode();
+
+            var invitation = (await auth.GetInvitationsAsync()).Single();
+            Assert.Equal("Clinic North", invitation.Organisation.Name);
+            invitation.InvitationState = InvitationState.Accepted;
+            Assert.True(await auth.UpdateInvitationAsync(userId, invitation));
+
+            Assert.Empty(await auth.GetInvitationsAsync());
+            Assert.Equal(organisation.Id, (await auth.GetAssignedOrganisationsAsync()).Single().Id);
+            Assert.True(await auth.RemovePatientFromOrganisationsAsync(organisation.Id.ToString(), userId));
+            Assert.Empty(await auth.GetAssignedOrganisationsAsync());
         }
 
         [Fact]
