@@ -12,7 +12,8 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
     /// <summary>
     /// Navigates the detail stack of the master/detail main page. Pages are created by key from
     /// Pages; a parameter goes to the page's constructor. Root pages replace the detail stack,
-    /// modal pages go on top of everything.
+    /// modal pages go on top of everything. The work is done on the UI thread, so callers may
+    /// navigate from any thread.
     /// </summary>
     public class OBNavigationService : IOBNavigationService
     {
