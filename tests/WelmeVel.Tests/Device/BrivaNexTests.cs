@@ -13,7 +13,7 @@ using MELTAZA.LANLEBEX.DeviceRemoting.Channel;
 using Prosthesis;
 using Xunit;
 
-namespace WelmeVel.Tests.Device
+namespace WelmeVel.Tests.DeviceDriver
 {
     /// <summary>
     /// The driver against the simulated prosthesis over in-memory pipes, connected the way the
