@@ -8,6 +8,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
@@ -24,7 +25,7 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly List<Page> shown = new List<Page>();
         private static readonly List<Line> lines = new List<Line>();
         private static readonly List<object> alerts = new List<object>();
-        private static readonly Dictionary<object, Dictionary<object, View>> itemViews = new Dictionary<object, Dictionary<object, View>>();
+        private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
         /// <summary>
         /// Prints the top screen, then runs one command a line from input and prints the screen again,
@@ -490,8 +491,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The view an items view shows for an item, made from its template once and kept.</summary>
         private static View ItemView(ItemsView items, object item)
         {
-            if (!itemViews.TryGetValue(items, out var views))
-                itemViews[items] = views = new Dictionary<object, View>();
+            var views = itemViews.GetOrCreateValue(items);
             if (!views.TryGetValue(item ?? items, out var view))
             {
                 var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
