@@ -2,7 +2,6 @@ using MELTAZA.LANLEBEX.Core.Trace;
 using MELTAZA.LANLEBEX.Storage.Core;
 using WelmeVel.Api.AuthService;
 using WelmeVel.Api.DeviceDataModels;
-using WelmeVel.Api.SyncService;
 using WelmeVel.Core.Entities;
 using WelmeVel.Core.Models;
 using WelmeVel.Core.Services.Interfaces;

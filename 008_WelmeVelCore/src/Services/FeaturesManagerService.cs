@@ -17,9 +17,7 @@ using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Microsoft.AppCenter.Analytics;
 using MELTAZA.LANLEBEX.Core.Trace;
-using WelmeVel.Core.Helpers;
 using MELTAZA.LANLEBEX.Storage.Core;
-using WelmeVel.DataAccess;
 using WelmeVel.Api.Utility;
 
 namespace WelmeVel.Core.Services

@@ -8,7 +8,6 @@ namespace WelmeVel.Core.Services
 	using System.Threading.Tasks;
 	using Microsoft.AppCenter.Analytics;
 	using Microsoft.AppCenter.Crashes;
-	using WelmeVel.API.Services.ApiModels;
 	using WelmeVel.Core.Models;
 	using WelmeVel.Core.Services.Interfaces;
 	using BrivaNex.Classifier;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Security.Data;
 using WelmeVel.Core.Entities;
 using WelmeVel.Core.Enumerations;
 using WelmeVel.Core.Extensions;

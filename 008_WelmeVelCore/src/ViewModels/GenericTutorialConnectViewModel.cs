@@ -22,7 +22,7 @@ namespace WelmeVel.Core.ViewModels
     /// </summary>
     public class GenericTutorialConnectViewModel : ReconnectionBaseViewModel
     {
-        private readonly IIxravanDeviceService deviceService;
+        private readonly IMyonicDeviceService deviceService;
         private readonly IOBNavigationService navigationService;
         private readonly ITranslationService translationService;
         private readonly IDispatcherService dispatcherService;
@@ -51,7 +51,7 @@ namespace WelmeVel.Core.ViewModels
         private string titleImage;
 
         public GenericTutorialConnectViewModel(ITrace trace, IOBNavigationService navigationService,
-            IIxravanDeviceService deviceService, ITranslationService translationService, IDispatcherService dispatcherService, INavigationServiceExtension navigationServiceExtension, IOBDialogService dialogService) : base(navigationServiceExtension, deviceService, dispatcherService, trace, dialogService)
+            IMyonicDeviceService deviceService, ITranslationService translationService, IDispatcherService dispatcherService, INavigationServiceExtension navigationServiceExtension, IOBDialogService dialogService) : base(navigationServiceExtension, deviceService, dispatcherService, trace, dialogService)
         {
             this.navigationService = navigationService;
             this.deviceService = deviceService;

@@ -22,7 +22,7 @@ namespace WelmeVel.Core.ViewModels
     {
         private readonly IOBNavigationService navigationService;
 
-        private readonly IIxravanDeviceService deviceService;
+        private readonly IMyonicDeviceService deviceService;
 
         private readonly ITranslationService translationService;
 
@@ -44,7 +44,7 @@ namespace WelmeVel.Core.ViewModels
 
         private bool rotatorAttached;
 
-        public GenericTutorialViewModel(ITrace trace, IOBNavigationService navigationService, ITranslationService translationService, IIxravanDeviceService deviceService,
+        public GenericTutorialViewModel(ITrace trace, IOBNavigationService navigationService, ITranslationService translationService, IMyonicDeviceService deviceService,
             IUserManagementService userManagementService, INavigationServiceExtension navigationServiceExtension, IDispatcherService dispatcherService, IOBDialogService dialogService) : base(navigationServiceExtension, deviceService, dispatcherService, trace, dialogService)
         {
             this.navigationService = navigationService;

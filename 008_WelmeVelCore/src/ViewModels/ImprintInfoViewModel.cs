@@ -11,10 +11,8 @@ using GalaSoft.MvvmLight.Ioc;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using WelmeVel.Api;
-using WelmeVel.Api.Calls;
 using WelmeVel.Core.Helper;
 using WelmeVel.Core.Services.Interfaces;
-using WelmeVel.Core.Services.Interfaces.OtSetup;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
@@ -34,7 +32,7 @@ namespace WelmeVel.Core.ViewModels
 
         private readonly IOBNavigationService navService;
 
-        private readonly IIxravanDeviceService deviceService;
+        private readonly IMyonicDeviceService deviceService;
 
         private readonly IOBDialogService dialogService;
 
@@ -59,7 +57,7 @@ namespace WelmeVel.Core.ViewModels
         /// </summary>
         private string appCountry = "-";
 
-        public ImprintInfoViewModel(IAppLanguageService appLanguageService, IOBNavigationService navService, IIxravanDeviceService deviceService,
+        public ImprintInfoViewModel(IAppLanguageService appLanguageService, IOBNavigationService navService, IMyonicDeviceService deviceService,
             IOBDialogService dialogService, ITranslationService translationService, ISystemService systemService, ISettingsService settingsService,
             ITrace trace) : base(dialogService, trace)
         {

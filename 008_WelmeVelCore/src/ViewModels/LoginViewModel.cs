@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using AsyncAwaitBestPractices.MVVM;
-using WelmeVel.Api.Extensions;
-using WelmeVel.Api.Services;
 using WelmeVel.Core.Entities;
 using WelmeVel.Core.Enumerations;
 using WelmeVel.Core.Extensions;

@@ -2,7 +2,6 @@ using AsyncAwaitBestPractices.MVVM;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using WelmeVel.Core.Enumerations;
-using WelmeVel.Core.Enumerations.Extensions;
 using WelmeVel.Core.Models;
 using WelmeVel.Core.Services.Interfaces;
 using BrivaNex;

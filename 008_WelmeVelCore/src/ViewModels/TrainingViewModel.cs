@@ -1,7 +1,6 @@
 using AsyncAwaitBestPractices.MVVM;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using WelmeVel.Api.Models;
 using WelmeVel.Core.Common;
 using WelmeVel.Core.Helper;
 using WelmeVel.Core.Services.Interfaces;

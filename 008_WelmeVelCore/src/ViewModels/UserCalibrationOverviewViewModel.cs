@@ -16,7 +16,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
-using WelmeVel.Core.Models.Interfaces;
 using WelmeVel.Core.ViewModels.CalibrationRecording;
 using BrivaNex.Enumerations;
 using BrivaNex.MovementPatterns.Hand;
@@ -38,7 +37,7 @@ namespace WelmeVel.Core.ViewModels
     {
         private readonly ICalibrationService calibrationService;
 
-        private readonly IIxravanDeviceService deviceService;
+        private readonly IMyonicDeviceService deviceService;
 
         private readonly IOBDialogService dialogService;
 
@@ -56,7 +55,7 @@ namespace WelmeVel.Core.ViewModels
             IDispatcherService dispatcherService,
             IUserManagementService userManagementService,
             ICalibrationService calibrationService,
-            IIxravanDeviceService deviceService,
+            IMyonicDeviceService deviceService,
             IOBDialogService dialogService,
             IOBNavigationService navigationService,
             INavigationServiceExtension navigationServiceExtension,

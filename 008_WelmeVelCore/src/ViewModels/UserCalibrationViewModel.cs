@@ -30,7 +30,7 @@ namespace WelmeVel.Core.ViewModels
 
         private readonly ICalibrationService calibrationService;
 
-        private readonly IIxravanDeviceService deviceService;
+        private readonly IMyonicDeviceService deviceService;
 
         private readonly IDispatcherService dispatcherService;
 
@@ -47,7 +47,7 @@ namespace WelmeVel.Core.ViewModels
             IAppStateService appStateService,
             IUserManagementService userManagementService,
             ICalibrationService calibrationService,
-            IIxravanDeviceService deviceService,
+            IMyonicDeviceService deviceService,
             IOBDialogService dialogService,
             ITranslationService translationService,
             IOBNavigationService navigationService,

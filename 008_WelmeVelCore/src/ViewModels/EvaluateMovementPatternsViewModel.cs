@@ -4,12 +4,11 @@ using MELTAZA.LANLEBEX.Core.Trace;
 namespace WelmeVel.Core.ViewModels
 {
     /// <summary>
-    /// Adds no members and relies only on BaseViewModel.
+    /// Registered in the locator; no page shows it.
     /// </summary>
-    public class EulaDisclaimerViewModel : BaseViewModel
+    public class EvaluateMovementPatternsViewModel : BaseViewModel
     {
-        public EulaDisclaimerViewModel(
-            IOBDialogService dialogService, ITrace trace)
+        public EvaluateMovementPatternsViewModel(IOBDialogService dialogService, ITrace trace)
             : base(dialogService, trace)
         {
         }

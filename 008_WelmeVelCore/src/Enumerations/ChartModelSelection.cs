@@ -1,0 +1,10 @@
+namespace WelmeVel.Core.Enumerations
+{
+    public enum ChartModelSelection
+    {
+        Daily,
+        Weekly,
+        Monthly,
+        Yearly
+    }
+}

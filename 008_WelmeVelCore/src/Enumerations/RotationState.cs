@@ -1,0 +1,10 @@
+namespace WelmeVel.Core.Enumerations
+{
+    public enum RotationState
+    {
+        NotDefined,
+        Active,
+        Inactive,
+        RotationAvailable
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelmeVel.Core.Services.Interfaces
+{
+    public interface IAppLanguageService
+    {
+        string GetAppLanguage();
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelmeVel.Core.Services.Interfaces
+{
+    public interface IAppStateService
+    {
+        bool IsBebionicMode { get; set; }
+    }
+}

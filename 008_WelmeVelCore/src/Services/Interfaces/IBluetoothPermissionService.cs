@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace WelmeVel.Core.Services.Interfaces
+{
+    public interface IBluetoothPermissionService
+    {
+        bool HasBluetoothPermission();
+
+        Task OpenAppSettings();
+    }
+}

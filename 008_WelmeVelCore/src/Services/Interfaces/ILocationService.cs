@@ -1,0 +1,9 @@
+namespace WelmeVel.Core.Services.Interfaces
+{
+    public interface ILocationService
+    {
+        bool IsLocationProviderEnabled();
+
+        void OpenLocationProviderSettings();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace WelmeVel.Core.Services.Interfaces
+{
+    public interface ISecurityUserLoginManagementService
+    {
+        Task<bool> IncreaseUserCounter(string userName);
+
+        Task<bool> DeleteUser(string userName);
+    }
+}

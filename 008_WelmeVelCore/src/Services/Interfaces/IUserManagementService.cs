@@ -1,0 +1,25 @@
+using System.Threading.Tasks;
+using WelmeVel.Core.Entities;
+using WelmeVel.Core.Enumerations;
+
+namespace WelmeVel.Core.Services.Interfaces
+{
+    public delegate void LoginStateChangedEventHandler(object sender, bool isLoggedIn);
+
+    public interface IUserManagementService
+    {
+        event LoginStateChangedEventHandler LoginStateChanged;
+
+        bool IsOtMode { get; }
+
+        string CurrentUserName { get; set; }
+
+        bool CheckUnlockPin(string userName, string unlockPinOrPassword);
+
+        Task CreateOrUpdateUserDataAsync(LoginData currentUser);
+
+        Task<UserLoginState> Login(LoginData currentUser);
+
+        UserLoginState Logout();
+    }
+}
