@@ -11,7 +11,7 @@ using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
 using Vienna.Core.Model;
 using Vienna.Core.Services;
-using Vienna.Core.Services.DeviceService;
+using static Vienna.Core.Services.DeviceService;
 using Xamarin.Essentials;
 
 namespace WelmeVel.Core.ViewModels
@@ -123,7 +123,7 @@ namespace WelmeVel.Core.ViewModels
 
         private void BluetoothAdapterService_OnBluetoothStateChanged(object sender, BluetoothStateChangedEventArgs e)
         {
-            if (e.NewState != BluetoothAdapterState.On && DeviceInfo.Platform == DevicePlatform.Android)
+            if (e.NewState != BluetoothAdapterState.PoweredOn && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 connectCts?.Cancel();
             }
