@@ -197,7 +197,7 @@ namespace WelmeVel.Core.Services
             // The invitation state is set only after the agreement has been stored. If the
             // invitation update fails, the error dialog is shown and the outcome message still
             // follows.
-            invitation.InvitationState = result == DialogResult.Confirmed ? InvitationState.Accepted : InvitationState.Cancelled;
+            invitation.InvitationState = result == DialogResult.Confirmed ? InvitationState.Accepted : InvitationState.Rejected;
             var invitationResult = await authService.UpdateInvitationAsync(userId, invitation);
             if (!invitationResult)
             {

@@ -19,7 +19,6 @@ namespace WelmeVel.Core.Services
 	using MELTAZA.LANLEBEX.Core.Services;
 	using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 	using MELTAZA.LANLEBEX.Core.Trace;
-	using MELTAZA.LANLEBEX.Storage.Core.Services;
 	using StandardControls.Models;
 	using Vienna.Core.Model;
 	using Vienna.Core.Services;

@@ -16,7 +16,6 @@ namespace WelmeVel.Core.ViewModels
     using MELTAZA.LANLEBEX.Core.Services;
     using MELTAZA.LANLEBEX.Core.Services.Dialogs;
     using MELTAZA.LANLEBEX.Core.Trace;
-    using MELTAZA.LANLEBEX.Core.Utility;
 
     using Vienna.Core.Services;
 

@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Vienna.Core;
 using Vienna.Core.Services;
-using Vienna.Core.ViewModels;
 
 namespace WelmeVel.Core.ViewModels
 {

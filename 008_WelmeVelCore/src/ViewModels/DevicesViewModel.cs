@@ -178,7 +178,7 @@ namespace WelmeVel.Core.ViewModels
         }
 
         public ICommand StartDeviceScanCommand => startDeviceScanCommand ??
-                                                  (startDeviceScanCommand = new AsyncCommand(StartDeviceScanAsync, exceptionCallback: DebugExceptionHelper.OnException));
+                                                  (startDeviceScanCommand = new AsyncCommand(StartDeviceScanAsync, onException: DebugExceptionHelper.OnException));
 
         /// <summary>
         /// Navigation only happens when every precondition passed and the adapter is on at that
@@ -423,7 +423,7 @@ namespace WelmeVel.Core.ViewModels
             return true;
         }
 
-        public AsyncCommand NavigateToHomeCommand => navigateToHomeCommand ?? (navigateToHomeCommand = new AsyncCommand(NavigateToHomeAsync, CanStartApplication, exceptionCallback: DebugExceptionHelper.OnException));
+        public AsyncCommand NavigateToHomeCommand => navigateToHomeCommand ?? (navigateToHomeCommand = new AsyncCommand(NavigateToHomeAsync, CanStartApplication, onException: DebugExceptionHelper.OnException));
 
         /// <summary>
         /// Home is reachable only with a selected device whose IsInitialized is true.
@@ -468,6 +468,6 @@ namespace WelmeVel.Core.ViewModels
             }
         }
 
-        public AsyncCommand<ObDevice> DeleteDeviceCommand => deleteDeviceCommand ?? (deleteDeviceCommand = new AsyncCommand<ObDevice>(DeleteDeviceAsync, exceptionCallback: DebugExceptionHelper.OnException));
+        public AsyncCommand<ObDevice> DeleteDeviceCommand => deleteDeviceCommand ?? (deleteDeviceCommand = new AsyncCommand<ObDevice>(DeleteDeviceAsync, onException: DebugExceptionHelper.OnException));
     }
 }

@@ -16,7 +16,6 @@ using WelmeVel.Core.Services.Interfaces;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
-using Vienna.Core.Extensions;
 using Vienna.Core.Services;
 using Xamarin.Forms;
 

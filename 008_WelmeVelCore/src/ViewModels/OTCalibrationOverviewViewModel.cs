@@ -385,7 +385,7 @@ namespace WelmeVel.Core.ViewModels
                                                      new AsyncCommand(async () => 
                                                          await dlgDialogService.ShowInfoIconDialog(msgTitleInfoDialog, msgInfoDialog, 
                                                              translationService.Translate("lbl_HelpCloseButton"), true, true),
-                                                         exceptionHandler: DebugExceptionHelper.OnException));
+                                                         onException: DebugExceptionHelper.OnException));
         public ICommand OpenPauseTimeDialogCommand => openPauseTimeDialogCommand
                                                       ?? (openPauseTimeDialogCommand =
                                                           new AsyncCommand(async () =>
@@ -396,7 +396,7 @@ namespace WelmeVel.Core.ViewModels
                                                                   RaisePropertyChanged(nameof(PreparationTime));
                                                               }
 
-                                                          }, exceptionHandler: DebugExceptionHelper.OnException));
+                                                          }, onException: DebugExceptionHelper.OnException));
 
          /// <summary>
          /// The parameter is the enum name such as "Set1"; unparsable input changes nothing except
@@ -521,7 +521,7 @@ namespace WelmeVel.Core.ViewModels
                         }
                     },
                     parameter => !IsNavigating,
-                    exceptionHandler: DebugExceptionHelper.OnException));
+                    onException: DebugExceptionHelper.OnException));
             }
         }
 
@@ -573,7 +573,7 @@ namespace WelmeVel.Core.ViewModels
                         await dlgDialogService.ShowInfoDialog(testSetFailedTitle, errorText, 
                             stringOk, true, true, 0.8);
                     }
-                }, parameter => IsTestSetGenerationEnabled, exceptionHandler: DebugExceptionHelper.OnException));
+                }, parameter => IsTestSetGenerationEnabled, onException: DebugExceptionHelper.OnException));
 
 
 
@@ -627,7 +627,7 @@ namespace WelmeVel.Core.ViewModels
                         true, true, 0.8);
                 }
             }, parameter => IsFinalSetGenerationEnabled, 
-            exceptionHandler: DebugExceptionHelper.OnException));
+            onException: DebugExceptionHelper.OnException));
 
         /// <summary>
         /// User recordings come first, followed by the selected basic-set recordings; the sequence

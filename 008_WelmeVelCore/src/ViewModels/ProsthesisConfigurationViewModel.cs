@@ -333,7 +333,7 @@ namespace WelmeVel.Core.ViewModels
             AmputationSide amputationSide =
                 this.IsLeftHandAmputation ? AmputationSide.Left : AmputationSide.Right;
 
-            await this.deviceService.SetAmputationSideAndDefaultMotionMappingAsync(amputationSide);
+            await this.deviceService.SetAmputationSideAndDefaultMotionMappingAsync(amputationSide, true);
         }
 
         private async Task SetProsthesisIsConfiguredAsync()

@@ -191,7 +191,7 @@ namespace WelmeVel.Core.ViewModels
 
         public byte NumberOfElectrodes
         {
-            get { return deviceService.NumberOfElectrodes; }
+            get { return (byte)deviceService.NumberOfElectrodes; }
         }
 
         public string SelectedMovementDescription
@@ -492,9 +492,9 @@ namespace WelmeVel.Core.ViewModels
 
         private async Task ShowSpiderPlotInfoDialog()
         {
-            await dialogService.ShowInfoIconDialog(translationService.Translate(key: "trainings_page"),
-                                                   translationService.Translate(key: "trainings_page_info_text"),
-                                                   translationService.Translate(key: "lbl_HelpCloseButton"),
+            await dialogService.ShowInfoIconDialog(translationService.Translate(textItemId: "trainings_page"),
+                                                   translationService.Translate(textItemId: "trainings_page_info_text"),
+                                                   translationService.Translate(textItemId: "lbl_HelpCloseButton"),
                                                    true,
                                                    true);
         }

@@ -22,7 +22,6 @@ using BrivaNex.MovementPatterns.Hand;
 using BrivaNex.MovementPatterns.Rotator;
 using BrivaNex.Prosthesis;
 using BrivaNex.Recordings;
-using Vienna.Core.Messages;
 using Vienna.Core.Services;
 using BrivaNex.MovementPatterns;
 using BrivaNex.Prosthesis.Hand;

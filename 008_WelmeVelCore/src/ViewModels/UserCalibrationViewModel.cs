@@ -4,7 +4,6 @@ using WelmeVel.Core.ViewModels.CalibrationRecording;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
-using Vienna.Core.Messages;
 using Vienna.Core.Services;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
