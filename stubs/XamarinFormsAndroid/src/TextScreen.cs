@@ -21,6 +21,7 @@ namespace Xamarin.Forms.Platform.Android
 
         private static readonly List<Page> shown = new List<Page>();
         private static readonly List<Line> lines = new List<Line>();
+        private static readonly List<object> alerts = new List<object>();
         private static readonly Dictionary<object, Dictionary<object, View>> itemViews = new Dictionary<object, Dictionary<object, View>>();
 
         /// <summary>
@@ -29,8 +30,12 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         public static void Run(TextReader input, TextWriter output)
         {
-            if (!Settle(output))
-                return;
+            // The first screen waits for the app to set its main page.
+            var starting = Stopwatch.StartNew();
+            bool hasPage = false;
+            while (!hasPage && starting.Elapsed < TimeSpan.FromSeconds(30))
+                if (!OnUiThread(() => hasPage = Application.Current?.MainPage != null, output) || !Settle(output))
+                    return;
             OnUiThread(() => Print(output), output);
             string line;
             while ((line = input.ReadLine()) != null)
@@ -44,7 +49,7 @@ namespace Xamarin.Forms.Platform.Android
                 if (command == "quit")
                     return;
                 if (command == "wait")
-                    Thread.Sleep(int.Parse(parts[1], CultureInfo.InvariantCulture));
+                    Thread.Sleep(parts.Length > 1 && int.TryParse(parts[1], out int ms) ? ms : 0);
                 else
                     OnUiThread(() => Execute(command, parts), output);
                 if (!Settle(output))
@@ -62,12 +67,14 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case "type":
                 case "set":
-                    // The value is the rest of the line after the number, spaces and all.
+                    // The value is the rest of the line after the number.
                     string value = parts.Length > 2 ? parts[2].Trim() : string.Empty;
                     Target(parts).Set(value);
                     break;
                 case "back":
-                    if (Forms.Context is FormsAppCompatActivity activity)
+                    if (alerts.Count > 0)
+                        Close(alerts[alerts.Count - 1], null);
+                    else if (Forms.Context is FormsAppCompatActivity activity)
                         activity.OnBackPressed();
                     else
                         (Application.Current?.NavigationProxy.ModalStack.LastOrDefault() ?? Application.Current?.MainPage)?.SendBackButtonPressed();
@@ -132,11 +139,15 @@ namespace Xamarin.Forms.Platform.Android
             return true;
         }
 
-        /// <summary>Waits until the UI thread has had no queued work for QuietMilliseconds.</summary>
+        /// <summary>
+        /// Waits until the UI thread has had no queued work for QuietMilliseconds, or 5 s at most
+        /// (a timer may keep it busy).
+        /// </summary>
         private static bool Settle(TextWriter output)
         {
             var quiet = Stopwatch.StartNew();
-            while (quiet.ElapsedMilliseconds < QuietMilliseconds)
+            var longest = Stopwatch.StartNew();
+            while (quiet.ElapsedMilliseconds < QuietMilliseconds && longest.ElapsedMilliseconds < 5000)
             {
                 if (!OnUiThread(() => { }, output))
                     return false;
@@ -187,8 +198,16 @@ namespace Xamarin.Forms.Platform.Android
             shown.Clear();
             shown.AddRange(now);
             foreach (var page in appearing)
+            {
+                page.IsPlatformEnabled = true;
                 page.SendAppearing();
+            }
             lines.Clear();
+            if (alerts.Count > 0)
+            {
+                PrintAlert(output, alerts[alerts.Count - 1]);
+                return;
+            }
             if (now.Count == 0)
             {
                 output.WriteLine("== (no page) ==");
@@ -203,11 +222,49 @@ namespace Xamarin.Forms.Platform.Android
             Walk(output, top, false);
         }
 
+        /// <summary>Page.DisplayAlert and DisplayActionSheet open a dialog over the screen, as Android's alert dialog.</summary>
+        internal static void SubscribeToAlerts()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(alerts, Page.ActionSheetSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (page, args) => alerts.Add(args));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(alerts, Page.ActionSheetSignalName, (page, args) => alerts.Add(args));
+        }
+
+        private static void PrintAlert(TextWriter output, object alert)
+        {
+            if (alert is AlertArguments args)
+            {
+                output.WriteLine("== " + args.Title + " ==");
+                Add(output, args, "Label", args.Message);
+                if (args.Cancel != null)
+                    Add(output, args, "Button", args.Cancel, tap: () => Close(args, false));
+                if (args.Accept != null)
+                    Add(output, args, "Button", args.Accept, tap: () => Close(args, true));
+            }
+            else if (alert is ActionSheetArguments sheet)
+            {
+                output.WriteLine("== " + sheet.Title + " ==");
+                foreach (var button in new[] { sheet.Destruction }.Concat(sheet.Buttons ?? new string[0]).Concat(new[] { sheet.Cancel }).Where(b => b != null))
+                    Add(output, sheet, "Button", button, tap: () => Close(sheet, button));
+            }
+        }
+
+        /// <summary>Closes a dialog with the answer; back (null) cancels it.</summary>
+        private static void Close(object alert, object answer)
+        {
+            alerts.Remove(alert);
+            if (alert is AlertArguments args)
+                args.SetResult((bool?)answer ?? false);
+            else if (alert is ActionSheetArguments sheet)
+                sheet.SetResult((string)answer ?? sheet.Cancel);
+        }
+
         private static void Walk(TextWriter output, Element element, bool inTappable)
         {
             if (element is VisualElement visual)
             {
-                if (!visual.IsVisible)
+                if (!visual.IsVisible || visual.Opacity <= 0)
                     return;
                 visual.IsPlatformEnabled = true;
             }
@@ -296,7 +353,7 @@ namespace Xamarin.Forms.Platform.Android
                         int index = row++;
                         var content = (cell as ViewCell)?.View;
                         string texts = cell is TextCell textCell ? string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t))) : Texts(content);
-                        AddItem(output, cell, content, texts, () => list.NotifyRowTapped(index, cell));
+                        AddItem(output, cell, content, texts + (cell.BindingContext != null && Equals(cell.BindingContext, list.SelectedItem) ? " (selected)" : ""), () => list.NotifyRowTapped(index, cell));
                     }
                     if (controller.FooterElement != null)
                         Walk(output, controller.FooterElement, inTappable);
@@ -314,11 +371,12 @@ namespace Xamarin.Forms.Platform.Android
                     foreach (var item in source)
                     {
                         var content = ItemView(items, item);
-                        AddItem(output, content, content, Texts(content), () => Select(items, item));
+                        bool selected = items is SelectableItemsView selectable && (Equals(selectable.SelectedItem, item) || selectable.SelectedItems?.Contains(item) == true);
+                        AddItem(output, content, content, Texts(content) + (selected ? " (selected)" : ""), () => Select(items, item));
                     }
                     return;
                 case Layout<View> layout when BindableLayout.GetItemsSource(layout) != null:
-                    foreach (var child in layout.Children.Where(c => c.IsVisible))
+                    foreach (var child in layout.Children.Where(c => c.IsVisible && c.Opacity > 0))
                         AddItem(output, child, child, Texts(child), () => { });
                     return;
             }
@@ -376,7 +434,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             yield return element;
             foreach (var child in ((IElementController)element).LogicalChildren)
-                if (!(child is VisualElement v) || v.IsVisible)
+                if (!(child is VisualElement v) || v.IsVisible && v.Opacity > 0)
                     foreach (var d in Descendants(child))
                         yield return d;
         }
