@@ -29,6 +29,7 @@ namespace WelmeVel.Tests.Api
     /// <summary>
     /// The API clients as the app builds them, pointed at the backend stand-in by WELMEVEL_API_URL.
     /// </summary>
+    [Collection("Database")]
     public class ApiTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "welmevel-api-" + Guid.NewGuid().ToString("N"));

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace WelmeVel.Tests.Storage
 {
+    [Collection("Database")]
     public class StorageTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "welmevel-" + Guid.NewGuid().ToString("N"));
