@@ -30,9 +30,9 @@ namespace WelmeVel.Core.Services.Interfaces
 
         void SwitchNormScale(bool min);
 
-        float[] Signals { get; set; }
+        float[] Signals { get; }
 
-        float[][] Overlays { get; set; }
+        float[][] Overlays { get; }
 
         bool?[] OverlaySelection { get; }
 

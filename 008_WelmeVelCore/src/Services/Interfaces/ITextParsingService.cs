@@ -2,10 +2,6 @@ namespace WelmeVel.Core.Services.Interfaces
 {
     public interface ITextParsingService
     {
-        string BuildInvalidInputErrorString(string limitParam);
-
-        string BuildInvalidPasswordErrorString(string minPasswordLen);
-
         string BuildInvalidStringInputError(string minLimit, string maxLimit);
     }
 }

@@ -12,7 +12,7 @@ namespace WelmeVel.Core.Services.Interfaces
 
         bool IsOtMode { get; }
 
-        string CurrentUserName { get; set; }
+        string CurrentUserName { get; }
 
         bool CheckUnlockPin(string userName, string unlockPinOrPassword);
 
