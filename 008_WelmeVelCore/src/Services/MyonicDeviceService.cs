@@ -8,7 +8,6 @@ namespace WelmeVel.Core.Services
 	using System.Threading.Tasks;
 	using Microsoft.AppCenter.Analytics;
 	using Microsoft.AppCenter.Crashes;
-	using WelmeVel.API.Services.ApiModels;
 	using WelmeVel.Core.Models;
 	using WelmeVel.Core.Services.Interfaces;
 	using BrivaNex.Classifier;
@@ -20,7 +19,6 @@ namespace WelmeVel.Core.Services
 	using MELTAZA.LANLEBEX.Core.Services;
 	using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 	using MELTAZA.LANLEBEX.Core.Trace;
-	using MELTAZA.LANLEBEX.Storage.Core.Services;
 	using StandardControls.Models;
 	using Vienna.Core.Model;
 	using Vienna.Core.Services;

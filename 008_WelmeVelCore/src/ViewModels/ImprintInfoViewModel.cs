@@ -11,14 +11,11 @@ using GalaSoft.MvvmLight.Ioc;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using WelmeVel.Api;
-using WelmeVel.Api.Calls;
 using WelmeVel.Core.Helper;
 using WelmeVel.Core.Services.Interfaces;
-using WelmeVel.Core.Services.Interfaces.OtSetup;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
-using Vienna.Core.Extensions;
 using Vienna.Core.Services;
 using Xamarin.Forms;
 
@@ -34,7 +31,7 @@ namespace WelmeVel.Core.ViewModels
 
         private readonly IOBNavigationService navService;
 
-        private readonly IIxravanDeviceService deviceService;
+        private readonly IMyonicDeviceService deviceService;
 
         private readonly IOBDialogService dialogService;
 
@@ -59,7 +56,7 @@ namespace WelmeVel.Core.ViewModels
         /// </summary>
         private string appCountry = "-";
 
-        public ImprintInfoViewModel(IAppLanguageService appLanguageService, IOBNavigationService navService, IIxravanDeviceService deviceService,
+        public ImprintInfoViewModel(IAppLanguageService appLanguageService, IOBNavigationService navService, IMyonicDeviceService deviceService,
             IOBDialogService dialogService, ITranslationService translationService, ISystemService systemService, ISettingsService settingsService,
             ITrace trace) : base(dialogService, trace)
         {

@@ -2,7 +2,6 @@ using AsyncAwaitBestPractices.MVVM;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using WelmeVel.Core.Enumerations;
-using WelmeVel.Core.Enumerations.Extensions;
 using WelmeVel.Core.Models;
 using WelmeVel.Core.Services.Interfaces;
 using BrivaNex;
@@ -386,7 +385,7 @@ namespace WelmeVel.Core.ViewModels
                                                      new AsyncCommand(async () => 
                                                          await dlgDialogService.ShowInfoIconDialog(msgTitleInfoDialog, msgInfoDialog, 
                                                              translationService.Translate("lbl_HelpCloseButton"), true, true),
-                                                         exceptionHandler: DebugExceptionHelper.OnException));
+                                                         onException: DebugExceptionHelper.OnException));
         public ICommand OpenPauseTimeDialogCommand => openPauseTimeDialogCommand
                                                       ?? (openPauseTimeDialogCommand =
                                                           new AsyncCommand(async () =>
@@ -397,7 +396,7 @@ namespace WelmeVel.Core.ViewModels
                                                                   RaisePropertyChanged(nameof(PreparationTime));
                                                               }
 
-                                                          }, exceptionHandler: DebugExceptionHelper.OnException));
+                                                          }, onException: DebugExceptionHelper.OnException));
 
          /// <summary>
          /// The parameter is the enum name such as "Set1"; unparsable input changes nothing except
@@ -522,7 +521,7 @@ namespace WelmeVel.Core.ViewModels
                         }
                     },
                     parameter => !IsNavigating,
-                    exceptionHandler: DebugExceptionHelper.OnException));
+                    onException: DebugExceptionHelper.OnException));
             }
         }
 
@@ -574,7 +573,7 @@ namespace WelmeVel.Core.ViewModels
                         await dlgDialogService.ShowInfoDialog(testSetFailedTitle, errorText, 
                             stringOk, true, true, 0.8);
                     }
-                }, parameter => IsTestSetGenerationEnabled, exceptionHandler: DebugExceptionHelper.OnException));
+                }, parameter => IsTestSetGenerationEnabled, onException: DebugExceptionHelper.OnException));
 
 
 
@@ -628,7 +627,7 @@ namespace WelmeVel.Core.ViewModels
                         true, true, 0.8);
                 }
             }, parameter => IsFinalSetGenerationEnabled, 
-            exceptionHandler: DebugExceptionHelper.OnException));
+            onException: DebugExceptionHelper.OnException));
 
         /// <summary>
         /// User recordings come first, followed by the selected basic-set recordings; the sequence

@@ -4,7 +4,6 @@ using WelmeVel.Core.ViewModels.CalibrationRecording;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Core.Trace;
-using Vienna.Core.Messages;
 using Vienna.Core.Services;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
@@ -30,7 +29,7 @@ namespace WelmeVel.Core.ViewModels
 
         private readonly ICalibrationService calibrationService;
 
-        private readonly IIxravanDeviceService deviceService;
+        private readonly IMyonicDeviceService deviceService;
 
         private readonly IDispatcherService dispatcherService;
 
@@ -47,7 +46,7 @@ namespace WelmeVel.Core.ViewModels
             IAppStateService appStateService,
             IUserManagementService userManagementService,
             ICalibrationService calibrationService,
-            IIxravanDeviceService deviceService,
+            IMyonicDeviceService deviceService,
             IOBDialogService dialogService,
             ITranslationService translationService,
             IOBNavigationService navigationService,
