@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Vienna.Core.Services;
 
-using WelmeVel.Core.Helper;
-
 namespace WelmeVel.Controls
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Vienna.Core.UI.UICommon.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using WelmeVel.Core.Services.Interfaces;
-using WelmeVel.Core.Services.Resources.Resource;
-using WelmeVel.Core.ViewModels.ViewCells;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail;
 using MELTAZA.LANLEBEX.StandardControls.ViewCells;

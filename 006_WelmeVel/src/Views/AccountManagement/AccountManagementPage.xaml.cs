@@ -1,9 +1,6 @@
 using WelmeVel.Controls;
-using WelmeVel.Core.CachedData;
-using WelmeVel.Core.Extensions;
 using WelmeVel.Core.ViewModels;
 using WelmeVel.Extensions;
-using BrivaNex.Automation.IxravanExceptions;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -17,7 +14,7 @@ namespace WelmeVel.Views.AccountManagement
 
         public AccountManagementPage()
         {
-            Title = AppTranslate.Translate(key: "nav_account_management");
+            Title = AppTranslate.Translate("nav_account_management");
             // The view model comes from the shared locator rather than being created here, so
             // every instance of this page drives the same view model and its state outlives the
             // page.

@@ -1,19 +1,8 @@
 using Xamarin.Forms;
-using WelmeVel.Validation.Controls;
 using WelmeVel.Extensions;
 using WelmeVel.Views.Settings;
-using Core.Interface;
-using WelmeVel.ViewModels.Base;
-using WelmeVel.ViewModels.AccountSettings;
-using Core.Crashes;
-using Vienna.Core.VR;
 using System.Net.Http;
-using Vienna.Core.Errors;
-using StandardControls.Constants;
 using GalaSoft.MvvmLight.Messaging;
-using Core.Navigation;
-using Core.Enums;
-using WelmeVel.Helpers;
 
 namespace WelmeVel.Views.AccountSettings
 {
@@ -27,7 +16,7 @@ namespace WelmeVel.Views.AccountSettings
 		{
 			// The title is looked up by translation key, so the text follows the app's current
 			// language.
-			this.Title = "nav_account_management".Translate ();
+			this.Title = AppTranslate.Translate("nav_account_management");
 			this.MainContentView = new AccountSettingsPageView ();
 		}
 	}

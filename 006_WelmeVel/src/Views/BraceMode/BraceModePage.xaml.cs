@@ -1,6 +1,5 @@
 namespace WelmeVel.Views.BraceMode
 {
-    using WelmeVel.Resx;
 
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

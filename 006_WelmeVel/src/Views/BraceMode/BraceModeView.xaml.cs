@@ -4,6 +4,7 @@ using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Timer;
 using MELTAZA.LANLEBEX.Core.Trace;
 using System;
+using System.Timers;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using WelmeVel.Views.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

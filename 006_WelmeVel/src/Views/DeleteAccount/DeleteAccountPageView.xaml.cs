@@ -1,5 +1,3 @@
-using Myonic;
-using WelmeVel.DesignSystem.Sizes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

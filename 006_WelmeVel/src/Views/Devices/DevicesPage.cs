@@ -1,4 +1,3 @@
-using WelmeVel.Views.BasicStatus;
 using Xamarin.Forms.Xaml;
 namespace WelmeVel.Views.Devices
 {

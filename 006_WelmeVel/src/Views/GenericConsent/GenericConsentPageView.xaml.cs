@@ -1,10 +1,7 @@
-using WelmeVel.Core.Enumerations;
 using WelmeVel.Resources;
 using WelmeVel.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using WelmeVel.Core.Models.TagRequestModels;
-using WelmeVel.TranslationExtension;
 
 namespace WelmeVel.Views.GenericConsent
 {

@@ -1,7 +1,4 @@
 using WelmeVel.Controls;
-using WelmeVel.ViewModels;
-using WelmeVel.Views.Base;
-using BrivaNex.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using WelmeVel.Api.Enums;
 using Xamarin.Forms.Xaml;
 
 namespace WelmeVel.Views.OTCalibrationOverview

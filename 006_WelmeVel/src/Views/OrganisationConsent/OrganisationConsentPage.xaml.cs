@@ -1,8 +1,5 @@
 using WelmeVel.Api.AuthModels;
 using WelmeVel.Core.ViewModels;
-using WelmeVel.Core.Views.InvitationCancelled;
-using WelmeVel.Core.Views.OrganisationProfileShare;
-using WelmeVel.Core.Views.OrganisationProfileView;
 using MELTAZA.LANLEBEX.StandardControls.Extensions;
 using MELTAZA.LANLEBEX.StandardControls.Navigation;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using WelmeVel.Controls;
-using WelmeVel.Core.Enumerations;
 using WelmeVel.Core.Services;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using WelmeVel.ViewModels;
 using MELTAZA.LANLEBEX.StandardControls.Navigation.MasterDetail;
 using Xamarin.Forms;
 

@@ -1,9 +1,6 @@
 namespace WelmeVel.Views.Settings
 {
-    using WelmeVel.Helpers;
     using WelmeVel.Core;
-
-    using Vienna.Core.Helpers;
 
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using WelmeVel.Views.BaseViews;
 using Xamarin.Forms.Xaml;
 
 namespace WelmeVel.Views.SignUp

@@ -1,4 +1,3 @@
-using Vienna.Core.Pages;
 
 namespace WelmeVel.Views.TestInterfacePage
 {

@@ -1,12 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using WelmeVel.Views.TutorialMenu;
-using WelmeVel.Core.Assets.Strings;
-using WelmeVel.Models.UIModels.Buttons;
-using WelmeVel.Models.Enum;
 using WelmeVel.Views.TutorialDemoProsthesis;
-using WelmeVel.Core.Models.Profile;
-using WelmeVel.Views.Standard;
 
 namespace WelmeVel.Views.Training
 {

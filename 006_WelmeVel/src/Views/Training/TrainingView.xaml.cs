@@ -1,7 +1,3 @@
-using WelmeVel.ViewModels;
-using Syncfusion.SfRating.XForms;
-using Syncfusion.XForms.Buttons;
-using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

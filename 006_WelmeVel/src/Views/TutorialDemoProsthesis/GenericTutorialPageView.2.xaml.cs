@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using WelmeVel.Common;
 using Syncfusion.SfRotator.XForms;
-using Vienna.Xamarin;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -9,6 +8,8 @@ namespace WelmeVel.Views.TutorialDemoProsthesis
 {
 	public partial class GenericTutorialPageView : BasicView
 	{
+		private SfRotator controlRotator;
+
 		/// <summary>
 		/// Builds the carousel page in code; resource lookups need the dictionaries added before
 		/// the controls that use them.

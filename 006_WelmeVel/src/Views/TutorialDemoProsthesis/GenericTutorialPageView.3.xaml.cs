@@ -4,14 +4,12 @@ using WelmeVel.Core.Models;
 using WelmeVel.Extensions.Logging;
 using WelmeVel.Resources.Fonts;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace WelmeVel.Views.TutorialDemoProsthesis
 {
     /// <summary>
     /// Generic Tutorial view
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GenericTutorialPageView : BasicView
     {
         /// <summary>
@@ -21,6 +19,17 @@ namespace WelmeVel.Views.TutorialDemoProsthesis
         {
             Logger.LogInformational("GenericTutorialPageView: InitializeComponent()");
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Builds the default item template of the rotator.
+        /// </summary>
+        private sealed class DefaultTemplateLoader
+        {
+            internal object[] parentValues;
+            internal object root;
+
+            internal object LoadDataTemplate() => ((GenericTutorialPageView)root).LoadTutorialItemTemplate();
         }
 
         /// <summary>

@@ -1,20 +1,14 @@
 namespace WelmeVel.Views.TutorialDemoProsthesis
 {
-    using global::System;
-    using global::System.IO;
-    using global::System.Reflection;
-    using global::System.Collections.Generic;
-    using global::System.Linq;
-    using global::System.Text;
-    using global::System.Threading.Tasks;
-    using global::System.Windows.Input;
     using global::Xamarin.Forms;
-    using global::Xamarin.Forms.Xaml;
 
-    public partial class GenericTutorialPageView : global::WelmeVel.Common.BasicView
+    public partial class GenericTutorialPageView : BasicView
     {
-        private sealed partial class z
+        private sealed partial class LinkButtonTemplateLoader
         {
+            internal object[] parentValues;
+            internal object root;
+
             internal object LoadDataTemplate()
             {
                 var controlFontImageSource = new global::Xamarin.Forms.FontImageSource();

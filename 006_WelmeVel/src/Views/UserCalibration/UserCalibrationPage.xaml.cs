@@ -1,7 +1,3 @@
-using WelmeVel.ViewModels;
-using Vienna.DeviceDfuLib.Storage.Exceptions;
-using Vienna.DeviceDfuLib.Storage.Models;
-using Vienna.Myonic.Storage.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.AppCenter.Crashes;

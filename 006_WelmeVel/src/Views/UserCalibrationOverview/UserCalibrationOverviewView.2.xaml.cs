@@ -1,11 +1,8 @@
 using WelmeVel.Controls;
-using BrivaNex;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace WelmeVel.Views.UserCalibrationOverview
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserCalibrationOverviewView : BasicView
 	{
         private static DataTemplate CreateRecordingTemplate()

@@ -1,4 +1,3 @@
-using StandardControls.Views;
 using Xamarin.Forms.Xaml;
 
 namespace WelmeVel.Views.UserCalibrationOverview

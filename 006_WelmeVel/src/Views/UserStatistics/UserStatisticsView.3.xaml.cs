@@ -1,15 +1,8 @@
 namespace WelmeVel.Views.UserStatistics {
-    using CommonServiceLocator;
     using Controls;
-    using Core;
     using Extensions;
-    using Syncfusion.SfChart.XForms;
-    using Syncfusion.XForms.Buttons;
     using Xamarin.Forms;
-    using Xamarin.Forms.PlatformConfiguration;
     using Xamarin.Forms.Xaml;
-    using ChartSeries = Core.ChartSeries;
-    using static StrengthEstimation.Functions.LanguageConstants;
 
     #region ValueConverter
     public class ColumnSizeConverter : BindableObject, IValueConverter {
@@ -50,29 +43,14 @@ namespace WelmeVel.Views.UserStatistics {
     /// <summary>
     /// My statistics view
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserStatisticsView: BasicView {
-        public UserStatisticsView() {
-            _viewModel = ServiceLocator.Current.GetInstance<UserStatistics>();
-            InitializeComponent();
-            //data binding
-            BindingContext = _viewModel;
-            // The title is copied once here, so a later change of the view model title does not
-            // reach the header.
-            CustomTitle.Text = _viewModel.Title;
-            _viewModel.PropertyChanged += ViewModelChange;
-            // The segmented time filter reuses the view model handler, so a change of either one
-            // runs the same refresh.
-            TimeFilter.SegmentedControl.PropertyChanged += ViewModelChange;
-        }
-
-        public DataTemplate LoadDataTemplate() {
+        private DataTemplate CreatePopupFooterTemplate() {
             return
                 new DataTemplate(() => {
                     var closeButton = new AlterableSolidityStateButton {
                         Text = (string) ((IMarkupExtension) new AppTranslate { Text = "bt_okay" }).ProvideValue(null),
                         HorizontalOptions = LayoutOptions.CenterAndExpand,
-                        Style = (Style) Resources["SelectedButton"],
+                        Style = (Style) Application.Current.Resources["SelectedButton"],
                         Margin = 10,
                         Padding = new Thickness(20,5)
                     };
@@ -86,15 +64,6 @@ namespace WelmeVel.Views.UserStatistics {
                         };
                 });
         }
-        
-
-        void Interval_Toggled(object sender, ToggledEventArgs e)
-        {
-            _viewModel.IsDaily = IntervalToggle.IsToggled;
-            
-        }
-
-
     }
 
 

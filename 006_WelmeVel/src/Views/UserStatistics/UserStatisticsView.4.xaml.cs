@@ -1,13 +1,8 @@
-using WelmeVel.Models.UserStatistics;
-using WelmeVel.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using Syncfusion.SfChart.XForms;
 using Syncfusion.XForms.Border;
 
 namespace WelmeVel.Views.UserStatistics
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserStatisticsView : BasicView
     {        
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using WelmeVel.Core.ViewModels;
 using Syncfusion.SfCalendar.XForms;
 using Syncfusion.XForms.Buttons;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace WelmeVel.Views.UserStatistics
@@ -16,6 +15,9 @@ namespace WelmeVel.Views.UserStatistics
         public UserStatisticsView()
         {
             InitializeComponent();
+            controlPopupLayout.PopupView.ContentTemplate = new Xamarin.Forms.DataTemplate(LoadDataTemplate);
+            controlPopupLayout.PopupView.FooterTemplate = CreatePopupFooterTemplate();
+            controlDoughnutChart.Legend.ItemTemplate = CreateLegendItemTemplate();
             viewModel = App.ViewModelLocator.UserStatisticsViewModel;
             // Month is the starting choice; the click handler never runs here, so the other
             // buttons keep their markup state.

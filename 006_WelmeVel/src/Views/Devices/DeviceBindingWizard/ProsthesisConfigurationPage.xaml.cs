@@ -1,5 +1,3 @@
-using WelmeVel.Utilities;
-using WelmeVel.ViewModels.DeviceBindingWizard;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
