@@ -90,6 +90,10 @@ namespace WelmeVel
         {
             InitializeComponent();
 
+            // Layout direction is fixed to left-to-right, so pages are not mirrored when the
+            // device uses a right-to-left language.
+            FlowDirection = FlowDirection.LeftToRight;
+
             // Android only: the inner call switches off Disappearing on pause and the outer call
             // switches off Appearing on resume, so pages get no such events when the app pauses or
             // resumes.
@@ -375,14 +379,14 @@ namespace WelmeVel
                 masterPageSelectionLine.Padding = 0;
                 // These casts throw if the App resources lack these keys or hold a different type.
                 masterPageSelectionLine.Button.TextColor = (Color)Resources["DarkGray"];
-                masterPageSelectionLine.Button.FontFamily = (OnPlatform<string>)Resources["StandardFont"];
+                masterPageSelectionLine.Button.FontFamily = (string)Resources["StandardFont"];
                 masterPageSelectionLine.Button.HeightRequest = 40;
             }
 
             foreach (var masterPageSectionLabel in currentPage.SectionLabels)
             {
                 masterPageSectionLabel.TextColor = (Color)Resources["DarkGray"];
-                masterPageSectionLabel.FontFamily = (OnPlatform<string>)Resources["SpecialFont"];
+                masterPageSectionLabel.FontFamily = (string)Resources["SpecialFont"];
                 masterPageSectionLabel.LineBreakMode = LineBreakMode.TailTruncation;
                 masterPageSectionLabel.MaxLines = 1;
                 masterPageSectionLabel.HorizontalOptions = LayoutOptions.Fill;
