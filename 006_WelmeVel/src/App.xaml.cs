@@ -90,10 +90,6 @@ namespace WelmeVel
         {
             InitializeComponent();
 
-            // Layout direction is fixed to left-to-right, so pages are not mirrored when the
-            // device uses a right-to-left language.
-            FlowDirection = FlowDirection.LeftToRight;
-
             // Android only: the inner call switches off Disappearing on pause and the outer call
             // switches off Appearing on resume, so pages get no such events when the app pauses or
             // resumes.
@@ -341,6 +337,10 @@ namespace WelmeVel
             var navigationService = SimpleIoc.Default.GetInstance<IOBNavigationService>();
 
             await InitializeMasterDetailNavigation(navigation, navigationService);
+
+            // Layout direction is fixed to left-to-right, so pages are not mirrored when the
+            // device uses a right-to-left language.
+            MainPage.FlowDirection = FlowDirection.LeftToRight;
 
             // Runs after navigation is set up, because it casts MainPage to MasterDetailPage and
             // reads its Master; called earlier, the cast would throw.
