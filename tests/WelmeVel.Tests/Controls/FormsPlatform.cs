@@ -13,8 +13,8 @@ namespace WelmeVel.Tests.Controls
     {
         private static readonly Lazy<bool> Initialized = new Lazy<bool>(() =>
         {
-            Device.PlatformServices = new PlatformServices();
-            Device.Info = new TestDeviceInfo();
+            Xamarin.Forms.Device.PlatformServices = new PlatformServices();
+            Xamarin.Forms.Device.Info = new TestDeviceInfo();
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
             return true;
         });
@@ -25,7 +25,7 @@ namespace WelmeVel.Tests.Controls
         {
             public bool IsInvokeRequired => false;
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
-            public string RuntimePlatform => Device.Android;
+            public string RuntimePlatform => Xamarin.Forms.Device.Android;
             public void BeginInvokeOnMainThread(Action action) => action();
             public Ticker CreateTicker() => throw new NotSupportedException();
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();

@@ -60,7 +60,7 @@ namespace WelmeVel.Tests.Forms
             var onUiThread = new List<bool>();
             var stopped = new TaskCompletionSource<bool>();
 
-            Device.StartTimer(TimeSpan.FromMilliseconds(10), () =>
+            Xamarin.Forms.Device.StartTimer(TimeSpan.FromMilliseconds(10), () =>
             {
                 onUiThread.Add(Looper.MainLooper.IsCurrentThread);
                 if (onUiThread.Count < 3)
