@@ -80,7 +80,7 @@ namespace WelmeVel.Controls
         {
             // The hand model is read from the connected device at each index change. If any link
             // in the chain is null, the "is" test yields false and the non-BeBionic label is used.
-            var isBeBionic = SimpleIoc.Default.GetInstance<IIxravanDeviceService>()?.Driver?.Prosthesis?.ProstheticHand is BebionicHand;
+            var isBeBionic = SimpleIoc.Default.GetInstance<IMyonicDeviceService>()?.Driver?.Prosthesis?.ProstheticHand is BebionicHand;
             var resourceId = GetTextItemForId(index, isBeBionic);
             // An empty key is still passed to Translate.
             var localizedText = SimpleIoc.Default.GetInstance<ITranslationService>().Translate(resourceId);
