@@ -38,10 +38,10 @@ namespace WelmeVel.Tests.Controls
         /// <summary>
         /// Runs on the UI thread after everything posted to it before.
         /// </summary>
-        public static Task Run(Action action) => Device.InvokeOnMainThreadAsync(action);
+        public static Task Run(Action action) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(action);
 
-        public static Task<T> Run<T>(Func<T> func) => Device.InvokeOnMainThreadAsync(func);
+        public static Task<T> Run<T>(Func<T> func) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(func);
 
-        public static Task Run(Func<Task> func) => Device.InvokeOnMainThreadAsync(func);
+        public static Task Run(Func<Task> func) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(func);
     }
 }
