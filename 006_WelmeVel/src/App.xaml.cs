@@ -395,7 +395,7 @@ namespace WelmeVel
 
         private void InitializeIocContainer()
         {
-            ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+            ServiceLocator.SetLocatorProvider(() => new SimpleIocServiceLocator());
             DIProvider.Init(new DependencyInjectionContainer());
             // Reset clears every registration, so the container must be empty before the platform
             // callback runs; anything registered earlier would be lost.

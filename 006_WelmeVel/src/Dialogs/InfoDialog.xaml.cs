@@ -73,12 +73,12 @@ namespace WelmeVel.Dialogs
 
         private void ActionButton_OnClicked(object sender, EventArgs e)
         {
-            OnDialogResultAvailable(DialogResult.Ok);
+            OnDialogResultAvailable(MELTAZA.LANLEBEX.Core.Services.Dialogs.DialogResult.Ok);
         }
 
         private void CancelActionButton_OnClicked(object sender, EventArgs e)
         {
-            OnDialogResultAvailable(DialogResult.Cancel);
+            OnDialogResultAvailable(MELTAZA.LANLEBEX.Core.Services.Dialogs.DialogResult.Cancel);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace WelmeVel.Dialogs
         private void ActionButton_OnClicked(object sender, System.EventArgs e)
         {
             // The dialog always reports Ok; there is no cancel path.
-            this.OnDialogResultAvailable(DialogResult.Ok);
+            this.OnDialogResultAvailable(MELTAZA.LANLEBEX.Core.Services.Dialogs.DialogResult.Ok);
         }
     }
 }

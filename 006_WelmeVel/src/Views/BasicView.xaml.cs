@@ -1,5 +1,4 @@
 using WelmeVel.Core.ViewModels;
-using MELTAZA.LANLEBEX.StandardControls.Layout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using WelmeVel.Api.AuthModels;
 using WelmeVel.Core.ViewModels;
-using MELTAZA.LANLEBEX.StandardControls.Extensions;
 using MELTAZA.LANLEBEX.StandardControls.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -45,7 +45,7 @@ namespace WelmeVel.Views.TutorialDemoProsthesis
 			((IDataTemplate)linkButtonTemplate).LoadTemplate = linkButtonTemplateLoader.LoadDataTemplate;
 			templates.Add("LinkButtonTemplate", linkButtonTemplate);
 
-			this.SetValue(Layout.PaddingProperty, new Thickness(0, 0, 0, 0));
+			this.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0, 0, 0, 0));
 			this.SetValue(VisualElement.BackgroundColorProperty, Color.White);
 			this.SetValue(BasicView.MainContentColumnSpanProperty, 5);
 			this.SetValue(BasicView.MainContentColumnProperty, 0);
