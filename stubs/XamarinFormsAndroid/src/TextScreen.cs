@@ -34,9 +34,10 @@ namespace Xamarin.Forms.Platform.Android
             var starting = Stopwatch.StartNew();
             bool hasPage = false;
             while (!hasPage && starting.Elapsed < TimeSpan.FromSeconds(30))
-                if (!OnUiThread(() => hasPage = Application.Current?.MainPage != null, output) || !Settle(output))
+                if (!Settle(output) || !OnUiThread(() => hasPage = Application.Current?.MainPage != null, output))
                     return;
-            OnUiThread(() => Print(output), output);
+            if (!Show(output))
+                return;
             string line;
             while ((line = input.ReadLine()) != null)
             {
@@ -52,9 +53,8 @@ namespace Xamarin.Forms.Platform.Android
                     Thread.Sleep(parts.Length > 1 && int.TryParse(parts[1], out int ms) ? ms : 0);
                 else
                     OnUiThread(() => Execute(command, parts), output);
-                if (!Settle(output))
+                if (!Show(output))
                     return;
-                OnUiThread(() => Print(output), output);
             }
         }
 
@@ -77,7 +77,7 @@ namespace Xamarin.Forms.Platform.Android
                     else if (Forms.Context is FormsAppCompatActivity activity)
                         activity.OnBackPressed();
                     else
-                        (Application.Current?.NavigationProxy.ModalStack.LastOrDefault() ?? Application.Current?.MainPage)?.SendBackButtonPressed();
+                        FormsAppCompatActivity.SendBackButtonPressed(Application.Current);
                     break;
                 case "menu":
                     var flyout = Shown().OfType<FlyoutPage>().LastOrDefault();
@@ -188,20 +188,45 @@ namespace Xamarin.Forms.Platform.Android
             return flyout?.Flyout ?? shown[shown.Count - 1];
         }
 
-        private static void Print(TextWriter output)
+        /// <summary>
+        /// Once the UI thread settles, puts the pages now on top on screen as the renderers do (they
+        /// appear and are laid out), until no page changes; then prints the screen.
+        /// </summary>
+        private static bool Show(TextWriter output)
+        {
+            bool changed = true;
+            for (int round = 0; changed && round < 10; round++)
+                if (!Settle(output) || !OnUiThread(() => changed = PutOnScreen(), output))
+                    return false;
+            return OnUiThread(() => Print(output), output);
+        }
+
+        /// <summary>Pages leaving the screen disappear, innermost first; new ones appear, outermost first. True if any did.</summary>
+        private static bool PutOnScreen()
         {
             var now = Shown();
-            // Pages leaving the screen disappear, innermost first; new ones appear, outermost first.
-            foreach (var page in shown.AsEnumerable().Reverse().Except(now).ToList())
-                page.SendDisappearing();
+            var leaving = shown.AsEnumerable().Reverse().Except(now).ToList();
             var appearing = now.Except(shown).ToList();
+            foreach (var page in leaving)
+                page.SendDisappearing();
             shown.Clear();
             shown.AddRange(now);
             foreach (var page in appearing)
-            {
-                page.IsPlatformEnabled = true;
                 page.SendAppearing();
+            if (now.Count > 0)
+            {
+                var screen = new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
+                OnPlatform(now[0]);
+                foreach (var flyout in Descendants(now[0]).OfType<IFlyoutPageController>())
+                    flyout.FlyoutBounds = flyout.DetailBounds = screen;
+                now[0].Layout(screen);
             }
+            return leaving.Count + appearing.Count > 0;
+        }
+
+        private static void Print(TextWriter output)
+        {
+            var now = Shown();
             lines.Clear();
             if (alerts.Count > 0)
             {
@@ -213,8 +238,6 @@ namespace Xamarin.Forms.Platform.Android
                 output.WriteLine("== (no page) ==");
                 return;
             }
-            var size = Device.Info.ScaledScreenSize;
-            now[0].Layout(new Rectangle(0, 0, size.Width, size.Height));
             var top = Top(now);
             output.WriteLine("== " + (string.IsNullOrEmpty(top.Title) ? top.GetType().Name : top.Title) + " ==");
             foreach (var item in top.ToolbarItems)
@@ -266,7 +289,6 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (!visual.IsVisible || visual.Opacity <= 0)
                     return;
-                visual.IsPlatformEnabled = true;
             }
             bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
             switch (element)
@@ -352,6 +374,8 @@ namespace Xamarin.Forms.Platform.Android
                     {
                         int index = row++;
                         var content = (cell as ViewCell)?.View;
+                        if (content != null)
+                            OnPlatform(content);
                         string texts = cell is TextCell textCell ? string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t))) : Texts(content);
                         AddItem(output, cell, content, texts + (cell.BindingContext != null && Equals(cell.BindingContext, list.SelectedItem) ? " (selected)" : ""), () => list.NotifyRowTapped(index, cell));
                     }
@@ -430,6 +454,12 @@ namespace Xamarin.Forms.Platform.Android
             output.WriteLine("[" + lines.Count + "] Item: " + texts);
         }
 
+        private static void OnPlatform(Element element)
+        {
+            foreach (var visual in Descendants(element).OfType<VisualElement>())
+                visual.IsPlatformEnabled = true;
+        }
+
         private static IEnumerable<Element> Descendants(Element element)
         {
             yield return element;
@@ -452,6 +482,7 @@ namespace Xamarin.Forms.Platform.Android
                 view.Parent = items;
                 views[item ?? items] = view;
             }
+            OnPlatform(view);
             var size = Device.Info.ScaledScreenSize;
             view.Layout(new Rectangle(0, 0, items.Width > 0 ? items.Width : size.Width, items.Height > 0 ? items.Height : size.Height));
             return view;
@@ -505,7 +536,7 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        /// <summary>The texts a view shows, joined: labels, buttons, entries, switches.</summary>
+        /// <summary>The texts a view shows, joined: labels, buttons, images, entries, switches.</summary>
         private static string Texts(Element element)
         {
             if (element == null)
@@ -513,7 +544,7 @@ namespace Xamarin.Forms.Platform.Android
             var texts = new List<string>();
             foreach (var e in Descendants(element))
             {
-                string text = e is Button b ? b.Text : e is Switch s ? (s.IsToggled ? "on" : "off") : e is CheckBox c ? (c.IsChecked ? "on" : "off") : Text(e);
+                string text = e is Button b ? b.Text : e is Image i ? Source(i.Source) : e is Switch s ? (s.IsToggled ? "on" : "off") : e is CheckBox c ? (c.IsChecked ? "on" : "off") : Text(e);
                 if (!string.IsNullOrEmpty(text))
                     texts.Add(text);
             }
@@ -526,7 +557,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 case FileImageSource file: return file.File;
                 case UriImageSource uri: return uri.Uri?.ToString();
-                case FontImageSource font: return font.Glyph;
+                case FontImageSource font: return "icon " + string.Join(" ", (font.Glyph ?? "").Select(c => "U+" + ((int)c).ToString("X4")));
                 case null: return string.Empty;
                 default: return source.GetType().Name;
             }
