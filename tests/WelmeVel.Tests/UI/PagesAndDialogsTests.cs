@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Bluetooth;
+using Android.OS;
+using GalaSoft.MvvmLight.Ioc;
+using MELTAZA.LANLEBEX.Core.Services;
+using MELTAZA.LANLEBEX.Core.Services.Dialogs;
+using MELTAZA.LANLEBEX.StandardControls.Dialogs;
+using MELTAZA.LANLEBEX.StandardControls.Services;
+using Prosthesis;
+using Vienna.Core.Services;
+using WelmeVel.Core.Services.Interfaces;
+using WelmeVel.Core.ViewModels;
+using WelmeVel.Droid;
+using WelmeVel.Tests.Droid;
+using Xamarin.Forms;
+using Xunit;
+
+namespace WelmeVel.Tests.UI
+{
+    /// <summary>
+    /// The app started as Android starts it, with the simulated prosthesis paired: every page of its
+    /// navigation table and every registered dialog is built with its view model and shows only
+    /// translated texts.
+    /// </summary>
+    [Collection("Android")]
+    public class PagesAndDialogsTests
+    {
+        private const string Address = "00:80:25:4A:10:77";
+        private const string Pin = "4711";
+        private static readonly Regex UntranslatedKey = new Regex(@"^\[\w[\w ]*\]$");
+
+        [Fact]
+        public async Task EveryPageAndDialogIsBuiltWithItsViewModelAndShowsTranslatedTexts()
+        {
+            var prosthesis = new SimulatedProsthesis("MyoPlus_SIM0077", Pin);
+            BluetoothRadio.Add(Address, prosthesis.Name, BluetoothDeviceType.Classic, (input, output) => prosthesis.ServeAsync(input, output).GetAwaiter().GetResult());
+            await StartMainActivity();
+            await PairProsthesis();
+
+            var translation = SimpleIoc.Default.GetInstance<ITranslationService>();
+            var device = SimpleIoc.Default.GetInstance<IMyonicDeviceService>().SelectedDevice;
+            var pages = ((OBNavigationService)SimpleIoc.Default.GetInstance<IOBNavigationService>()).Pages;
+            Assert.Equal(32, pages.Count);
+            foreach (var entry in pages)
+            {
+                var texts = await OnUi(() =>
+                {
+                    // As the navigation service does; the device wizard's PIN page takes its device.
+                    var page = (Page)(entry.Value.GetConstructor(Type.EmptyTypes) != null
+                        ? Activator.CreateInstance(entry.Value)
+                        : Activator.CreateInstance(entry.Value, device));
+                    return Texts(page).Prepend(page.Title).ToList();
+                });
+                AssertTranslated(entry.Key, texts);
+            }
+
+            var dialogs = new Dictionary<string, (object viewModel, object[] arguments)>
+            {
+                ["loginDialog"] = (null, new object[0]),
+                ["countDownTimerDialog"] = (SimpleIoc.Default.GetInstance<CountdownTimerDialogViewModel>(), new object[0]),
+                ["infodialog"] = (null, new object[] { new InfoDialogConfiguration { Title = translation.Translate("lbl_error"), Body = translation.Translate("msg_internal_error"), Action = translation.Translate("bt_okay"), ShowBodyLabel = true } }),
+                ["WarningDialog"] = (null, new object[] { new InfoDialogConfiguration { Title = translation.Translate("title_error_minor"), Body = translation.Translate("msg_no_internet"), Action = translation.Translate("bt_okay") } }),
+                ["GenericConsentDialog"] = (new ConsentLayoutViewModel(SimpleIoc.Default.GetInstance<ISystemService>()) { PageTitle = translation.Translate("dialog_tou_update_title") }, new object[0]),
+                ["GenericInfoDialog"] = (new GenericInfoDialogViewModel { PageTitle = translation.Translate("revoke_consent_title"), TextBlocks = new List<string> { translation.Translate("dialog_tou_update_hint") }, OkButtonText = translation.Translate("btn_keepaccount"), CancelButtonText = translation.Translate("bt_logout") }, new object[0]),
+                ["OrganisationInvitationConsenDialog"] = (new OrganisationConsentLayoutViewModel(SimpleIoc.Default.GetInstance<ISystemService>()) { PageTitle = translation.Translate("lbl_my_invites") }, new object[0]),
+                ["MyEvvodorReminderDialog"] = (null, new object[0]),
+                ["MyEvvodorReminderOTDialog"] = (null, new object[0]),
+                ["NewFeaturesDialog"] = (null, new object[] { "<p>New</p>" }),
+                ["SimpleLoadingDialog"] = (null, new object[] { translation.Translate("lbl_spinner_text"), translation.Translate("connecting_dialog_detail") }),
+                ["PauseTimeDialog"] = (SimpleIoc.Default.GetInstance<PauseTimeDialogViewModel>(), new object[0]),
+            };
+            var dialogService = SimpleIoc.Default.GetInstance<IOBDialogService>();
+            foreach (var dialog in dialogs)
+            {
+                var answer = dialogService.ShowCustomDialogWithViewModel(dialog.Key, dialog.Value.viewModel, dialog.Value.arguments);
+                var (view, texts) = await OnUi(() =>
+                {
+                    var content = ((ContentPage)Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.Last()).Content;
+                    return (content, Texts(content).ToList());
+                });
+                AssertTranslated(dialog.Key, texts);
+                await OnUi(() => ((IOBDialog)view).OnDialogResultAvailable(DialogResult.Cancel));
+                Assert.Equal(DialogResult.Cancel, await answer.WaitAsync(TimeSpan.FromSeconds(10)));
+            }
+        }
+
+        private static void AssertTranslated(string name, List<string> texts)
+        {
+            Assert.True(texts.Any(t => !string.IsNullOrWhiteSpace(t)), name + " shows no text");
+            var untranslated = texts.Where(t => t != null && UntranslatedKey.IsMatch(t.Trim())).ToList();
+            Assert.True(untranslated.Count == 0, name + " shows " + string.Join(", ", untranslated));
+        }
+
+        /// <summary>The texts of labels, buttons and entry placeholders below an element.</summary>
+        private static IEnumerable<string> Texts(Element element)
+        {
+            switch (element)
+            {
+                case Label label:
+                    yield return label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+                    break;
+                case Button button:
+                    yield return button.Text;
+                    break;
+                case Entry entry:
+                    yield return entry.Placeholder;
+                    break;
+            }
+
+            var children = ((IElementController)element).LogicalChildren.AsEnumerable();
+            if (element is ListView list)
+            {
+                children = children.Concat(new[] { ((IListViewController)list).HeaderElement, ((IListViewController)list).FooterElement }.OfType<Element>());
+            }
+
+            foreach (var child in children)
+            foreach (var text in Texts(child))
+                yield return text;
+        }
+
+        private static Task<T> OnUi<T>(Func<T> func) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(func);
+
+        private static Task OnUi(Action action) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(action);
+
+        /// <summary>As Android does: the main looper, then MainActivity created, started and resumed on it.</summary>
+        private static async Task StartMainActivity()
+        {
+            AndroidApp.Install();
+            if (Looper.MainLooper == null)
+            {
+                using (var prepared = new ManualResetEventSlim())
+                {
+                    new Thread(() => { Looper.PrepareMainLooper(); prepared.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
+                    prepared.Wait();
+                }
+            }
+
+            var started = new TaskCompletionSource<bool>();
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                var activity = new MainActivity();
+                var instrumentation = new Instrumentation();
+                instrumentation.CallActivityOnCreate(activity, null);
+                instrumentation.CallActivityOnStart(activity);
+                instrumentation.CallActivityOnResume(activity);
+                started.SetResult(true);
+            });
+            await started.Task;
+            // The menu is set up once the services are up.
+            for (var i = 0; i < 200 && !(Xamarin.Forms.Application.Current?.MainPage is FlyoutPage); i++)
+            {
+                await Task.Delay(50);
+            }
+
+            Assert.IsAssignableFrom<FlyoutPage>(Xamarin.Forms.Application.Current.MainPage);
+        }
+
+        /// <summary>As the pairing wizard does: scan, then connect the found prosthesis with its PIN.</summary>
+        private static async Task PairProsthesis()
+        {
+            var deviceService = SimpleIoc.Default.GetInstance<IMyonicDeviceService>();
+            await OnUi(() => deviceService.StartDeviceScan());
+            Vienna.Core.Model.ObDevice found = null;
+            for (var i = 0; i < 200 && found == null; i++)
+            {
+                await Task.Delay(50);
+                found = await OnUi(() => deviceService.ScannedDevices.FirstOrDefault(d => d.BluetoothAddress == Address));
+            }
+
+            Assert.NotNull(found);
+            var result = await (await OnUi(() => deviceService.ConnectToDeviceAsync(found, Pin))).WaitAsync(TimeSpan.FromSeconds(30));
+            Assert.Equal(DeviceService.ConnectToDeviceResult.Success, result);
+        }
+    }
+}
