@@ -7,6 +7,8 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.OS;
@@ -82,7 +84,7 @@ namespace Xamarin.Forms.Platform.Android
                 case "menu":
                     var flyout = Shown().OfType<FlyoutPage>().LastOrDefault();
                     if (flyout == null)
-                        throw new InvalidOperationException("this screen has no menu");
+                        throw new CommandException("this screen has no menu");
                     flyout.IsPresented = !flyout.IsPresented;
                     break;
                 case "sleep":
@@ -105,14 +107,14 @@ namespace Xamarin.Forms.Platform.Android
                         Application.Current.SendResume();
                     break;
                 default:
-                    throw new InvalidOperationException("unknown command: " + command);
+                    throw new CommandException("unknown command: " + command);
             }
         }
 
         private static Line Target(string[] parts)
         {
             if (parts.Length < 2 || !int.TryParse(parts[1], out int n) || n < 1 || n > lines.Count)
-                throw new InvalidOperationException("no element " + (parts.Length > 1 ? parts[1] : ""));
+                throw new CommandException("no element " + (parts.Length > 1 ? parts[1] : ""));
             return lines[n - 1];
         }
 
@@ -134,8 +136,12 @@ namespace Xamarin.Forms.Platform.Android
                     return false;
                 }
             }
-            if (error != null)
-                output.WriteLine("! " + error.GetType().Name + ": " + error.Message);
+            while (error?.InnerException != null && (error is System.Reflection.TargetInvocationException || error is AggregateException))
+                error = error.InnerException;
+            if (error is CommandException)
+                output.WriteLine("! " + error.Message);
+            else if (error != null)
+                output.WriteLine("! " + error.GetType().Name + ": " + error.Message + " " + error.StackTrace?.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => !l.StartsWith("at System.")));
             return true;
         }
 
@@ -239,10 +245,18 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             var top = Top(now);
-            output.WriteLine("== " + (string.IsNullOrEmpty(top.Title) ? top.GetType().Name : top.Title) + " ==");
+            output.WriteLine("== " + Title(top) + " ==");
             foreach (var item in top.ToolbarItems)
                 Add(output, item, "Button", item.Text, tap: ((IMenuItemController)item).Activate);
             Walk(output, top, false);
+        }
+
+        /// <summary>The page's title, else its name; a page that only hosts a view (a dialog's) is named after the view.</summary>
+        private static string Title(Page page)
+        {
+            if (!string.IsNullOrEmpty(page.Title))
+                return page.Title;
+            return !page.GetType().IsPublic && page is ContentPage host && host.Content != null ? host.Content.GetType().Name : page.GetType().Name;
         }
 
         /// <summary>Page.DisplayAlert and DisplayActionSheet open a dialog over the screen, as Android's alert dialog.</summary>
@@ -290,7 +304,7 @@ namespace Xamarin.Forms.Platform.Android
                 if (!visual.IsVisible || visual.Opacity <= 0)
                     return;
             }
-            bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+            bool tappable = element is View view && !view.InputTransparent && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
             switch (element)
             {
                 case Label label:
@@ -340,7 +354,7 @@ namespace Xamarin.Forms.Platform.Android
                     Add(output, stepper, "Stepper", Number(stepper.Value), set: v => stepper.Value = double.Parse(v, CultureInfo.InvariantCulture));
                     return;
                 case Picker picker:
-                    Add(output, picker, "Picker(" + picker.Title + ")", picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "",
+                    Add(output, picker, string.IsNullOrEmpty(picker.Title) ? "Picker" : "Picker(" + picker.Title + ")", picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "",
                         set: v => picker.SelectedIndex = picker.Items.IndexOf(v) >= 0 || !int.TryParse(v, out int i) ? picker.Items.IndexOf(v) : i);
                     return;
                 case DatePicker date:
@@ -415,10 +429,10 @@ namespace Xamarin.Forms.Platform.Android
             bool enabled = !(element is VisualElement visual) || visual.IsEnabled;
             lines.Add(new Line
             {
-                Tap = () => { if (enabled) (tap ?? throw new InvalidOperationException(kind + " cannot be tapped"))(); },
-                Set = v => { if (enabled) (set ?? throw new InvalidOperationException(kind + " takes no value"))(v); },
+                Tap = () => { if (enabled) (tap ?? throw new CommandException(kind + " cannot be tapped"))(); },
+                Set = v => { if (enabled) (set ?? throw new CommandException(kind + " takes no value"))(v); },
             });
-            output.WriteLine("[" + lines.Count + "] " + kind + ": " + text + (enabled ? "" : " (disabled)"));
+            output.WriteLine("[" + lines.Count + "] " + kind + ": " + OneLine(text) + (enabled ? "" : " (disabled)"));
         }
 
         /// <summary>
@@ -427,8 +441,9 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         private static void AddItem(TextWriter output, object element, View content, string texts, Action select)
         {
-            var inner = content == null ? null : Descendants(content).FirstOrDefault(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
-            var settable = content == null ? null : Descendants(content).FirstOrDefault(e => e is Switch || e is CheckBox || e is Slider || e is Stepper || e is Picker || e is InputView);
+            var touchable = content == null ? new List<Element>() : Descendants(content, true).ToList();
+            var inner = touchable.FirstOrDefault(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+            var settable = touchable.FirstOrDefault(e => e is Switch || e is CheckBox || e is Slider || e is Stepper || e is Picker || e is InputView);
             lines.Add(new Line
             {
                 Tap = () =>
@@ -448,10 +463,10 @@ namespace Xamarin.Forms.Platform.Android
                     else if (settable is Stepper stepper) stepper.Value = double.Parse(v, CultureInfo.InvariantCulture);
                     else if (settable is Picker picker) picker.SelectedIndex = picker.Items.IndexOf(v);
                     else if (settable is InputView input) Type(input, v);
-                    else throw new InvalidOperationException("the item takes no value");
+                    else throw new CommandException("the item takes no value");
                 },
             });
-            output.WriteLine("[" + lines.Count + "] Item: " + texts);
+            output.WriteLine("[" + lines.Count + "] Item: " + OneLine(texts));
         }
 
         private static void OnPlatform(Element element)
@@ -460,12 +475,15 @@ namespace Xamarin.Forms.Platform.Android
                 visual.IsPlatformEnabled = true;
         }
 
-        private static IEnumerable<Element> Descendants(Element element)
+        /// <summary>The element and the visible ones below it; with touchable, none that lets touches through.</summary>
+        private static IEnumerable<Element> Descendants(Element element, bool touchable = false)
         {
+            if (touchable && element is VisualElement transparent && transparent.InputTransparent)
+                yield break;
             yield return element;
             foreach (var child in ((IElementController)element).LogicalChildren)
                 if (!(child is VisualElement v) || v.IsVisible && v.Opacity > 0)
-                    foreach (var d in Descendants(child))
+                    foreach (var d in Descendants(child, touchable))
                         yield return d;
         }
 
@@ -522,6 +540,8 @@ namespace Xamarin.Forms.Platform.Android
             ((IVisualElementController)input).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
+        private static string OneLine(string text) => text?.Replace("\r\n", " ").Replace('\n', ' ');
+
         private static bool On(string value) => value == "on" || value == "1" || bool.TryParse(value, out bool b) && b;
 
         private static string Number(double value) => value.ToString("0.##", CultureInfo.InvariantCulture);
@@ -530,6 +550,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             switch (element)
             {
+                case Label label when label.TextType == TextType.Html && label.Text != null:
+                    // Shown as Android shows HTML: its text without the tags.
+                    return WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(label.Text, "<[^>]+>", " "), @"\s+", " ").Trim());
                 case Label label: return label.Text ?? label.FormattedText?.ToString();
                 case InputView input: return input.Text;
                 default: return null;
@@ -561,6 +584,12 @@ namespace Xamarin.Forms.Platform.Android
                 case null: return string.Empty;
                 default: return source.GetType().Name;
             }
+        }
+
+        /// <summary>A command that does not fit the screen.</summary>
+        private sealed class CommandException : Exception
+        {
+            public CommandException(string message) : base(message) { }
         }
 
         private sealed class Line
