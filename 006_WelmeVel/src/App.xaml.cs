@@ -338,6 +338,10 @@ namespace WelmeVel
 
             await InitializeMasterDetailNavigation(navigation, navigationService);
 
+            // Layout direction is fixed to left-to-right, so pages are not mirrored when the
+            // device uses a right-to-left language.
+            MainPage.FlowDirection = FlowDirection.LeftToRight;
+
             // Runs after navigation is set up, because it casts MainPage to MasterDetailPage and
             // reads its Master; called earlier, the cast would throw.
             AdjustMasterPageLayout();
@@ -375,14 +379,14 @@ namespace WelmeVel
                 masterPageSelectionLine.Padding = 0;
                 // These casts throw if the App resources lack these keys or hold a different type.
                 masterPageSelectionLine.Button.TextColor = (Color)Resources["DarkGray"];
-                masterPageSelectionLine.Button.FontFamily = (OnPlatform<string>)Resources["StandardFont"];
+                masterPageSelectionLine.Button.FontFamily = (string)Resources["StandardFont"];
                 masterPageSelectionLine.Button.HeightRequest = 40;
             }
 
             foreach (var masterPageSectionLabel in currentPage.SectionLabels)
             {
                 masterPageSectionLabel.TextColor = (Color)Resources["DarkGray"];
-                masterPageSectionLabel.FontFamily = (OnPlatform<string>)Resources["SpecialFont"];
+                masterPageSectionLabel.FontFamily = (string)Resources["SpecialFont"];
                 masterPageSectionLabel.LineBreakMode = LineBreakMode.TailTruncation;
                 masterPageSectionLabel.MaxLines = 1;
                 masterPageSectionLabel.HorizontalOptions = LayoutOptions.Fill;
@@ -391,7 +395,7 @@ namespace WelmeVel
 
         private void InitializeIocContainer()
         {
-            ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+            ServiceLocator.SetLocatorProvider(() => new SimpleIocServiceLocator());
             DIProvider.Init(new DependencyInjectionContainer());
             // Reset clears every registration, so the container must be empty before the platform
             // callback runs; anything registered earlier would be lost.

@@ -1,6 +1,4 @@
 using WelmeVel.Controls;
-using WelmeVel.ViewModels;
-using WelmeVel.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

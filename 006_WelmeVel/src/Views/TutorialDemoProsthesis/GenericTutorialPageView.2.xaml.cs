@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using WelmeVel.Common;
 using Syncfusion.SfRotator.XForms;
-using Vienna.Xamarin;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -9,6 +8,8 @@ namespace WelmeVel.Views.TutorialDemoProsthesis
 {
 	public partial class GenericTutorialPageView : BasicView
 	{
+		private SfRotator controlRotator;
+
 		/// <summary>
 		/// Builds the carousel page in code; resource lookups need the dictionaries added before
 		/// the controls that use them.
@@ -44,7 +45,7 @@ namespace WelmeVel.Views.TutorialDemoProsthesis
 			((IDataTemplate)linkButtonTemplate).LoadTemplate = linkButtonTemplateLoader.LoadDataTemplate;
 			templates.Add("LinkButtonTemplate", linkButtonTemplate);
 
-			this.SetValue(Layout.PaddingProperty, new Thickness(0, 0, 0, 0));
+			this.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0, 0, 0, 0));
 			this.SetValue(VisualElement.BackgroundColorProperty, Color.White);
 			this.SetValue(BasicView.MainContentColumnSpanProperty, 5);
 			this.SetValue(BasicView.MainContentColumnProperty, 0);
