@@ -31,21 +31,8 @@ namespace AndroidHost
             var pin = Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_PIN") ?? "1234";
 
             using var server = BackendServer.Start();
-            Environment.SetEnvironmentVariable("WELMEVEL_API_URL", server.BaseUrl);
-
-            var prosthesis = new SimulatedProsthesis(name, pin);
-            BluetoothRadio.Add(ProsthesisAddress, name, BluetoothDeviceType.Classic, (input, output) => prosthesis.ServeAsync(input, output).GetAwaiter().GetResult());
-
             Looper.PrepareMainLooper();
-            ActivityThread.Start(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"), dataDir);
-            var activity = new MainActivity();
-            var instrumentation = new Instrumentation();
-            new Handler(Looper.MainLooper).Post(() =>
-            {
-                instrumentation.CallActivityOnCreate(activity, null);
-                instrumentation.CallActivityOnStart(activity);
-                instrumentation.CallActivityOnResume(activity);
-            });
+            var activity = Start(dataDir, server, new SimulatedProsthesis(name, pin), ProsthesisAddress);
             // The screen posts each command to the main looper; when input ends the activity is
             // finished, and its OnDestroy ends the process.
             new System.Threading.Thread(() =>
@@ -56,6 +43,28 @@ namespace AndroidHost
             }) { IsBackground = true, Name = "stdin" }.Start();
             Looper.Loop();
             return 0;
+        }
+
+        /// <summary>
+        /// Android's part of a start: the API setting points at the server, the prosthesis comes in
+        /// range at the address, the app is installed with its data in dataDir, and MainActivity is
+        /// created, started and resumed on the main looper (which must be prepared).
+        /// </summary>
+        public static MainActivity Start(string dataDir, BackendServer server, SimulatedProsthesis prosthesis, string address)
+        {
+            Environment.SetEnvironmentVariable("WELMEVEL_API_URL", server.BaseUrl);
+            BluetoothRadio.Add(address, prosthesis.Name, BluetoothDeviceType.Classic, (input, output) => prosthesis.ServeAsync(input, output).GetAwaiter().GetResult());
+
+            ActivityThread.Start(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"), dataDir);
+            var activity = new MainActivity();
+            var instrumentation = new Instrumentation();
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                instrumentation.CallActivityOnCreate(activity, null);
+                instrumentation.CallActivityOnStart(activity);
+                instrumentation.CallActivityOnResume(activity);
+            });
+            return activity;
         }
     }
 }

@@ -2,22 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Threading.Tasks;
-using Android.App;
-using Android.Bluetooth;
-using Android.OS;
 using GalaSoft.MvvmLight.Ioc;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.StandardControls.Dialogs;
 using MELTAZA.LANLEBEX.StandardControls.Services;
-using Prosthesis;
 using Vienna.Core.Services;
 using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Core.ViewModels;
-using WelmeVel.Droid;
-using WelmeVel.Tests.Droid;
+using WelmeVel.Tests.Jobs;
 using Xamarin.Forms;
 using Xunit;
 
@@ -31,17 +25,14 @@ namespace WelmeVel.Tests.UI
     [Collection("Android")]
     public class PagesAndDialogsTests
     {
-        private const string Address = "00:80:25:4A:10:77";
         private const string Pin = "4711";
         private static readonly Regex UntranslatedKey = new Regex(@"^\[\w[\w ]*\]$");
 
         [Fact]
         public async Task EveryPageAndDialogIsBuiltWithItsViewModelAndShowsTranslatedTexts()
         {
-            var prosthesis = new SimulatedProsthesis("MyoPlus_SIM0077", Pin);
-            BluetoothRadio.Add(Address, prosthesis.Name, BluetoothDeviceType.Classic, (input, output) => prosthesis.ServeAsync(input, output).GetAwaiter().GetResult());
-            await StartMainActivity();
-            await PairProsthesis();
+            using var app = await JobApp.StartAsync(name: "MyoPlus_SIM0077", pin: Pin);
+            await PairProsthesis(app.Address);
 
             var translation = SimpleIoc.Default.GetInstance<ITranslationService>();
             var device = SimpleIoc.Default.GetInstance<IMyonicDeviceService>().SelectedDevice;
@@ -128,41 +119,8 @@ namespace WelmeVel.Tests.UI
 
         private static Task OnUi(Action action) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(action);
 
-        /// <summary>As Android does: the main looper, then MainActivity created, started and resumed on it.</summary>
-        private static async Task StartMainActivity()
-        {
-            AndroidApp.Install();
-            if (Looper.MainLooper == null)
-            {
-                using (var prepared = new ManualResetEventSlim())
-                {
-                    new Thread(() => { Looper.PrepareMainLooper(); prepared.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
-                    prepared.Wait();
-                }
-            }
-
-            var started = new TaskCompletionSource<bool>();
-            new Handler(Looper.MainLooper).Post(() =>
-            {
-                var activity = new MainActivity();
-                var instrumentation = new Instrumentation();
-                instrumentation.CallActivityOnCreate(activity, null);
-                instrumentation.CallActivityOnStart(activity);
-                instrumentation.CallActivityOnResume(activity);
-                started.SetResult(true);
-            });
-            await started.Task;
-            // The menu is set up once the services are up.
-            for (var i = 0; i < 200 && !(Xamarin.Forms.Application.Current?.MainPage is FlyoutPage); i++)
-            {
-                await Task.Delay(50);
-            }
-
-            Assert.IsAssignableFrom<FlyoutPage>(Xamarin.Forms.Application.Current.MainPage);
-        }
-
         /// <summary>As the pairing wizard does: scan, then connect the found prosthesis with its PIN.</summary>
-        private static async Task PairProsthesis()
+        private static async Task PairProsthesis(string address)
         {
             var deviceService = SimpleIoc.Default.GetInstance<IMyonicDeviceService>();
             await OnUi(() => deviceService.StartDeviceScan());
@@ -170,7 +128,7 @@ namespace WelmeVel.Tests.UI
             for (var i = 0; i < 200 && found == null; i++)
             {
                 await Task.Delay(50);
-                found = await OnUi(() => deviceService.ScannedDevices.FirstOrDefault(d => d.BluetoothAddress == Address));
+                found = await OnUi(() => deviceService.ScannedDevices.FirstOrDefault(d => d.BluetoothAddress == address));
             }
 
             Assert.NotNull(found);

@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Bluetooth;
+using Android.OS;
+using ApiServer;
+using GalaSoft.MvvmLight.Ioc;
+using Prosthesis;
+using WelmeVel.Tests.Droid;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace WelmeVel.Tests.Jobs
+{
+    /// <summary>
+    /// The app started in-process as stubs/AndroidHost starts it (AndroidHost.Program.Start), on a
+    /// fresh data folder, with its own backend stand-in and simulated prosthesis (at an address of
+    /// its own, so the phone's Bluetooth has not met it). Scripts run through the text screen.
+    /// One process holds the statics of the Android and Forms stand-ins and the app's container
+    /// (SimpleIoc.Default): each start replaces them (App resets the container), the main looper
+    /// thread is shared, and an earlier app is left idle with its prosthesis out of range and its
+    /// backend stopped. So apps run one at a time (tests are not run in parallel). The app's own
+    /// statics, which a phone loses with the process, are cleared before each start.
+    /// </summary>
+    internal sealed class JobApp : IDisposable
+    {
+        private static int starts;
+
+        private JobApp(string dataDir, string name, string pin)
+        {
+            DataDir = dataDir;
+            Prosthesis = new SimulatedProsthesis(name, pin);
+            var n = Interlocked.Increment(ref starts);
+            Address = $"00:80:25:4B:{n / 256:X2}:{n % 256:X2}";
+        }
+
+        public string DataDir { get; }
+
+        public string Address { get; }
+
+        public SimulatedProsthesis Prosthesis { get; }
+
+        public BackendServer Server { get; private set; }
+
+        public Xamarin.Forms.Application App { get; private set; }
+
+        /// <summary>From the app's container.</summary>
+        public T Get<T>() => SimpleIoc.Default.GetInstance<T>();
+
+        /// <summary>
+        /// Starts the app as the host does. seed, if given, fills the data folder first: it runs once
+        /// the app is up, then the app is started again on that folder (as after a restart).
+        /// </summary>
+        public static async Task<JobApp> StartAsync(Func<JobApp, Task> seed = null, string name = "MyoPlus 1042", string pin = "1234")
+        {
+            var app = new JobApp(Path.Combine(Path.GetTempPath(), "welmevel-job-" + Guid.NewGuid().ToString("N")), name, pin);
+            app.Server = BackendServer.Start();
+            await app.LaunchAsync();
+            if (seed != null)
+            {
+                await seed(app);
+                await app.RestartAsync();
+            }
+
+            return app;
+        }
+
+        /// <summary>The app ends (its prosthesis connection drops) and starts again on the same data folder, backend and prosthesis.</summary>
+        public async Task RestartAsync()
+        {
+            BluetoothRadio.Remove(Address);
+            await OnUi(() => { });
+            await LaunchAsync();
+        }
+
+        /// <summary>Runs text-screen commands (lines) and returns what the screen printed.</summary>
+        public string Run(params string[] lines)
+        {
+            var output = new StringWriter();
+            TextScreen.Run(new StringReader(string.Join("\n", lines)), output);
+            return output.ToString();
+        }
+
+        /// <summary>Runs a job's script from tests/jobs.</summary>
+        public string RunJob(string fileName) => Run(File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", fileName)));
+
+        /// <summary>The last screen printed: from its last "== title ==" line.</summary>
+        public static string LastScreen(string printed) => printed.Substring(printed.LastIndexOf("\n==", StringComparison.Ordinal) + 1);
+
+        /// <summary>Runs on the UI thread (the main looper) and waits.</summary>
+        public static Task<T> OnUi<T>(Func<T> func)
+        {
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                try { done.SetResult(func()); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            return done.Task;
+        }
+
+        public static Task OnUi(Action action) => OnUi(() => { action(); return true; });
+
+        public void Dispose()
+        {
+            BluetoothRadio.Remove(Address);
+            Server.Dispose();
+        }
+
+        /// <summary>The main looper runs on a thread of its own here (the host loops on its main thread).</summary>
+        public static void EnsureMainLooper()
+        {
+            lock (typeof(JobApp))
+            {
+                if (Looper.MainLooper != null)
+                    return;
+                using (var prepared = new ManualResetEventSlim())
+                {
+                    new Thread(() => { Looper.PrepareMainLooper(); prepared.Set(); Looper.Loop(); }) { IsBackground = true, Name = "main" }.Start();
+                    prepared.Wait();
+                }
+            }
+        }
+
+        /// <summary>Starts MainActivity with the phone's Bluetooth on, and waits until the app shows its menu page.</summary>
+        private async Task LaunchAsync()
+        {
+            EnsureMainLooper();
+            foreach (var (type, field) in new[] { (typeof(WelmeVel.App), "viewModelLocator"), (typeof(WelmeVel.Views.BasicStatusPage), "infoBarDetailSectionIsExpanded") })
+                type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            WelmeVel.Core.Common.StringKeys.IsBebionic = false;
+            BluetoothAdapter.DefaultAdapter.Enable();
+            AndroidHost.Program.Start(DataDir, Server, Prosthesis, Address);
+            // Posted after the start, so OnCreate has loaded the app.
+            App = await OnUi(() => Xamarin.Forms.Application.Current);
+            for (var i = 0; i < 400 && !await OnUi(() => App.MainPage is FlyoutPage); i++)
+            {
+                await Task.Delay(25);
+            }
+
+            if (!await OnUi(() => App.MainPage is FlyoutPage))
+            {
+                throw new TimeoutException("the app did not show its menu page");
+            }
+        }
+    }
+}
