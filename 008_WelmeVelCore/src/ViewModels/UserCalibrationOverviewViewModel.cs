@@ -562,6 +562,7 @@ namespace WelmeVel.Core.ViewModels
                         // DebugExceptionHelper.
                         await deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CustomInformation
                             .WriteAsync(6000);
+                        RaisePropertyChanged(nameof(RememberMovementSelection));
                         HideLoader();
                     }
                 }, e => !IsNavigating, continueOnCapturedContext: false, onException: DebugExceptionHelper.OnException));
@@ -591,8 +592,9 @@ namespace WelmeVel.Core.ViewModels
                 // Movement9State.
                 RaisePropertyChanged($"Movement{movementId}State");
                 // IsCalibrationEnabled depends on the movement states, so it is refreshed after
-                // every toggle.
+                // every toggle, and so is the start command that it enables.
                 RaisePropertyChanged(() => IsCalibrationEnabled);
+                ((AsyncCommand)StartCalibrationCommand).RaiseCanExecuteChanged();
             }, movementId => !IsNavigating));
 
         private ICommand descriptionChangedCommand;

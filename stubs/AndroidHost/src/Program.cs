@@ -20,7 +20,8 @@ namespace AndroidHost
 
         /// <summary>
         /// Settings (environment): WELMEVEL_DATA_DIR the app's data folder (default: a fresh one),
-        /// WELMEVEL_PROSTHESIS_NAME and WELMEVEL_PROSTHESIS_PIN the simulated prosthesis.
+        /// WELMEVEL_PROSTHESIS_NAME and WELMEVEL_PROSTHESIS_PIN the simulated prosthesis,
+        /// WELMEVEL_PROSTHESIS_TRAINED=1 for one its clinician has calibrated (basic set, classifier).
         /// </summary>
         public static int Main(string[] args)
         {
@@ -31,8 +32,11 @@ namespace AndroidHost
             var pin = Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_PIN") ?? "1234";
 
             using var server = BackendServer.Start();
+            var prosthesis = new SimulatedProsthesis(name, pin);
+            if (Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_TRAINED") == "1")
+                prosthesis.State.TrainBasicSet();
             Looper.PrepareMainLooper();
-            var activity = Start(dataDir, server, new SimulatedProsthesis(name, pin), ProsthesisAddress);
+            var activity = Start(dataDir, server, prosthesis, ProsthesisAddress);
             // The screen posts each command to the main looper; when input ends the activity is
             // finished, and its OnDestroy ends the process.
             new System.Threading.Thread(() =>

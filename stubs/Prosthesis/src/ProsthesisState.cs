@@ -98,6 +98,23 @@ namespace Prosthesis
         }
 
         /// <summary>
+        /// The state as the clinician leaves it: a complete basic set (an OT recording of opening,
+        /// closing and rotating in each of the six positions) and the classifier trained from it.
+        /// </summary>
+        public void TrainBasicSet()
+        {
+            var classes = new[] { ClassId.Relax, ClassId.OpenHand, ClassId.CloseHand, ClassId.PalmDown, ClassId.PalmUp }.Select(x => (byte)x).ToArray();
+            for (byte position = 0; position < 6; position++)
+                Recordings.Add(new StoredRecording { Id = position + 1, Position = position, Issuer = (byte)Issuer.OT, StoredDate = DateTimeOffset.UtcNow, Classes = classes });
+            var ids = Recordings.SelectMany(x => BitConverter.GetBytes((short)x.Id)).ToArray();
+            Execute("Rb", ids);
+            Execute("RB", new byte[0]);
+            // The app lists the ids it trained with in the transparent memory (count, then ids).
+            BitConverter.GetBytes((short)Recordings.Count).Concat(ids).ToArray()
+                .CopyTo(Memory, (int)TransparentMemoryStartAddress.RecentlyUsedRecordingIds);
+        }
+
+        /// <summary>
         /// Answers one command; null when the command gets no answer.
         /// </summary>
         public byte[] Execute(string commandType, byte[] parameter)
