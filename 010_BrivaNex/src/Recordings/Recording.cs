@@ -69,6 +69,7 @@ namespace BrivaNex.Recordings
             {
                 Id = BitConverter.ToInt16(payload, 0);
                 StoredDate = DateTime.Now;
+                driver.Prosthesis.MyoPlusMaster.RemainingRecordingCount--;
                 return TaskResult<int>.SuccessfulResult(Id);
             }
 

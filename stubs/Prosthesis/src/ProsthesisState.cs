@@ -56,6 +56,9 @@ namespace Prosthesis
         public byte BatteryLevel { get; set; } = 80;
         public byte CurrentMotion { get; private set; }
 
+        /// <summary>The class the wearer's muscles form (null: relaxed); dumps report it outside recordings.</summary>
+        public byte? Contraction { get; set; }
+
         // Classifier
         public Dictionary<byte, byte[]> Classes { get; private set; }
         public Dictionary<byte, byte[]> StoredClasses { get; private set; }
@@ -99,13 +102,18 @@ namespace Prosthesis
 
         /// <summary>
         /// The state as the clinician leaves it: a complete basic set (an OT recording of opening,
-        /// closing and rotating in each of the six positions) and the classifier trained from it.
+        /// closing and rotating in each of the six positions of the basic set) and the classifier trained from it.
         /// </summary>
         public void TrainBasicSet()
         {
             var classes = new[] { ClassId.Relax, ClassId.OpenHand, ClassId.CloseHand, ClassId.PalmDown, ClassId.PalmUp }.Select(x => (byte)x).ToArray();
             for (byte position = 0; position < 6; position++)
-                Recordings.Add(new StoredRecording { Id = position + 1, Position = position, Issuer = (byte)Issuer.OT, StoredDate = DateTimeOffset.UtcNow, Classes = classes });
+                Recordings.Add(new StoredRecording
+                {
+                    Id = position + 1, Position = position, Issuer = (byte)Issuer.OT, StoredDate = DateTimeOffset.UtcNow, Classes = classes,
+                    // positions 0 and 1 with the arm neutral, 2 and 3 bent, 4 and 5 extended
+                    HandPosition = (byte)(position < 2 ? HandPosition.Neutral : position < 4 ? HandPosition.ArmBended : HandPosition.Extended)
+                });
             var ids = Recordings.SelectMany(x => BitConverter.GetBytes((short)x.Id)).ToArray();
             Execute("Rb", ids);
             Execute("RB", new byte[0]);
@@ -165,7 +173,7 @@ namespace Prosthesis
             }
 
             var state = run?.GetState();
-            var recordingClass = state != null && state.RemainingPreparation == 0 && !state.Finished ? run.Classes[state.ClassIndex] : (byte?)null;
+            var recordingClass = state != null && state.RemainingPreparation == 0 && !state.Finished ? run.Classes[state.ClassIndex] : Contraction;
             var dump = new List<byte> { (byte)MyonicCommandType.Dump };
             foreach (var item in dumpItems.Select(x => (DumpItemId)x))
             {

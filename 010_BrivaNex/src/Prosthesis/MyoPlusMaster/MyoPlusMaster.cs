@@ -70,7 +70,7 @@ namespace BrivaNex.Prosthesis.MyoPlusMaster
         public int NumberOfElectrodes { get; private set; }
 
         public bool RecordingsDoExist => BasicSet.Recordings.Any() || UserSet.Recordings.Any();
-        public int RemainingRecordingCount { get; private set; }
+        public int RemainingRecordingCount { get; internal set; }
 
         public IEnumerable<EmbeddedSoftwareError> EmbeddedSoftwareErrors => embeddedSoftwareErrors;
         public bool HasEmbeddedSoftwareErrors => embeddedSoftwareErrors.Any();
