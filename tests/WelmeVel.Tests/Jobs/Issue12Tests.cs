@@ -1,0 +1,173 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using AsyncAwaitBestPractices.MVVM;
+using BrivaNex.Enumerations;
+using WelmeVel.Core.ViewModels;
+using Xunit;
+
+namespace WelmeVel.Tests.Jobs
+{
+    /// <summary>
+    /// Issue 12: user calibration, training and movement quality, on a prosthesis its clinician has
+    /// calibrated (basic set and classifier), paired by the scripts' first lines (12-0-pair.txt).
+    /// </summary>
+    [Collection("Android")]
+    public class Issue12Tests
+    {
+        private static readonly string[] Calibration = { "menu", "tap 4", "wait 500" };
+
+        private static async Task<JobApp> StartTrainedAsync()
+        {
+            var app = await JobApp.StartAsync();
+            app.Prosthesis.State.TrainBasicSet();
+            return app;
+        }
+
+        private static string Pairing => File.ReadAllText(Path.Combine(Droid.AndroidApp.RepoRoot, "tests", "jobs", "12-0-pair.txt"));
+
+        [Fact]
+        public async Task CalibrationOverviewRecordsTheChosenMovementAndDeletesIt()
+        {
+            using var app = await StartTrainedAsync();
+            var printed = app.RunJob("12-1-calibration-overview.txt");
+
+            Assert.Contains("== User Calibration ==", printed);
+            Assert.Contains("Remaining recordings: 13", printed);
+            Assert.Contains("[47] Item: ", printed);
+            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
+            var screen = JobApp.LastScreen(printed);
+            Assert.StartsWith("== Calibration ==", screen);
+            Assert.Contains("Remaining recordings: 14", screen);
+            Assert.Contains("icon U+E946 | Remember movement selection", screen);
+            Assert.DoesNotContain("Item:", screen);
+            var state = app.Prosthesis.State;
+            Assert.Equal(6, state.Recordings.Count);
+            Assert.All(state.Recordings, r => Assert.Equal((byte)Issuer.OT, r.Issuer));
+            Assert.Equal(1, state.Memory[(int)TransparentMemoryStartAddress.CustomInformation + 1] & 1);
+
+            // The typed description is written when the keyboard's done key returns it.
+            var overview = app.Get<UserCalibrationOverviewViewModel>();
+            await ((AsyncCommand<int>)overview.DescriptionChangedCommand).ExecuteAsync(2);
+            Assert.Contains("Open wide", Encoding.UTF8.GetString(state.Memory));
+        }
+
+        [Fact]
+        public async Task CalibrationDoesNotStartWithoutAMovement()
+        {
+            using var app = await StartTrainedAsync();
+            var printed = app.Run(Pairing, string.Join("\n", Calibration), "tap 46");
+
+            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
+            var screen = JobApp.LastScreen(printed);
+            Assert.StartsWith("== Calibration ==", screen);
+            Assert.Contains("[46] Button: Start recording (disabled)", screen);
+            Assert.Equal(6, app.Prosthesis.State.Recordings.Count);
+        }
+
+        [Fact]
+        public async Task PausedAndContinuedRecordingIsStoredAndTrained()
+        {
+            using var app = await StartTrainedAsync();
+            var printed = app.RunJob("12-2-calibration.txt");
+
+            Assert.Contains("[8] Button: Continue recording", printed);
+            Assert.Contains("[6] Label: Hand open", printed);
+            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
+            var screen = JobApp.LastScreen(printed);
+            Assert.StartsWith("== Calibration ==", screen);
+            Assert.Contains("Remaining recordings: 13", screen);
+            Assert.Contains("[47] Item: ", screen);
+            var state = app.Prosthesis.State;
+            var recording = Assert.Single(state.Recordings, r => r.Issuer == (byte)Issuer.User);
+            Assert.Equal(new[] { (byte)ClassId.OpenHand }, recording.Classes);
+            Assert.True(state.StoredClasses.ContainsKey((byte)ClassId.OpenHand));
+            Assert.Equal(7, state.Recordings.Count);
+        }
+
+        [Fact]
+        public async Task CancelledCalibrationStoresNothing()
+        {
+            using var app = await StartTrainedAsync();
+            var printed = app.Run(Pairing, string.Join("\n", Calibration), "tap 7", "tap 46", "tap 9", "wait 500", "tap 8");
+            Assert.StartsWith("== ", JobApp.LastScreen(printed));
+            printed = app.Run("tap 3", "wait 500");
+
+            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
+            var screen = JobApp.LastScreen(printed);
+            Assert.StartsWith("== Calibration ==", screen);
+            Assert.DoesNotContain("Item:", screen);
+            Assert.Equal(6, app.Prosthesis.State.Recordings.Count);
+        }
+
+        [Fact]
+        public async Task TrainingShowsTheRecognisedMovementAndSendsTheSwitches()
+        {
+            using var app = await StartTrainedAsync();
+            var state = app.Prosthesis.State;
+            app.Run(Pairing);
+            // The wearer forms "Hand open" once the app shows the training page.
+            state.Contraction = (byte)ClassId.OpenHand;
+            var printed = app.Run(File.ReadAllText(Path.Combine(Droid.AndroidApp.RepoRoot, "tests", "jobs", "12-3-training.txt")).Substring(Pairing.Length));
+
+            Assert.Contains("[5] Image: HandOpen.png\n[6] Label: Hand open", printed.Replace("\r", ""));
+            Assert.Contains("== WarningDialog ==", printed);
+            Assert.StartsWith("== Menü ==", JobApp.LastScreen(printed));
+            Assert.Contains((byte)ClassId.OpenHand, state.DeactivatedClasses);
+
+            var training = app.Get<TrainingViewModel>();
+            Assert.True(training.Signals.Distinct().Count() > 1);
+            await ((AsyncCommand<bool>)training.ToggleMayMoveCommand).ExecuteAsync(true);
+            Assert.All(state.MotionMapping, m => Assert.Equal((byte)MotionId.NoMovement, m));
+            await ((AsyncCommand<bool>)training.ToggleStandardClassifierCommand).ExecuteAsync(false);
+            Assert.True(state.IsStandardClassifierActive);
+            Assert.True(training.UseStandardClassifier);
+        }
+
+        [Fact]
+        public async Task TrainingFilterOfAnUntrainedMovementChangesNothing()
+        {
+            using var app = await StartTrainedAsync();
+            app.RunJob("12-0-pair.txt");
+            var training = app.Get<TrainingViewModel>();
+
+            await ((AsyncCommand<int>)training.SwitchMovementTemplateFilterCommand).ExecuteAsync((int)ClassId.TripodGrip);
+            Assert.False(training.Movement3Visible);
+            Assert.Empty(app.Prosthesis.State.DeactivatedClasses);
+        }
+
+        [Fact]
+        public async Task MovementQualityRatesTrainedMovementsAndSharesTheFiles()
+        {
+            using var app = await StartTrainedAsync();
+            var printed = app.RunJob("12-4-movement-quality.txt");
+
+            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
+            var screen = JobApp.LastScreen(printed);
+            Assert.StartsWith("== Movement Quality ==", screen);
+            Assert.Equal(4, screen.Split('\n').Count(l => l.Contains("] Item: ")));
+            Assert.Contains("Hand open | ★★★★★", screen);
+            Assert.Contains("Hand close | ★★★★☆", screen);
+            var files = Directory.GetFiles(Path.Combine(app.DataDir, "cache"), "*.png").Select(Path.GetFileName).ToList();
+            Assert.Equal(6, files.Count);
+            Assert.Contains(files, f => f.StartsWith("quality_summary_"));
+            Assert.Contains(files, f => f.StartsWith("full_"));
+            Assert.Contains(files, f => f.StartsWith("Hand open_"));
+        }
+
+        [Fact]
+        public async Task MovementQualityIsNotOfferedWithoutATrainedClassifier()
+        {
+            using var app = await JobApp.StartAsync();
+            var printed = app.Run(Pairing, "type 3 MyHand", "tap 5", "tap 11", "wait 1000", "tap 2", "wait 1000", "menu");
+
+            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
+            var screen = JobApp.LastScreen(printed);
+            Assert.StartsWith("== Menu ==", screen);
+            Assert.Contains("Manual control", screen);
+            Assert.DoesNotContain("Movement quality", screen);
+            Assert.DoesNotContain("Calibration", screen);
+        }
+    }
+}
