@@ -6,6 +6,7 @@ using BrivaNex.Enumerations;
 using BrivaNex.Recordings;
 using GalaSoft.MvvmLight.Ioc;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
+using MELTAZA.LANLEBEX.StandardControls.Dialogs;
 using MELTAZA.LANLEBEX.Security;
 using MELTAZA.LANLEBEX.Storage.Core;
 using OBApiClients.ConsentService;
@@ -16,6 +17,7 @@ using WelmeVel.Core.Entities;
 using WelmeVel.Core.Enumerations;
 using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Core.ViewModels;
+using Xamarin.Forms;
 using Xunit;
 using static WelmeVel.Tests.Core008.CoreApp;
 
@@ -132,7 +134,7 @@ namespace WelmeVel.Tests.Core008
                 var check = background.CheckAgreementsAsync();
                 var dialog = await WaitForConsentDialogAsync();
                 Assert.Equal("CA_MYO_PLUS", ((ConsentLayoutViewModel)dialog.BindingContext).DocumentId);
-                dialog.OnDialogResultAvailable(DialogResult.Success);
+                ((IOBDialog)dialog).OnDialogResultAvailable(DialogResult.Success);
                 await check.WaitAsync(TimeSpan.FromSeconds(10));
 
                 var agreement = Assert.Single((await consentClient.GetAgreementsAsync(await auth.GetCurrentUserId(), "CA_MYO_PLUS")).Content);
@@ -142,14 +144,14 @@ namespace WelmeVel.Tests.Core008
             }
         }
 
-        private static async Task<AnswerDialog> WaitForConsentDialogAsync()
+        private static async Task<View> WaitForConsentDialogAsync()
         {
             for (var i = 0; i < 200; i++)
             {
                 var dialogs = OpenDialogs.Where(d => d.BindingContext is ConsentLayoutViewModel).ToList();
                 if (dialogs.Any())
                 {
-                    return (AnswerDialog)Assert.Single(dialogs);
+                    return Assert.Single(dialogs);
                 }
 
                 await Task.Delay(50);
