@@ -32,6 +32,8 @@ namespace WelmeVel.Core.ViewModels
             ShowContentText = translationService.Translate("lbl_display_full_text");
             OpenPrivacyNoticeText = translationService.Translate("eula_privacy_notice");
             AcceptConsentText = translationService.Translate("eula_accept_text");
+            // The button's command decides whether it is enabled, so it follows the tick.
+            PropertyChanged += (s, e) => { if (e.PropertyName == nameof(IsConsentAccepted)) ((AsyncCommand)AcceptEulaCommand).RaiseCanExecuteChanged(); };
         }
 
         public ICommand AcceptEulaCommand => acceptEulaCommand ??= new AsyncCommand(async () =>
@@ -39,6 +41,6 @@ namespace WelmeVel.Core.ViewModels
             settingsService.EulaAccepted = true;
             await settingsService.SaveChangesAsync();
             await navigationService.NavigateTo("SelectCountryPage");
-        }, onException: DebugExceptionHelper.OnException);
+        }, _ => IsConsentAccepted, DebugExceptionHelper.OnException);
     }
 }
