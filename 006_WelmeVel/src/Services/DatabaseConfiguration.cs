@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
 using MELTAZA.LANLEBEX.Storage.Core;
 using Vienna.Core.Entities;
+using WelmeVel.Core.Entities;
 
 namespace WelmeVel.Services
 {
@@ -17,8 +18,10 @@ namespace WelmeVel.Services
             storageService.Database.SetEncryptionProvider(SimpleIoc.Default.GetInstance<IDatabaseSecurityService>());
             await storageService.Initialize();
 
-            // The device list is read with a plain table query while the device service starts.
+            // The device list is read with a plain table query while the device service starts, and
+            // the log upload lists its unsynchronized logs before the first log is stored.
             await storageService.Database.CreateTableAsync<ObDeviceEntity>();
+            await storageService.Database.CreateTableAsync<LocalDeviceData>();
         }
     }
 }
