@@ -17,7 +17,7 @@ namespace WelmeVel.Tests.Droid
             var first = Start(data, "quit");
             Assert.StartsWith("== AcceptEulaPage ==", first);
 
-            var accept = Start(data, "tap " + Number(first, "I have read and accept the terms of use.") + "\ntap " + Number(first, "Button: Accept") + "\nquit");
+            var accept = Start(data, "tap " + Number(first, "I have read and accept the terms of use.") + "\ntap " + Number(first, "Button: Accept (disabled)") + "\nquit");
             Assert.DoesNotContain("== AcceptEulaPage ==", accept.Substring(accept.LastIndexOf("> tap", StringComparison.Ordinal)));
 
             Assert.StartsWith("== Devices ==", Start(data, "quit"));

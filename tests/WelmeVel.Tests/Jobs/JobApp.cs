@@ -9,6 +9,7 @@ using Android.OS;
 using ApiServer;
 using GalaSoft.MvvmLight.Ioc;
 using Prosthesis;
+using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Tests.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -17,8 +18,9 @@ namespace WelmeVel.Tests.Jobs
 {
     /// <summary>
     /// The app started in-process as stubs/AndroidHost starts it (AndroidHost.Program.Start), on a
-    /// fresh data folder, with its own backend stand-in and simulated prosthesis (at an address of
-    /// its own, so the phone's Bluetooth has not met it). Scripts run through the text screen.
+    /// fresh data folder, with its own backend stand-in and simulated prosthesis (at the host's
+    /// address: the phone's Bluetooth, which remembers bonded devices, knows one prosthesis, and
+    /// keeps the name it first saw there). Scripts run through the text screen.
     /// One process holds the statics of the Android and Forms stand-ins and the app's container
     /// (SimpleIoc.Default): each start replaces them (App resets the container), the main looper
     /// thread is shared, and an earlier app is left idle with its prosthesis out of range and its
@@ -27,19 +29,15 @@ namespace WelmeVel.Tests.Jobs
     /// </summary>
     internal sealed class JobApp : IDisposable
     {
-        private static int starts;
-
         private JobApp(string dataDir, string name, string pin)
         {
             DataDir = dataDir;
             Prosthesis = new SimulatedProsthesis(name, pin);
-            var n = Interlocked.Increment(ref starts);
-            Address = $"00:80:25:4B:{n / 256:X2}:{n % 256:X2}";
         }
 
         public string DataDir { get; }
 
-        public string Address { get; }
+        public string Address => AndroidHost.Program.ProsthesisAddress;
 
         public SimulatedProsthesis Prosthesis { get; }
 
@@ -71,7 +69,7 @@ namespace WelmeVel.Tests.Jobs
         /// <summary>The app ends (its prosthesis connection drops) and starts again on the same data folder, backend and prosthesis.</summary>
         public async Task RestartAsync()
         {
-            BluetoothRadio.Remove(Address);
+            await EndAsync();
             await OnUi(() => { });
             await LaunchAsync();
         }
@@ -106,8 +104,19 @@ namespace WelmeVel.Tests.Jobs
 
         public void Dispose()
         {
-            BluetoothRadio.Remove(Address);
+            EndAsync().Wait(10000);
             Server.Dispose();
+        }
+
+        /// <summary>
+        /// As the process ends: the app's device service lets the prosthesis go and stops reconnecting
+        /// (else it would keep scanning beside the next app), and the connection drops.
+        /// </summary>
+        private async Task EndAsync()
+        {
+            var deviceService = SimpleIoc.Default.GetInstance<IMyonicDeviceService>();
+            await await OnUi(() => deviceService.SetSelectedDevice(null));
+            BluetoothRadio.Remove(Address);
         }
 
         /// <summary>The main looper runs on a thread of its own here (the host loops on its main thread).</summary>

@@ -31,7 +31,7 @@ namespace WelmeVel.Tests.UI
         [Fact]
         public async Task EveryPageAndDialogIsBuiltWithItsViewModelAndShowsTranslatedTexts()
         {
-            using var app = await JobApp.StartAsync(name: "MyoPlus_SIM0077", pin: Pin);
+            using var app = await JobApp.StartAsync(pin: Pin);
             await PairProsthesis(app.Address);
 
             var translation = SimpleIoc.Default.GetInstance<ITranslationService>();
