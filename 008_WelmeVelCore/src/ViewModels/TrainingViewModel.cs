@@ -268,24 +268,24 @@ namespace WelmeVel.Core.ViewModels
                        (toggleToViewSpiderCommand = new RelayCommand<string>(
                            pButtonId =>
                            {
-                               // "1" shows the spider view and "0" the movement view; any other
+                               // "1" shows the spider view and "0" the multi-line view; any other
                                // id is ignored. Setting the state it already has is skipped.
                                switch (pButtonId)
                                {
                                    //Show spider
                                    case "1":
-                                       if (MovementDisplayIsVisible)
+                                       if (!MovementDisplayIsVisible)
                                        {
-                                           MovementDisplayIsVisible = false;
+                                           MovementDisplayIsVisible = true;
                                            return;
                                        }
                                        return;
 
-                                   // Show movement
+                                   // Show Multi Line
                                    case "0":
-                                       if (!MovementDisplayIsVisible)
+                                       if (MovementDisplayIsVisible)
                                        {
-                                           MovementDisplayIsVisible = true;
+                                           MovementDisplayIsVisible = false;
                                        }
                                        return;
                                }
