@@ -36,7 +36,6 @@ namespace WelmeVel.Tests.Jobs
             Assert.Contains("== User Calibration ==", printed);
             Assert.Contains("Remaining recordings: 13", printed);
             Assert.Contains("[47] Item: ", printed);
-            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Calibration ==", screen);
             Assert.Contains("Remaining recordings: 14", screen);
@@ -59,7 +58,6 @@ namespace WelmeVel.Tests.Jobs
             using var app = await StartTrainedAsync();
             var printed = app.Run(Pairing, string.Join("\n", Calibration), "tap 46");
 
-            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Calibration ==", screen);
             Assert.Contains("[46] Button: Start recording (disabled)", screen);
@@ -74,7 +72,6 @@ namespace WelmeVel.Tests.Jobs
 
             Assert.Contains("[8] Button: Continue recording", printed);
             Assert.Contains("[6] Label: Hand open", printed);
-            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Calibration ==", screen);
             Assert.Contains("Remaining recordings: 13", screen);
@@ -90,11 +87,9 @@ namespace WelmeVel.Tests.Jobs
         public async Task CancelledCalibrationStoresNothing()
         {
             using var app = await StartTrainedAsync();
-            var printed = app.Run(Pairing, string.Join("\n", Calibration), "tap 7", "tap 46", "tap 9", "wait 500", "tap 8");
-            Assert.StartsWith("== ", JobApp.LastScreen(printed));
-            printed = app.Run("tap 3", "wait 500");
+            // Start recording, then cancel it and confirm.
+            var printed = app.Run(Pairing, string.Join("\n", Calibration), "tap 7", "tap 46", "tap 9", "wait 500", "tap 8", "tap 4", "wait 500");
 
-            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Calibration ==", screen);
             Assert.DoesNotContain("Item:", screen);
@@ -111,9 +106,11 @@ namespace WelmeVel.Tests.Jobs
             state.Contraction = (byte)ClassId.OpenHand;
             var printed = app.Run(File.ReadAllText(Path.Combine(Droid.AndroidApp.RepoRoot, "tests", "jobs", "12-3-training.txt")).Substring(Pairing.Length));
 
-            Assert.Contains("[5] Image: HandOpen.png\n[6] Label: Hand open", printed.Replace("\r", ""));
             Assert.Contains("== WarningDialog ==", printed);
-            Assert.StartsWith("== Menü ==", JobApp.LastScreen(printed));
+            var screen = JobApp.LastScreen(printed).Replace("\r", "");
+            Assert.StartsWith("== Menü ==", screen);
+            Assert.Contains("[5] Image: HandOpen.png\n[6] Label: Hand open", screen);
+            Assert.Contains("[12] Switch: off", screen);
             Assert.Contains((byte)ClassId.OpenHand, state.DeactivatedClasses);
 
             var training = app.Get<TrainingViewModel>();
@@ -143,7 +140,6 @@ namespace WelmeVel.Tests.Jobs
             using var app = await StartTrainedAsync();
             var printed = app.RunJob("12-4-movement-quality.txt");
 
-            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Movement Quality ==", screen);
             Assert.Equal(4, screen.Split('\n').Count(l => l.Contains("] Item: ")));
@@ -162,7 +158,6 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync();
             var printed = app.Run(Pairing, "type 3 MyHand", "tap 5", "tap 11", "wait 1000", "tap 2", "wait 1000", "menu");
 
-            File.WriteAllText("/tmp/out-" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", printed);
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Menu ==", screen);
             Assert.Contains("Manual control", screen);
