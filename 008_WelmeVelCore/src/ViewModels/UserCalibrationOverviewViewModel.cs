@@ -361,8 +361,9 @@ namespace WelmeVel.Core.ViewModels
             // from the recording screen.
             calibrationService.DesiredMovements.Clear();
             // Refreshes all bindings once the selection is cleared, so every movement toggle and
-            // IsCalibrationEnabled are re-read.
+            // IsCalibrationEnabled are re-read, and with them the start command.
             RaisePropertyChanged(string.Empty);
+            ((AsyncCommand)StartCalibrationCommand).RaiseCanExecuteChanged();
             // Only OT mode lets the user lock recordings; the same flag decides in OnSuspend
             // whether locks are written back.
             ParseRecordings(userManagementService.IsOtMode);

@@ -335,7 +335,9 @@ namespace Xamarin.Forms.Platform.Android
                     Add(output, input, input.GetType().Name + "(" + input.Placeholder + ")", shownText, tap: () => Focus(input), set: text => Type(input, text));
                     return;
                 case Switch toggle:
-                    Add(output, toggle, "Switch", toggle.IsToggled ? "on" : "off", tap: () => toggle.IsToggled = !toggle.IsToggled, set: v => toggle.IsToggled = On(v));
+                    // Set as the renderer sets it, so a one-way binding stays.
+                    Add(output, toggle, "Switch", toggle.IsToggled ? "on" : "off", tap: () => ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled),
+                        set: v => ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, On(v)));
                     return;
                 case CheckBox check:
                     Add(output, check, "CheckBox", check.IsChecked ? "on" : "off", tap: () => check.IsChecked = !check.IsChecked, set: v => check.IsChecked = On(v));
@@ -458,7 +460,7 @@ namespace Xamarin.Forms.Platform.Android
                 },
                 Set = v =>
                 {
-                    if (settable is Switch s) s.IsToggled = On(v);
+                    if (settable is Switch s) ((IElementController)s).SetValueFromRenderer(Switch.IsToggledProperty, On(v));
                     else if (settable is CheckBox c) c.IsChecked = On(v);
                     else if (settable is Slider slider) slider.Value = double.Parse(v, CultureInfo.InvariantCulture);
                     else if (settable is Stepper stepper) stepper.Value = double.Parse(v, CultureInfo.InvariantCulture);

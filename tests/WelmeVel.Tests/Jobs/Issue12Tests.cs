@@ -76,6 +76,7 @@ namespace WelmeVel.Tests.Jobs
             Assert.StartsWith("== Calibration ==", screen);
             Assert.Contains("Remaining recordings: 13", screen);
             Assert.Contains("[47] Item: ", screen);
+            Assert.Contains("[46] Button: Start recording (disabled)", screen);
             var state = app.Prosthesis.State;
             var recording = Assert.Single(state.Recordings, r => r.Issuer == (byte)Issuer.User);
             Assert.Equal(new[] { (byte)ClassId.OpenHand }, recording.Classes);
