@@ -299,8 +299,6 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         /// </summary>
         private void ConnectionLost()
         {
-            SetState(DataSourceStatus.Disconnected);
-
             if (pairingReceiver.IsRegistered)
             {
                 pairingReceiver.UnregisterReceiver();
@@ -312,6 +310,9 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             // released after a successful connect.
             if (connectionSemaphore.CurrentCount < 1)
                 connectionSemaphore.Release(); // allow next connection process if any
+
+            // Set last: its handlers may already start the next connection on this data source.
+            SetState(DataSourceStatus.Disconnected);
         }
 
         private bool ConnectDeviceSocket()

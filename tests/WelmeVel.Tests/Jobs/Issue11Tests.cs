@@ -84,5 +84,23 @@ namespace WelmeVel.Tests.Jobs
             Assert.StartsWith("== Menü ==", LastScreen(printed));
             Assert.True(app.Get<IMyonicDeviceService>().AppIsOnlineAndDriverIsInitialized);
         }
+
+        [Fact]
+        public async Task Job7ALostConnectionShowsTheReconnectionPageAndTheTokenReconnects()
+        {
+            using var app = await StartAsync();
+            app.RunJob("11-6-configure.txt");
+            var device = app.Get<IMyonicDeviceService>();
+            app.Prosthesis.Answering = false;
+            var printed = app.RunJob("11-7-reconnect.txt");
+            Assert.StartsWith("== Reconnection ==", LastScreen(printed));
+            Assert.False(device.AppIsOnlineAndDriverIsInitialized);
+
+            app.Prosthesis.Answering = true;
+            printed = app.Run("wait 4000", "wait 4000");
+            Assert.StartsWith("== Menü ==", LastScreen(printed));
+            Assert.DoesNotContain("PIN", printed);
+            Assert.True(device.AppIsOnlineAndDriverIsInitialized);
+        }
     }
 }
