@@ -50,6 +50,37 @@ namespace WelmeVel.Tests.Jobs
         }
 
         [Fact]
+        public async Task Job3TheDevicesPageSwitchesBluetoothOnListsThePairedProsthesisAndDeletesItOnlyWhenConfirmed()
+        {
+            using var app = await StartAsync();
+            BluetoothAdapter.DefaultAdapter.Disable();
+            var printed = app.RunJob("11-3-devices.txt");
+            Assert.Contains("[5] Button: Turn Bluetooth on\n> tap 4\n== Devices ==", printed);
+            Assert.Contains("[4] Item: icon U+E946 | MyHand | MyoPlus 1042 | Connected", LastScreen(printed));
+            Assert.True(BluetoothAdapter.DefaultAdapter.IsEnabled);
+
+            var devices = app.Get<DevicesViewModel>();
+            var deviceService = app.Get<IMyonicDeviceService>();
+            async Task<string> Delete(string answer)
+            {
+                await OnUi(() => devices.DeleteDeviceCommand.ExecuteAsync(deviceService.StoredDevices.Single()));
+                return app.Run(answer, "wait 500");
+            }
+
+            Assert.Contains("[3] Button: Cancel\n[4] Button: Delete\n> tap 3\n== Devices ==", await Delete("tap 3"));
+            Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync());
+            printed = await Delete("tap 4");
+            Assert.DoesNotContain("Item:", LastScreen(printed));
+            Assert.Empty(await app.Get<IObDeviceDbService>().GetDevicesAsync());
+
+            // paired again, the prosthesis, configured before, goes straight to User Training (job 5)
+            var search = System.Text.RegularExpressions.Regex.Match(LastScreen(printed), @"\[(\d+)\] Button: Search for device").Groups[1].Value;
+            printed = app.Run("tap " + search, "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 2000", "tap 2", "wait 500");
+            Assert.StartsWith("== Menü ==", LastScreen(printed));
+            Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync());
+        }
+
+        [Fact]
         public async Task Job4TheScanShowsTheProsthesisAndChoosingItOpensThePinPage()
         {
             using var app = await StartAsync();

@@ -64,6 +64,8 @@ namespace Vienna.Core.Services
             ScannedDevices = new ReadOnlyObservableCollection<ObDevice>(scannedDevices);
 
             bluetoothManager.DeviceDiscovered += BluetoothManager_OnDeviceDiscovered;
+            // a device the manager already knows is reported as updated when a new scan sees it
+            bluetoothManager.DeviceUpdated += BluetoothManager_OnDeviceDiscovered;
             Driver.DeviceConnectionStateChanged += Driver_OnDeviceConnectionStateChanged;
             appLifeCycleService.AppEnteringModeResume += (sender, args) => StartConnectionThread(eConnectionThreadOriginator.eCtoAppLifeCycle);
         }
