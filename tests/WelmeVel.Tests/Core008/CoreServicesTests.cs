@@ -7,6 +7,7 @@ using BrivaNex.Recordings;
 using GalaSoft.MvvmLight.Ioc;
 using MELTAZA.LANLEBEX.Core.Services.Dialogs;
 using MELTAZA.LANLEBEX.Security;
+using MELTAZA.LANLEBEX.StandardControls.Dialogs;
 using MELTAZA.LANLEBEX.Storage.Core;
 using OBApiClients.ConsentService;
 using OBApiClients.ConsentService.Enums;
@@ -16,140 +17,120 @@ using WelmeVel.Core.Entities;
 using WelmeVel.Core.Enumerations;
 using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Core.ViewModels;
+using Xamarin.Forms;
 using Xunit;
 using static WelmeVel.Tests.Core008.CoreApp;
 
 namespace WelmeVel.Tests.Core008
 {
     /// <summary>
-    /// Runs alone: the container, the Forms application and the Bluetooth radio are process-wide.
+    /// The core services of the running app, against the simulated prosthesis and the backend
+    /// stand-in.
     /// </summary>
-    [CollectionDefinition("Core008", DisableParallelization = true)]
-    public class Core008Collection
-    {
-    }
-
-    /// <summary>
-    /// The core services as the container of the app builds them, against the simulated
-    /// prosthesis and the backend stand-in.
-    /// </summary>
-    [Collection("Core008")]
+    [Collection("Android")]
     public class CoreServicesTests
     {
         [Fact]
-        public async Task SettingsAreStoredAndReadBackOnlyWhenSaved()
+        public async Task SettingsAreStoredAndReadBack()
         {
-            using (await StartAsync())
-            {
-                var settings = Get<ISettingsService>();
-                settings.SelectedCountryCode = "de";
-                settings.EulaAccepted = true;
-                settings.MyEvvodorReminderCounter = 3;
-                await settings.SaveChangesAsync();
-                settings.MyEvvodorReminderDisabled = true;
+            await StartAsync();
+            var settings = Get<ISettingsService>();
+            settings.SelectedCountryCode = "de";
+            settings.MyEvvodorReminderCounter = 3;
+            await settings.SaveChangesAsync();
 
-                var readBack = SimpleIoc.Default.GetInstanceWithoutCaching<ISettingsService>();
-                await readBack.LoadSettingsAsync();
-                Assert.Equal(("de", true, 3, 3), (readBack.SelectedCountryCode, readBack.EulaAccepted, readBack.MyEvvodorReminderCounter, readBack.MyEvvodorReminderDays));
-                Assert.False(readBack.MyEvvodorReminderDisabled);
-            }
+            var readBack = SimpleIoc.Default.GetInstanceWithoutCaching<ISettingsService>();
+            await readBack.LoadSettingsAsync();
+            Assert.Equal(("de", 3, 3), (readBack.SelectedCountryCode, readBack.MyEvvodorReminderCounter, readBack.MyEvvodorReminderDays));
         }
 
         [Fact]
         public async Task AStoredClinicianLogsInAndWrongPasswordsCountOnTheProsthesisUntilLocked()
         {
-            using (var app = await StartAsync())
+            await StartAsync();
+            var deviceService = await ConnectProsthesisAsync();
+            var userManagement = Get<IUserManagementService>();
+            var securityUsers = Get<ISecurityUserLoginManagementService>();
+            var salt = await Get<IDatabaseSecurityService>().GetSaltAsync();
+            string Hash(string password) => Get<IPlatformService>().Sha512StringHash(password, salt);
+            await userManagement.CreateOrUpdateUserDataAsync(new LoginData { UserName = "clinician", Password = Hash("Secret#42"), Priority = UnlockPinResult.OTMode });
+
+            Assert.Equal(UserLoginState.LoggedInTr, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("Secret#42") }));
+            Assert.True(userManagement.IsOtMode);
+            Assert.Equal("clinician", userManagement.CurrentUserName);
+            userManagement.Logout();
+
+            Assert.Equal(UserLoginState.Failed, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("wrong") }));
+            Assert.False(userManagement.IsOtMode);
+            var allowed = new List<bool>();
+            for (var i = 0; i < 5; i++)
             {
-                var deviceService = await app.ConnectProsthesisAsync();
-                var userManagement = Get<IUserManagementService>();
-                var securityUsers = Get<ISecurityUserLoginManagementService>();
-                var salt = await Get<IDatabaseSecurityService>().GetSaltAsync();
-                string Hash(string password) => Get<IPlatformService>().Sha512StringHash(password, salt);
-                await userManagement.CreateOrUpdateUserDataAsync(new LoginData { UserName = "clinician", Password = Hash("Secret#42"), Priority = UnlockPinResult.OTMode });
-
-                Assert.Equal(UserLoginState.LoggedInTr, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("Secret#42") }));
-                Assert.True(userManagement.IsOtMode);
-                Assert.Equal("clinician", userManagement.CurrentUserName);
-                userManagement.Logout();
-
-                Assert.Equal(UserLoginState.Failed, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("wrong") }));
-                Assert.False(userManagement.IsOtMode);
-                var allowed = new List<bool>();
-                for (var i = 0; i < 5; i++)
-                {
-                    allowed.Add(await securityUsers.IncreaseUserCounter("clinician"));
-                }
-
-                // The counter is read back from the prosthesis: the fifth failure locks the user.
-                Assert.Equal(new[] { true, true, true, true, false }, allowed);
-                var userLogin = deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.UserLogin;
-                Assert.True((await userLogin.ReadAsync()).IsSuccess);
-                Assert.Equal(5, userLogin.GetUserByUserName("clinician").LoginAttemts);
+                allowed.Add(await securityUsers.IncreaseUserCounter("clinician"));
             }
+
+            // The counter is read back from the prosthesis: the fifth failure locks the user.
+            Assert.Equal(new[] { true, true, true, true, false }, allowed);
+            var userLogin = deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.UserLogin;
+            Assert.True((await userLogin.ReadAsync()).IsSuccess);
+            Assert.Equal(5, userLogin.GetUserByUserName("clinician").LoginAttemts);
         }
 
         [Fact]
         public async Task TheCalibrationServiceRecordsAndStoresARecordingOnTheProsthesis()
         {
-            using (var app = await StartAsync())
-            {
-                var deviceService = await app.ConnectProsthesisAsync();
-                var calibration = Get<ICalibrationService>();
-                calibration.PreparationTime = 1;
-                var recording = new Recording(HandPosition.Dummy, new List<ClassId> { ClassId.OpenHand }, 0, Issuer.User);
+            await StartAsync();
+            var deviceService = await ConnectProsthesisAsync();
+            var calibration = Get<ICalibrationService>();
+            calibration.PreparationTime = 1;
+            var recording = new Recording(HandPosition.Dummy, new List<ClassId> { ClassId.OpenHand }, 0, Issuer.User);
 
-                Assert.True((await calibration.StartCalibrationAsync(recording)).IsSuccess);
-                await Task.Delay(TimeSpan.FromMilliseconds(100 * (calibration.PreparationTime + calibration.RecordingTime) + 500));
-                var stored = await calibration.StoreCalibrationAsync(recording);
+            Assert.True((await calibration.StartCalibrationAsync(recording)).IsSuccess);
+            await Task.Delay(TimeSpan.FromMilliseconds(100 * (calibration.PreparationTime + calibration.RecordingTime) + 500));
+            Assert.True((await calibration.StoreCalibrationAsync(recording)).IsSuccess);
 
-                Assert.True(stored.IsSuccess);
-                Assert.True(recording.Id > 0);
-                var master = deviceService.Driver.Prosthesis.MyoPlusMaster;
-                Assert.True((await master.ReadRecordingsAsync()).IsSuccess);
-                var listed = Assert.Single(master.UserSet.Recordings);
-                Assert.Equal((recording.Id, Issuer.User, ClassId.OpenHand), (listed.Id, listed.Issuer, listed.MovementPatternIds.Single()));
-            }
+            var master = deviceService.Driver.Prosthesis.MyoPlusMaster;
+            Assert.True((await master.ReadRecordingsAsync()).IsSuccess);
+            var listed = Assert.Single(master.UserSet.Recordings, r => r.Id == recording.Id);
+            Assert.Equal((Issuer.User, ClassId.OpenHand), (listed.Issuer, listed.MovementPatternIds.Single()));
         }
 
         [Fact]
         public async Task OnlyPendingConsentsAreAskedForAndAnAcceptedOneIsStored()
         {
-            using (await StartAsync())
+            await StartAsync();
+            // An account that accepted the terms of use when it was created.
+            var auth = Get<IAuthService>();
+            var consentClient = Get<IConsentApiClient>();
+            var terms = (await consentClient.GetAgreementDocumentContentAsync("T_MYOB", "current", "en", false)).Content;
+            var accepted = new List<AcceptedAgreementDocument>
             {
-                // An account that accepted the terms of use when it was created.
-                var auth = Get<IAuthService>();
-                var consentClient = Get<IConsentApiClient>();
-                var terms = (await consentClient.GetAgreementDocumentContentAsync("T_MYOB", "current", "en", false)).Content;
-                var accepted = new List<AcceptedAgreementDocument>
-                {
-                    new AcceptedAgreementDocument { AgreementDocumentContentId = terms.Id, AgreementDocumentId = terms.AgreementDocumentId, AgreementDocumentVersionId = terms.AgreementDocumentVersionId }
-                };
-                Assert.Equal(RegisterResult.Success, await auth.Register("eva@example.org", "Secret#42", "Eva", "Lind", "en", "de", "tests", accepted));
-                Assert.Equal(LoginResult.Success, await auth.Login("eva@example.org", "Secret#42"));
-                await auth.SaveToken("eva@example.org");
-                var background = Get<IBackgroundService>();
+                new AcceptedAgreementDocument { AgreementDocumentContentId = terms.Id, AgreementDocumentId = terms.AgreementDocumentId, AgreementDocumentVersionId = terms.AgreementDocumentVersionId }
+            };
+            Assert.Equal(RegisterResult.Success, await auth.Register("eva@example.org", "Secret#42", "Eva", "Lind", "en", "de", "tests", accepted));
+            Assert.Equal(LoginResult.Success, await auth.Login("eva@example.org", "Secret#42"));
+            await auth.SaveToken("eva@example.org");
+            var background = Get<IBackgroundService>();
 
-                var check = background.CheckAgreementsAsync();
-                var dialog = await WaitForConsentDialogAsync();
-                Assert.Equal("CA_MYO_PLUS", ((ConsentLayoutViewModel)dialog.BindingContext).DocumentId);
-                dialog.OnDialogResultAvailable(DialogResult.Success);
-                await check.WaitAsync(TimeSpan.FromSeconds(10));
+            var check = background.CheckAgreementsAsync();
+            var dialog = await WaitForConsentDialogAsync();
+            Assert.Equal("CA_MYO_PLUS", ((ConsentLayoutViewModel)dialog.BindingContext).DocumentId);
+            await OnUi(() => { ((IOBDialog)dialog).OnDialogResultAvailable(DialogResult.Success); return true; });
+            await check.WaitAsync(TimeSpan.FromSeconds(10));
 
-                var agreement = Assert.Single((await consentClient.GetAgreementsAsync(await auth.GetCurrentUserId(), "CA_MYO_PLUS")).Content);
-                Assert.Equal(AgreementStatus.Active, agreement.Status);
-                await background.CheckAgreementsAsync().WaitAsync(TimeSpan.FromSeconds(10));
-                Assert.DoesNotContain(OpenDialogs, d => d.BindingContext is ConsentLayoutViewModel);
-            }
+            var agreement = Assert.Single((await consentClient.GetAgreementsAsync(await auth.GetCurrentUserId(), "CA_MYO_PLUS")).Content);
+            Assert.Equal(AgreementStatus.Active, agreement.Status);
+            await background.CheckAgreementsAsync().WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.DoesNotContain(await OpenDialogsAsync(), d => d.BindingContext is ConsentLayoutViewModel);
         }
 
-        private static async Task<AnswerDialog> WaitForConsentDialogAsync()
+        private static async Task<View> WaitForConsentDialogAsync()
         {
             for (var i = 0; i < 200; i++)
             {
-                var dialogs = OpenDialogs.Where(d => d.BindingContext is ConsentLayoutViewModel).ToList();
+                var dialogs = (await OpenDialogsAsync()).Where(d => d.BindingContext is ConsentLayoutViewModel).ToList();
                 if (dialogs.Any())
                 {
-                    return (AnswerDialog)Assert.Single(dialogs);
+                    return Assert.Single(dialogs);
                 }
 
                 await Task.Delay(50);

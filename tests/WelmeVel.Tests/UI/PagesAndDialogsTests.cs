@@ -128,36 +128,10 @@ namespace WelmeVel.Tests.UI
 
         private static Task OnUi(Action action) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(action);
 
-        /// <summary>As Android does: the main looper, then MainActivity created, started and resumed on it.</summary>
+        /// <summary>The app as Android starts it, shared by the tests of this process.</summary>
         private static async Task StartMainActivity()
         {
-            AndroidApp.Install();
-            if (Looper.MainLooper == null)
-            {
-                using (var prepared = new ManualResetEventSlim())
-                {
-                    new Thread(() => { Looper.PrepareMainLooper(); prepared.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
-                    prepared.Wait();
-                }
-            }
-
-            var started = new TaskCompletionSource<bool>();
-            new Handler(Looper.MainLooper).Post(() =>
-            {
-                var activity = new MainActivity();
-                var instrumentation = new Instrumentation();
-                instrumentation.CallActivityOnCreate(activity, null);
-                instrumentation.CallActivityOnStart(activity);
-                instrumentation.CallActivityOnResume(activity);
-                started.SetResult(true);
-            });
-            await started.Task;
-            // The menu is set up once the services are up.
-            for (var i = 0; i < 200 && !(Xamarin.Forms.Application.Current?.MainPage is FlyoutPage); i++)
-            {
-                await Task.Delay(50);
-            }
-
+            await RunningApp.StartAsync();
             Assert.IsAssignableFrom<FlyoutPage>(Xamarin.Forms.Application.Current.MainPage);
         }
 
