@@ -2,70 +2,59 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.Bluetooth;
 using GalaSoft.MvvmLight.Ioc;
-using Prosthesis;
 using Vienna.Core.Services;
 using WelmeVel.Core.Services.Interfaces;
-using WelmeVel.Tests.Droid;
+using WelmeVel.Tests.Jobs;
 using Xamarin.Forms;
 
 namespace WelmeVel.Tests.Core008
 {
     /// <summary>
-    /// The running app (MainActivity, which has App set up its container) with a simulated
-    /// prosthesis of these tests in Bluetooth range.
+    /// The app started as the host starts it (JobApp), with the simulated prosthesis in Bluetooth
+    /// range and the backend stand-in as WELMEVEL_API_URL; its container serves the tests.
     /// </summary>
-    internal static class CoreApp
+    internal sealed class CoreApp : IDisposable
     {
         public const string Pin = "4711";
-        private const string Address = "00:80:25:00:08:01";
-        private static bool inRange;
+        private readonly JobApp app;
 
-        public static SimulatedProsthesis Prosthesis { get; } = new SimulatedProsthesis("MyoPlus_CORE08", Pin);
+        private CoreApp(JobApp app) => this.app = app;
+
+        public string Address => app.Address;
 
         public static T Get<T>() => SimpleIoc.Default.GetInstance<T>();
 
-        public static Task<T> OnUi<T>(Func<T> func) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(func);
-
-        /// <summary>The open dialogs, top last.</summary>
-        public static Task<List<View>> OpenDialogsAsync() => OnUi(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack
-            .OfType<ContentPage>().Select(p => p.Content).ToList());
-
-        public static async Task StartAsync()
-        {
-            await RunningApp.StartAsync();
-            if (!inRange)
-            {
-                BluetoothRadio.Add(Address, Prosthesis.Name, BluetoothDeviceType.Classic,
-                    (input, output) => Prosthesis.ServeAsync(input, output).GetAwaiter().GetResult());
-                inRange = true;
-            }
-        }
+        public static async Task<CoreApp> StartAsync() => new CoreApp(await JobApp.StartAsync(name: "MyoPlus_CORE", pin: Pin));
 
         /// <summary>
-        /// Pairs with the simulated prosthesis as the pairing pages do: scan, then connect with the PIN.
+        /// Pairs with the simulated prosthesis the way the pairing pages do: scan, then connect
+        /// with the PIN.
         /// </summary>
-        public static async Task<IMyonicDeviceService> ConnectProsthesisAsync()
+        public async Task<IMyonicDeviceService> ConnectProsthesisAsync()
         {
             var deviceService = Get<IMyonicDeviceService>();
-            if (deviceService.SelectedDevice?.BluetoothAddress == Address && deviceService.AppIsOnlineAndDriverIsInitialized)
-            {
-                return deviceService;
-            }
-
-            await OnUi(() => { deviceService.StartDeviceScan(); return true; });
-            Vienna.Core.Model.ObDevice found = null;
-            for (var i = 0; i < 200 && found == null; i++)
+            deviceService.StartDeviceScan();
+            var deadline = DateTime.Now.AddSeconds(10);
+            while (deviceService.ScannedDevices.All(d => d.BluetoothAddress != Address) && DateTime.Now < deadline)
             {
                 await Task.Delay(50);
-                found = await OnUi(() => deviceService.ScannedDevices.FirstOrDefault(d => d.BluetoothAddress == Address));
             }
 
-            Xunit.Assert.NotNull(found);
-            var result = await (await OnUi(() => deviceService.ConnectToDeviceAsync(found, Pin))).WaitAsync(TimeSpan.FromSeconds(30));
-            Xunit.Assert.Equal(DeviceService.ConnectToDeviceResult.Success, result);
+            var device = deviceService.ScannedDevices.First(d => d.BluetoothAddress == Address);
+            deviceService.StopDeviceScan();
+            Xunit.Assert.Equal(DeviceService.ConnectToDeviceResult.Success, await deviceService.ConnectToDeviceAsync(device, Pin, false));
             return deviceService;
         }
+
+        public void Dispose()
+        {
+            Get<IMyonicDeviceService>().SetSelectedDevice(null).Wait(5000);
+            app.Dispose();
+        }
+
+        /// <summary>The open dialogs, top last.</summary>
+        public static IReadOnlyList<View> OpenDialogs => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack
+            .Select(p => ((ContentPage)p).Content).ToList();
     }
 }
