@@ -2,6 +2,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Vienna.Core.Services;
 
+using WelmeVel.Core.Helper;
+
 namespace WelmeVel.Controls
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

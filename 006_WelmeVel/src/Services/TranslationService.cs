@@ -1,5 +1,6 @@
 using System.Resources;
 using Vienna.Core.Services;
+using WelmeVel.Localization.Resx;
 using System.Collections.Generic;
 using WelmeVel.Localization.Resx.Countries;
 using Xamarin.Forms;

@@ -1,4 +1,5 @@
 using WelmeVel.Controls;
+using WelmeVel.Core.Extensions;
 using WelmeVel.Core.ViewModels;
 using WelmeVel.Extensions;
 using System.Net.Http;

@@ -1,3 +1,4 @@
+using WelmeVel.Core.Enumerations;
 using WelmeVel.Resources;
 using WelmeVel.Views;
 using Xamarin.Forms;

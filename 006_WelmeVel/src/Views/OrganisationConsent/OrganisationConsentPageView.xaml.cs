@@ -1,4 +1,5 @@
 using WelmeVel.Controls;
+using WelmeVel.Core.Enumerations;
 using WelmeVel.Core.Services;
 using Xamarin.Forms;
 

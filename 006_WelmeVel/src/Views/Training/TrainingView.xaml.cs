@@ -1,3 +1,6 @@
+using Syncfusion.SfRating.XForms;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,9 @@
+using WelmeVel.Views.UserStatistics;
 using Syncfusion.SfCalendar.XForms;
+using Syncfusion.SfChart.XForms;
+using Syncfusion.SfRangeSlider.XForms;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using SelectionMode = Syncfusion.SfCalendar.XForms.SelectionMode;
 using YearViewSettings = Syncfusion.SfCalendar.XForms.YearViewSettings;
 

@@ -1,4 +1,6 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Syncfusion.SfChart.XForms;
 using Syncfusion.XForms.Border;
 
 namespace WelmeVel.Views.UserStatistics
