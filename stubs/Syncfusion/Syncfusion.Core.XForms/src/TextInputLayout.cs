@@ -32,8 +32,9 @@ namespace Syncfusion.XForms.TextInputLayout
 
         private void Arrange()
         {
-            // The hint shows as the placeholder of the input view.
-            if (InputView is Entry entry) entry.Placeholder = Hint;
+            // The hint shows as the placeholder of the input view's entry.
+            var entry = FirstEntry(InputView);
+            if (entry != null) entry.Placeholder = Hint;
             errorLabel.Text = ErrorText;
             errorLabel.TextColor = ErrorColor;
             errorLabel.IsVisible = HasError && !string.IsNullOrEmpty(ErrorText);
@@ -41,7 +42,19 @@ namespace Syncfusion.XForms.TextInputLayout
             if (Content is StackLayout layout && layout.Children.Count == 2 && layout.Children[0] == InputView) return;
             Content = new StackLayout { Spacing = 0, Children = { InputView, errorLabel } };
         }
+
+        private static Entry FirstEntry(Element element)
+        {
+            if (element == null || element is Entry) return element as Entry;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var entry = FirstEntry(child);
+                if (entry != null) return entry;
+            }
+            return null;
+        }
     }
+
 
     /// <summary>The label that shows the error text.</summary>
     public class TextInputErrorLabel : Label
