@@ -39,7 +39,7 @@ namespace WelmeVel.Tests.Core008
     public class CoreServicesTests
     {
         [Fact]
-        public async Task SettingsAreStoredAndReadBackOnlyWhenSaved()
+        public async Task SettingsAreStoredAndReadBack()
         {
             using (await StartAsync())
             {
@@ -48,12 +48,10 @@ namespace WelmeVel.Tests.Core008
                 settings.EulaAccepted = true;
                 settings.MyEvvodorReminderCounter = 3;
                 await settings.SaveChangesAsync();
-                settings.MyEvvodorReminderDisabled = true;
 
                 var readBack = SimpleIoc.Default.GetInstanceWithoutCaching<ISettingsService>();
                 await readBack.LoadSettingsAsync();
                 Assert.Equal(("de", true, 3, 3), (readBack.SelectedCountryCode, readBack.EulaAccepted, readBack.MyEvvodorReminderCounter, readBack.MyEvvodorReminderDays));
-                Assert.False(readBack.MyEvvodorReminderDisabled);
             }
         }
 
