@@ -25,7 +25,7 @@ namespace WelmeVel.Core.Models
 
         public SetData.SetStates State { get; private set; } = SetData.SetStates.NotRecorded;
 
-        public string SetDateTime => ActiveRecording?.StoredDate?.ToString("g") ?? string.Empty;
+        public string SetDateTime => ActiveRecording?.StoredDate?.ToString("g");
 
         /// <summary>
         /// Recordings are added oldest first; the newest is active.
