@@ -105,7 +105,7 @@ namespace Prosthesis
         {
             var classes = new[] { ClassId.Relax, ClassId.OpenHand, ClassId.CloseHand, ClassId.PalmDown, ClassId.PalmUp }.Select(x => (byte)x).ToArray();
             for (byte position = 0; position < 6; position++)
-                Recordings.Add(new StoredRecording { Id = position + 1, Position = position, Issuer = (byte)Issuer.OT, StoredDate = DateTimeOffset.UtcNow, Classes = classes });
+                Recordings.Add(new StoredRecording { Id = position + 1, Position = position, HandPosition = (byte)(position < 2 ? HandPosition.Neutral : position < 4 ? HandPosition.ArmBended : HandPosition.Extended), Issuer = (byte)Issuer.OT, StoredDate = DateTimeOffset.UtcNow, Classes = classes });
             var ids = Recordings.SelectMany(x => BitConverter.GetBytes((short)x.Id)).ToArray();
             Execute("Rb", ids);
             Execute("RB", new byte[0]);

@@ -40,8 +40,8 @@ namespace BrivaNex.TransparentMemory.UserLogin
                 transparentMemoryItemData.AddRange(user.ToBytes());
             }
 
-            // Only existing users are written, so slots beyond Users.Count keep their old content
-            // on the device.
+            // Empty slots are written as zero, so a removed user is cleared on the device too.
+            transparentMemoryItemData.AddRange(new byte[(int)Size - transparentMemoryItemData.Count]);
             return transparentMemoryItemData.ToArray();
         }
 
