@@ -70,7 +70,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task OtLogin()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.Run(Script("14-1-ot-login.txt", "the right password")); File.WriteAllText("/tmp/j14/t1.txt", printed);
+            var printed = app.Run(Script("14-1-ot-login.txt", "the right password"));
             Assert.Contains("[4] Button: clinician", printed);
             Assert.Contains("The unlock PIN or password is not valid.", printed);
             Assert.Contains("Login failed", JobApp.LastScreen(printed));
