@@ -115,6 +115,10 @@ namespace WelmeVel.Tests.Jobs
             Assert.DoesNotContain("Not recorded yet", last);
             // the final set names its clinician on the prosthesis
             Assert.True(MemoryHolds(app, "clinician"));
+
+            // a recording the prosthesis no longer holds: the final set fails and says so
+            app.Prosthesis.State.Recordings.RemoveAt(0);
+            Assert.Contains("Creating the final set failed.", JobApp.LastScreen(app.Run("tap 24", "wait 1000")));
         }
 
         [Fact]
