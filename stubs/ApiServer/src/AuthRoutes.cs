@@ -155,10 +155,10 @@ namespace ApiServer
                 });
             });
 
-            // Open invitations of the caller; dismissed ones only on request.
+            // Open invitations of the caller; on request also the answered and dismissed ones.
             web.MapGet("/api/v2/Invitations", (HttpContext context, bool includeDismissed) =>
                 Protected(context, null, user => Results.Json(store.Invitations
-                    .Where(i => IsFor(i, user) && i.InvitationState == 1 && (includeDismissed || !i.Dismissed)).ToList())));
+                    .Where(i => IsFor(i, user) && (includeDismissed || (i.InvitationState == 1 && !i.Dismissed))).ToList())));
 
             web.MapPut("/api/v2/Invitations/action/{userId}", async (HttpContext context, string userId) =>
             {
