@@ -126,6 +126,8 @@ namespace WelmeVel.Core.ViewModels
                 }
 
                 await authService.Logout();
+                // The page is modal: it closes before the login page opens below it.
+                await navigationService.GoBack();
                 await navigationService.NavigateTo("MyEvvodor Login");
             }
             catch (Exception e)

@@ -171,9 +171,29 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         private static List<Page> Shown()
         {
-            var result = new List<Page>();
             var app = Application.Current;
-            var page = app?.NavigationProxy.ModalStack.LastOrDefault() ?? app?.MainPage;
+            return Shown(app?.NavigationProxy.ModalStack.LastOrDefault() ?? app?.MainPage);
+        }
+
+        /// <summary>
+        /// The pages under the open dialogs: a dialog is drawn over its page, which stays on screen
+        /// (it neither disappears nor appears again).
+        /// </summary>
+        private static List<Page> UnderDialogs()
+        {
+            var app = Application.Current;
+            var modals = app?.NavigationProxy.ModalStack.ToList() ?? new List<Page>();
+            int count = modals.Count;
+            while (count > 0 && IsDialogHost(modals[count - 1]))
+                count--;
+            return count == modals.Count ? new List<Page>() : Shown(count > 0 ? modals[count - 1] : app.MainPage);
+        }
+
+        private static bool IsDialogHost(Page page) => !page.GetType().IsPublic && page is ContentPage host && host.Content != null;
+
+        private static List<Page> Shown(Page page)
+        {
+            var result = new List<Page>();
             while (page != null)
             {
                 result.Add(page);
@@ -212,12 +232,13 @@ namespace Xamarin.Forms.Platform.Android
         private static bool PutOnScreen()
         {
             var now = Shown();
-            var leaving = shown.AsEnumerable().Reverse().Except(now).ToList();
-            var appearing = now.Except(shown).ToList();
+            var live = UnderDialogs().Concat(now).ToList();
+            var leaving = shown.AsEnumerable().Reverse().Except(live).ToList();
+            var appearing = live.Except(shown).ToList();
             foreach (var page in leaving)
                 page.SendDisappearing();
             shown.Clear();
-            shown.AddRange(now);
+            shown.AddRange(live);
             foreach (var page in appearing)
                 page.SendAppearing();
             if (now.Count > 0)
@@ -257,7 +278,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (!string.IsNullOrEmpty(page.Title))
                 return page.Title;
-            return !page.GetType().IsPublic && page is ContentPage host && host.Content != null ? host.Content.GetType().Name : page.GetType().Name;
+            return IsDialogHost(page) ? ((ContentPage)page).Content.GetType().Name : page.GetType().Name;
         }
 
         /// <summary>Page.DisplayAlert and DisplayActionSheet open a dialog over the screen, as Android's alert dialog.</summary>
