@@ -1,32 +1,137 @@
+using System.Linq;
 using System.Threading.Tasks;
+using Android.Bluetooth;
+using Vienna.Core.Services;
+using WelmeVel.Core.Services.Interfaces;
+using WelmeVel.Core.ViewModels;
 using Xunit;
+using static WelmeVel.Tests.Jobs.JobApp;
 
 namespace WelmeVel.Tests.Jobs
 {
-    /// <summary>Issue 11: first run, pairing a prosthesis, connection and reconnection.</summary>
+    /// <summary>Issue 11: first run, pairing a prosthesis, connection and reconnection (scripts in tests/jobs).</summary>
     [Collection("Android")]
     public class Issue11Tests
     {
         [Fact]
-        public async Task StartUpShowsEulaOnFreshData()
+        public async Task Job1FreshStartShowsTheEulaAndTheMenuOpensItsPages()
         {
-            using var app = await JobApp.StartAsync();
-            var printed = app.Run("menu");
+            using var app = await StartAsync();
+            var printed = app.RunJob("11-1-start-up.txt");
             Assert.StartsWith("== AcceptEulaPage ==", printed);
-            Assert.Contains("Manage devices", JobApp.LastScreen(printed));
+            Assert.Contains("== Menu ==\n[1] Image: logo.png\n[2] Label: Device\n[3] Button: Manage devices\n[4] Label: General", printed);
+            Assert.StartsWith("== Imprint/Info ==", LastScreen(printed));
         }
 
         [Fact]
-        public async Task SeededEulaSkipsToDevices()
+        public async Task Job2AcceptingTheEulaAndACountryIsStoredAndARestartGoesToTheDevices()
         {
-            using var app = await JobApp.StartAsync(async a =>
+            using var app = await StartAsync();
+            var printed = app.RunJob("11-2-accept-eula.txt");
+            Assert.Contains("[9] Button: Accept (disabled)", printed);
+            Assert.Contains("[3] Item: Germany", printed);
+            Assert.Contains("== MyEvvodorReminderDialog ==", printed);
+            Assert.Contains("Label: myEvvodor", LastScreen(printed));
+            var settings = app.Get<ISettingsService>();
+            Assert.Equal((true, "DE", true), (settings.EulaAccepted, settings.SelectedCountryCode?.ToUpperInvariant(), settings.MyEvvodorFeaturesActive));
+
+            await app.RestartAsync();
+            Assert.StartsWith("== Devices ==", app.Run());
+        }
+
+        [Fact]
+        public async Task Job2AcceptBeforeTheTickAndACountryWithoutMyEvvodor()
+        {
+            using var app = await StartAsync();
+            var printed = app.Run("tap 9", "tap 8", "tap 9", "type 2 japan", "tap 3", "tap 4", "wait 1000", "menu");
+            Assert.Contains("> tap 9\n== AcceptEulaPage ==", printed);
+            Assert.DoesNotContain("myEvvodor", printed);
+            Assert.False(app.Get<ISettingsService>().MyEvvodorFeaturesActive);
+        }
+
+        [Fact]
+        public async Task Job3TheDevicesPageSwitchesBluetoothOnListsThePairedProsthesisAndDeletesItOnlyWhenConfirmed()
+        {
+            using var app = await StartAsync();
+            BluetoothAdapter.DefaultAdapter.Disable();
+            var printed = app.RunJob("11-3-devices.txt");
+            Assert.Contains("[5] Button: Turn Bluetooth on\n> tap 4\n== Devices ==", printed);
+            Assert.Contains("[4] Item: icon U+E946 | MyHand | MyoPlus 1042 | Connected", LastScreen(printed));
+            Assert.True(BluetoothAdapter.DefaultAdapter.IsEnabled);
+
+            var devices = app.Get<DevicesViewModel>();
+            var deviceService = app.Get<IMyonicDeviceService>();
+            async Task<string> Delete(string answer)
             {
-                var settings = a.Get<WelmeVel.Core.Services.Interfaces.ISettingsService>();
-                settings.EulaAccepted = true;
-                await settings.SaveChangesAsync();
-            });
-            var printed = app.Run();
-            Assert.StartsWith("== Devices ==", printed);
+                await OnUi(() => devices.DeleteDeviceCommand.ExecuteAsync(deviceService.StoredDevices.Single()));
+                return app.Run(answer, "wait 500");
+            }
+
+            Assert.Contains("[3] Button: Cancel\n[4] Button: Delete\n> tap 3\n== Devices ==", await Delete("tap 3"));
+            Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync());
+            printed = await Delete("tap 4");
+            Assert.DoesNotContain("Item:", LastScreen(printed));
+            Assert.Empty(await app.Get<IObDeviceDbService>().GetDevicesAsync());
+
+            // paired again, the prosthesis, configured before, goes straight to User Training (job 5)
+            var search = System.Text.RegularExpressions.Regex.Match(LastScreen(printed), @"\[(\d+)\] Button: Search for device").Groups[1].Value;
+            printed = app.Run("tap " + search, "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 2000", "tap 2", "wait 500");
+            Assert.StartsWith("== Menü ==", LastScreen(printed));
+            Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync());
+        }
+
+        [Fact]
+        public async Task Job4TheScanShowsTheProsthesisAndChoosingItOpensThePinPage()
+        {
+            using var app = await StartAsync();
+            var printed = app.RunJob("11-4-scan.txt");
+            Assert.Contains("[6] Item: icon U+E98D | MyoPlus 1042", printed);
+            Assert.StartsWith("== EnterPinCodePage ==", LastScreen(printed));
+        }
+
+        [Fact]
+        public async Task Job5TheRightPinPairsAndStoresTheDeviceAfterAnEmptyAndAWrongPin()
+        {
+            using var app = await StartAsync();
+            var printed = app.RunJob("11-5-pair-with-pin.txt");
+            Assert.Contains("[6] Button: Connect to table-top prosthesis (disabled)\n> type 5 1111", printed);
+            Assert.Contains("[7] Label: The PIN is not valid.", printed);
+            Assert.StartsWith("== ProsthesisConfigurationPage ==", LastScreen(printed));
+            var device = app.Get<IMyonicDeviceService>();
+            Assert.Equal((app.Address, true, true), (device.SelectedDevice.BluetoothAddress, device.SelectedDevice.Token != null, device.AppIsOnlineAndDriverIsInitialized));
+        }
+
+        [Fact]
+        public async Task Job6ConfigurationIsWrittenToTheProsthesisAndJob8ARestartConnectsByItself()
+        {
+            using var app = await StartAsync();
+            var printed = app.RunJob("11-6-configure.txt");
+            Assert.Contains("== InfoDialog ==", printed);
+            Assert.StartsWith("== Menü ==", LastScreen(printed));
+            Assert.Contains("MyHand", System.Text.Encoding.ASCII.GetString(app.Prosthesis.State.Memory));
+
+            await app.RestartAsync();
+            printed = app.RunJob("11-8-restart.txt");
+            Assert.StartsWith("== Menü ==", LastScreen(printed));
+            Assert.True(app.Get<IMyonicDeviceService>().AppIsOnlineAndDriverIsInitialized);
+        }
+
+        [Fact]
+        public async Task Job7ALostConnectionShowsTheReconnectionPageAndTheTokenReconnects()
+        {
+            using var app = await StartAsync();
+            app.RunJob("11-6-configure.txt");
+            var device = app.Get<IMyonicDeviceService>();
+            app.Prosthesis.Answering = false;
+            var printed = app.RunJob("11-7-reconnect.txt");
+            Assert.StartsWith("== Reconnection ==", LastScreen(printed));
+            Assert.False(device.AppIsOnlineAndDriverIsInitialized);
+
+            app.Prosthesis.Answering = true;
+            printed = app.Run("wait 4000", "wait 4000");
+            Assert.StartsWith("== Menü ==", LastScreen(printed));
+            Assert.DoesNotContain("PIN", printed);
+            Assert.True(device.AppIsOnlineAndDriverIsInitialized);
         }
     }
 }
