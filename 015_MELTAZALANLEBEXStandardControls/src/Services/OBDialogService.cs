@@ -132,8 +132,9 @@ namespace MELTAZA.LANLEBEX.StandardControls.Services
     }
 
     /// <summary>
-    /// The modal page that holds an open dialog. The back button does not close it; where the
-    /// dialog may be cancelled, it answers Cancel.
+    /// The modal page that holds an open dialog. It is drawn over the page underneath, which stays
+    /// on screen (no disappearing, and no appearing when the dialog closes), as the phone's dialogs
+    /// are. The back button does not close it; where the dialog may be cancelled, it answers Cancel.
     /// </summary>
     internal class DialogPage : ContentPage
     {

@@ -72,6 +72,11 @@ namespace WelmeVel.Tests.Jobs
 
             Assert.Contains("[8] Button: Continue recording", printed);
             Assert.Contains("[6] Label: Hand open", printed);
+            // "Continue recording" in the cancel dialog returns to the running recording, not to Idle.
+            var resumed = printed.Substring(printed.LastIndexOf("> tap 3"));
+            Assert.Contains("[3] Button: Continue recording", printed);
+            Assert.Contains("== User Calibration ==", resumed);
+            Assert.Contains("[8] Button: Pause recording", resumed);
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Calibration ==", screen);
             Assert.Contains("Remaining recordings: 13", screen);
