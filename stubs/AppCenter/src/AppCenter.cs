@@ -8,13 +8,7 @@ namespace Microsoft.AppCenter
 {
     public enum LogLevel
     {
-        Verbose,
-        Debug,
-        Info,
-        Warn,
-        Error,
-        Assert,
-        None
+        Info
     }
 
     public class CustomProperties
@@ -30,7 +24,7 @@ namespace Microsoft.AppCenter
 
     public static class AppCenter
     {
-        public static LogLevel LogLevel { get; set; } = LogLevel.Assert;
+        public static LogLevel LogLevel { get; set; }
 
         // The secrets are not recorded; only which services were started.
         public static void Start(string appSecret, params Type[] services)

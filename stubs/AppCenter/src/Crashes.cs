@@ -6,8 +6,6 @@ namespace Microsoft.AppCenter.Crashes
 {
     public enum UserConfirmation
     {
-        DontSend,
-        Send,
         AlwaysSend
     }
 

@@ -7,15 +7,11 @@ namespace AsyncAwaitBestPractices.MVVM
 {
     public interface IAsyncCommand : ICommand
     {
-        Task ExecuteAsync();
-
         void RaiseCanExecuteChanged();
     }
 
     public interface IAsyncCommand<in T> : ICommand
     {
-        Task ExecuteAsync(T parameter);
-
         void RaiseCanExecuteChanged();
     }
 
@@ -53,8 +49,6 @@ namespace AsyncAwaitBestPractices.MVVM
             this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
         }
 
-        public Task ExecuteAsync() => execute();
-
         public override void Execute(object parameter) => Run(execute());
     }
 
@@ -67,8 +61,6 @@ namespace AsyncAwaitBestPractices.MVVM
         {
             this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
         }
-
-        public Task ExecuteAsync(T parameter) => execute(parameter);
 
         public override void Execute(object parameter)
         {

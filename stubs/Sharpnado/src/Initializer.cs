@@ -3,11 +3,8 @@ namespace Sharpnado.Shades
 {
     public static class Initializer
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Initialize(bool loggerEnable, bool debugLogEnable = false)
         {
-            IsInitialized = true;
         }
     }
 }

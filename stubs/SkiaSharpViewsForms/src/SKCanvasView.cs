@@ -19,12 +19,8 @@ namespace SkiaSharp.Views.Forms
 
     public class SKCanvasView : View
     {
-        public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
-
         /// <summary>The size of the surface in pixels; empty until the view has a size.</summary>
         public SKSize CanvasSize { get; private set; }
-
-        public bool IgnorePixelScaling { get; set; }
 
         public void InvalidateSurface()
         {
@@ -45,7 +41,6 @@ namespace SkiaSharp.Views.Forms
 
         protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e)
         {
-            PaintSurface?.Invoke(this, e);
         }
 
         protected override void OnSizeAllocated(double width, double height)

@@ -9,9 +9,8 @@ namespace Android.App
 {
     public class ContextThemeWrapper : ContextWrapper
     {
-        public int ThemeResId { get; private set; }
-
-        public virtual void SetTheme(int resid) { ThemeResId = resid; }
+        /// <summary>Nothing is drawn, so the theme is not kept.</summary>
+        public virtual void SetTheme(int resid) { }
     }
 
     public class Activity : ContextThemeWrapper

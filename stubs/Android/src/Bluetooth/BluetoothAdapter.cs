@@ -28,9 +28,7 @@ namespace Android.Bluetooth
 
     public enum BluetoothDeviceType
     {
-        Unknown = 0,
         Classic = 1,
-        Le = 2,
         Dual = 3,
     }
 
@@ -53,12 +51,9 @@ namespace Android.Bluetooth
 
         public State State { get; private set; } = State.On;
         public bool IsEnabled => State == State.On;
-        public bool IsDiscovering => discovery != null;
 
         public ICollection<BluetoothDevice> BondedDevices =>
             IsEnabled ? BluetoothRadio.Known.Where(d => d.BondState == Bond.Bonded).ToList() : new List<BluetoothDevice>();
-
-        public BluetoothDevice GetRemoteDevice(string address) => BluetoothRadio.Get(address);
 
         public bool Enable()
         {

@@ -63,7 +63,6 @@ namespace Android.Bluetooth
         }
 
         public BluetoothDevice RemoteDevice { get; }
-        public bool IsConnected => link != null && !link.IsClosed;
         public Stream InputStream => link?.AppInput;
         public Stream OutputStream => link?.AppOutput;
 
@@ -129,17 +128,6 @@ namespace Android.Bluetooth
         internal static System.Collections.Generic.List<BluetoothDevice> Known { get { lock (sync) return new System.Collections.Generic.List<BluetoothDevice>(known); } }
         internal static System.Collections.Generic.List<BluetoothDevice> InRange() { lock (sync) return new System.Collections.Generic.List<BluetoothDevice>(inRange.Keys); }
         internal static bool IsInRange(BluetoothDevice device) { lock (sync) return inRange.ContainsKey(device); }
-
-        internal static BluetoothDevice Get(string address)
-        {
-            lock (sync)
-            {
-                var device = known.Find(d => d.Address == address);
-                if (device == null)
-                    known.Add(device = new BluetoothDevice(address, null, BluetoothDeviceType.Unknown));
-                return device;
-            }
-        }
 
         internal static RfcommLink Open(BluetoothDevice device)
         {

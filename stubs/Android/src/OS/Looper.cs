@@ -24,7 +24,6 @@ namespace Android.OS
         internal SynchronizationContext SynchronizationContext { get; }
 
         public static Looper MyLooper() => current;
-        public static MessageQueue MyQueue() => current?.Queue;
 
         public static void Prepare()
         {
@@ -59,21 +58,11 @@ namespace Android.OS
 
     public sealed class MessageQueue : Java.Lang.Object
     {
-        public interface IIdleHandler
-        {
-            /// <summary>Called when the queue has no due message; false removes the handler.</summary>
-            bool QueueIdle();
-        }
-
         private readonly object sync = new object();
         private readonly List<(long when, long seq, Action action)> messages = new List<(long, long, Action)>();
-        private readonly List<IIdleHandler> idleHandlers = new List<IIdleHandler>();
         private readonly Stopwatch clock = Stopwatch.StartNew();
         private long seq;
         private bool quitting;
-
-        public void AddIdleHandler(IIdleHandler handler) { lock (sync) idleHandlers.Add(handler); }
-        public void RemoveIdleHandler(IIdleHandler handler) { lock (sync) idleHandlers.Remove(handler); }
 
         public bool IsIdle
         {
@@ -92,11 +81,6 @@ namespace Android.OS
             }
         }
 
-        internal void Remove(Action action)
-        {
-            lock (sync) messages.RemoveAll(m => m.action == action);
-        }
-
         internal void Quit()
         {
             lock (sync) { quitting = true; Monitor.PulseAll(sync); }
@@ -104,11 +88,9 @@ namespace Android.OS
 
         internal Action Next()
         {
-            bool idleRun = false;
-            while (true)
+            lock (sync)
             {
-                IIdleHandler[] idle = null;
-                lock (sync)
+                while (true)
                 {
                     if (quitting) return null;
                     long now = clock.ElapsedMilliseconds;
@@ -118,20 +100,9 @@ namespace Android.OS
                         messages.RemoveAt(0);
                         return action;
                     }
-                    if (idleRun || idleHandlers.Count == 0)
-                    {
-                        // Wait for the next delayed message or a new one.
-                        Monitor.Wait(sync, messages.Count > 0 ? (int)Math.Max(1, messages[0].when - now) : Timeout.Infinite);
-                        idleRun = false;
-                        continue;
-                    }
-                    idle = idleHandlers.ToArray();
+                    // Wait for the next delayed message or a new one.
+                    Monitor.Wait(sync, messages.Count > 0 ? (int)Math.Max(1, messages[0].when - now) : Timeout.Infinite);
                 }
-                // Idle handlers run outside the lock, once each time the queue runs dry.
-                foreach (var h in idle)
-                    if (!h.QueueIdle())
-                        RemoveIdleHandler(h);
-                idleRun = true;
             }
         }
     }
@@ -142,8 +113,6 @@ namespace Android.OS
 
         public Handler(Looper looper) { this.looper = looper; }
 
-        public Looper Looper => looper;
-
         public bool Post(Action action) => PostDelayed(action, 0);
 
         public bool PostDelayed(Action action, long delayMillis)
@@ -151,8 +120,6 @@ namespace Android.OS
             looper.Queue.Enqueue(action, delayMillis);
             return true;
         }
-
-        public void RemoveCallbacks(Action action) => looper.Queue.Remove(action);
     }
 
     internal sealed class LooperSynchronizationContext : SynchronizationContext

@@ -26,9 +26,8 @@ namespace Android.Views
         public View(Context context) { Context = context; }
 
         public Context Context { get; }
-        public int BackgroundResource { get; private set; }
-
-        public void SetBackgroundResource(int resid) => BackgroundResource = resid;
+        /// <summary>Nothing is drawn, so the background is not kept.</summary>
+        public void SetBackgroundResource(int resid) { }
     }
 
     public class ViewGroup : View

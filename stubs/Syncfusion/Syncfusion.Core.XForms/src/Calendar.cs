@@ -4,9 +4,9 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfCalendar.XForms
 {
-    public enum ViewMode { MonthView, YearView }
+    public enum ViewMode { MonthView }
 
-    public enum SelectionMode { SingleSelection, MultiSelection, RangeSelection }
+    public enum SelectionMode { RangeSelection }
 
     public class SelectionRange
     {

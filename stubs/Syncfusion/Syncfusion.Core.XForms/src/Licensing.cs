@@ -3,12 +3,9 @@ namespace Syncfusion.Licensing
 {
     public static class SyncfusionLicenseProvider
     {
-        public static bool IsRegistered { get; private set; }
-
         public static void RegisterLicense(string licenseKey)
         {
             // Every key is refused; the controls stay unlicensed.
-            IsRegistered = false;
             System.Diagnostics.Debug.WriteLine("Syncfusion licence key refused");
         }
     }

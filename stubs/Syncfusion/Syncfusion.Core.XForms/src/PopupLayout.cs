@@ -44,18 +44,14 @@ namespace Syncfusion.XForms.PopupLayout
 
     public class PopupView : BindableObject
     {
-        public string HeaderTitle { get; set; }
-        public bool ShowHeader { get; set; } = true;
-        public bool ShowFooter { get; set; } = true;
         public DataTemplate ContentTemplate { get; set; }
         public DataTemplate FooterTemplate { get; set; }
 
         internal View Build()
         {
             var layout = new StackLayout { BackgroundColor = Color.White };
-            if (ShowHeader && !string.IsNullOrEmpty(HeaderTitle)) layout.Children.Add(new Label { Text = HeaderTitle });
             if (ContentTemplate?.CreateContent() is View content) layout.Children.Add(content);
-            if (ShowFooter && FooterTemplate?.CreateContent() is View footer) layout.Children.Add(footer);
+            if (FooterTemplate?.CreateContent() is View footer) layout.Children.Add(footer);
             return layout;
         }
     }

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfRotator.XForms
 {
-    public enum DotPlacement { Default, OutSide, None }
+    public enum DotPlacement { OutSide }
 
     public class SfRotator : ContentView
     {

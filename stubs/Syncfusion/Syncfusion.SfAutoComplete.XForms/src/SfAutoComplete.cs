@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.SfAutoComplete.XForms: an entry; typing at least MinimumPrefixCharacters
-// lists up to MaximumSuggestion matching names of DataSource below it, and tapping one takes it.
+// lists up to MaximumSuggestion names of DataSource starting with it below it, and tapping one takes it.
 using System;
 using System.Collections;
 using System.Linq;
@@ -7,11 +7,11 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfAutoComplete.XForms
 {
-    public enum TextHighlightMode { None, FirstOccurrence, MultipleOccurrence }
+    public enum TextHighlightMode { MultipleOccurrence }
 
-    public enum SuggestionMode { StartsWith, Contains }
+    public enum SuggestionMode { StartsWith }
 
-    public enum AutoCompleteMode { Suggest, Append, SuggestAppend }
+    public enum AutoCompleteMode { Suggest }
 
     public class SfAutoComplete : ContentView
     {
@@ -50,9 +50,7 @@ namespace Syncfusion.SfAutoComplete.XForms
             if (text.Length < MinimumPrefixCharacters || DataSource == null) return;
             var names = DataSource.Cast<object>()
                 .Select(item => string.IsNullOrEmpty(DisplayMemberPath) ? item?.ToString() : item?.GetType().GetProperty(DisplayMemberPath)?.GetValue(item)?.ToString())
-                .Where(name => name != null && name != text && (SuggestionMode == SuggestionMode.StartsWith
-                    ? name.StartsWith(text, StringComparison.OrdinalIgnoreCase)
-                    : name.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0))
+                .Where(name => name != null && name != text && name.StartsWith(text, StringComparison.OrdinalIgnoreCase))
                 .Take(MaximumSuggestion);
             foreach (var name in names)
             {

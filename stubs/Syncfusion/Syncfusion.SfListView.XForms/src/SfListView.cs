@@ -5,7 +5,7 @@ using Xamarin.Forms;
 
 namespace Syncfusion.ListView.XForms
 {
-    public enum AutoFitMode { None, Height, DynamicHeight }
+    public enum AutoFitMode { Height }
 
     public class ItemSelectionChangedEventArgs : EventArgs
     {

@@ -5,13 +5,13 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfRangeSlider.XForms
 {
-    public enum Orientation { Horizontal, Vertical }
+    public enum Orientation { Horizontal }
 
-    public enum TickPlacement { BottomRight, TopLeft, Inline, Outside, None }
+    public enum TickPlacement { Inline }
 
-    public enum ValuePlacement { BottomRight, TopLeft }
+    public enum ValuePlacement { BottomRight }
 
-    public enum ToolTipPlacement { BottomRight, TopLeft, None }
+    public enum ToolTipPlacement { TopLeft }
 
     public class DragThumbEventArgs : EventArgs
     {
@@ -41,7 +41,6 @@ namespace Syncfusion.SfRangeSlider.XForms
         public double TickFrequency { get; set; }
         public bool ShowRange { get; set; }
         public bool ShowValueLabel { get; set; }
-        public bool SnapsTo { get; set; }
         public Orientation Orientation { get; set; }
         public TickPlacement TickPlacement { get; set; }
         public ValuePlacement ValuePlacement { get; set; }
