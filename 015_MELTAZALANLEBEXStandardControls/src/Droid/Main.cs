@@ -1,7 +1,8 @@
 namespace MELTAZA.LANLEBEX.StandardControls.Droid
 {
     /// <summary>
-    /// Called by the Android head after Forms.Init, so the library is loaded before its XAML types are used.
+    /// Android side of the StandardControls library, called by the Android head after Forms.Init. Its
+    /// controls are plain Xamarin.Forms views with no Android renderers, so there is nothing to register.
     /// </summary>
     public static class Main
     {
