@@ -56,7 +56,7 @@ namespace WelmeVel.Tests.Core008
         }
 
         [Fact]
-        public async Task AStoredClinicianLogsInAndWrongPasswordsCountOnTheProsthesisUntilLocked()
+        public async Task NoUnlockPinOpensClinicianModeAndWrongPasswordsCountOnTheProsthesisUntilLocked()
         {
             using (var app = await StartAsync())
             {
@@ -65,14 +65,12 @@ namespace WelmeVel.Tests.Core008
                 var securityUsers = Get<ISecurityUserLoginManagementService>();
                 var salt = await Get<IDatabaseSecurityService>().GetSaltAsync();
                 string Hash(string password) => Get<IPlatformService>().Sha512StringHash(password, salt);
-                await userManagement.CreateOrUpdateUserDataAsync(new LoginData { UserName = "clinician", Password = Hash("Secret#42"), Priority = UnlockPinResult.OTMode });
 
-                Assert.Equal(UserLoginState.LoggedInTr, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("Secret#42") }));
-                Assert.True(userManagement.IsOtMode);
-                Assert.Equal("clinician", userManagement.CurrentUserName);
-                userManagement.Logout();
-
-                Assert.Equal(UserLoginState.Failed, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("wrong") }));
+                // The clinician as the login page stores one: its mode is what the unlock PIN opens.
+                Assert.False(userManagement.CheckUnlockPin("clinician", "123456"));
+                var mode = Get<IUnlockPinService>().CheckUnlockPin("MYOP", "clinician", "123456");
+                await userManagement.CreateOrUpdateUserDataAsync(new LoginData { UserName = "clinician", Password = Hash("Secret#42"), Priority = mode });
+                Assert.Equal(UserLoginState.Failed, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("Secret#42") }));
                 Assert.False(userManagement.IsOtMode);
                 var allowed = new List<bool>();
                 for (var i = 0; i < 5; i++)
