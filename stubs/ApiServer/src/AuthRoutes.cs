@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using OBApiClients.ConsentService.Dtos;
 
 namespace ApiServer
 {
@@ -16,15 +17,8 @@ namespace ApiServer
             public Guid AgreementDocumentVersionId { get; set; }
         }
 
-        private class RegisterBody
+        private class RegisterBody : User
         {
-            public string Email { get; set; }
-            public string Password { get; set; }
-            public string FirstName { get; set; }
-            public string LastName { get; set; }
-            public string Language { get; set; }
-            public string Country { get; set; }
-            public string ClientName { get; set; }
             public List<AcceptedDocument> AcceptedAgreementDocuments { get; set; }
         }
 
@@ -92,11 +86,8 @@ namespace ApiServer
                     if (body.Password == null || body.Password.Length < 6)
                         return Errors("Passwords must be at least 6 characters.");
 
-                    var user = new User
-                    {
-                        Id = Guid.NewGuid(), Email = body.Email, Password = body.Password, FirstName = body.FirstName, LastName = body.LastName,
-                        Language = body.Language, Country = body.Country, ClientName = body.ClientName,
-                    };
+                    User user = body;
+                    user.Id = Guid.NewGuid();
                     store.Users[user.Id] = user;
 
                     foreach (var accepted in body.AcceptedAgreementDocuments ?? new List<AcceptedDocument>())
@@ -105,7 +96,7 @@ namespace ApiServer
                             .FirstOrDefault(v => v.Id == accepted.AgreementDocumentVersionId)?.Contents
                             .FirstOrDefault(c => c.Value.Id == accepted.AgreementDocumentContentId).Key;
                         if (language == null) continue;
-                        store.Agreements.Add(new Agreement
+                        store.Agreements.Add(new AgreementDto
                         {
                             AgreementDocumentId = accepted.AgreementDocumentId, UserId = user.Id, AgreementDocumentContentId = accepted.AgreementDocumentContentId,
                             AgreementDocumentVersionId = accepted.AgreementDocumentVersionId, AgreementDocumentContentLanguage = language,

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Net;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using OBApiClients.ConsentService.Dtos;
+using OBApiClients.ConsentService.Enums;
 
 namespace ApiServer
 {
@@ -43,7 +45,7 @@ namespace ApiServer
 
             web.MapPut("/api/v1/users/{userId}/agreements", async (HttpContext context, string userId) =>
             {
-                var agreement = await context.Request.ReadFromJsonAsync<Agreement>();
+                var agreement = await context.Request.ReadFromJsonAsync<AgreementDto>();
                 return Protected(context, userId, user =>
                 {
                     if (agreement.UserId != user.Id) return Results.StatusCode(StatusCodes.Status403Forbidden);
@@ -65,7 +67,7 @@ namespace ApiServer
                     .Select(id =>
                     {
                         var current = store.Documents[id].Versions[^1].Id;
-                        var active = store.Agreements.FirstOrDefault(a => a.UserId == user.Id && a.AgreementDocumentId == id && a.PartnerExternalId == null && a.Status == 0);
+                        var active = store.Agreements.FirstOrDefault(a => a.UserId == user.Id && a.AgreementDocumentId == id && a.PartnerExternalId == null && a.Status == AgreementStatus.Active);
                         return active?.AgreementDocumentVersionId == current && !includeAccepted ? null : Content(id, "current", language, active != null && active.AgreementDocumentVersionId != current);
                     })
                     .Where(c => c != null).ToList())));
@@ -75,37 +77,20 @@ namespace ApiServer
         /// The content of a document version ("current" for the newest) in the language, or in
         /// English when the language has none; null if unknown.
         /// </summary>
-        private ContentDto Content(string documentId, string version, string language, bool isUpdate)
+        private AgreementDocumentContentDto Content(string documentId, string version, string language, bool isUpdate)
         {
             if (!store.Documents.TryGetValue(documentId, out var document)) return null;
             var documentVersion = version == "current" ? document.Versions[^1] : document.Versions.FirstOrDefault(v => v.Id.ToString() == version);
             if (documentVersion == null) return null;
             if (language == null || !documentVersion.Contents.ContainsKey(language)) language = "en";
             var content = documentVersion.Contents[language];
-            return new ContentDto
+            return new AgreementDocumentContentDto
             {
                 Id = content.Id, AgreementDocumentId = document.Id, AgreementDocumentVersionId = documentVersion.Id, Language = language,
                 PrivacyNoticeDocumentId = document.PrivacyNoticeDocumentId, PrivacyNotice = content.PrivacyNotice, UpdateInformationText = content.UpdateInformationText,
                 AgreementContextText = content.AgreementContextText, Title = content.Title, ShortText = content.ShortText, RevokeWarningText = content.RevokeWarningText,
                 IsUpdate = isUpdate, Countries = document.Countries,
             };
-        }
-
-        private class ContentDto
-        {
-            public Guid Id { get; set; }
-            public string AgreementDocumentId { get; set; }
-            public Guid AgreementDocumentVersionId { get; set; }
-            public string Language { get; set; }
-            public string PrivacyNoticeDocumentId { get; set; }
-            public string PrivacyNotice { get; set; }
-            public string UpdateInformationText { get; set; }
-            public string AgreementContextText { get; set; }
-            public string Title { get; set; }
-            public string ShortText { get; set; }
-            public string RevokeWarningText { get; set; }
-            public bool IsUpdate { get; set; }
-            public System.Collections.Generic.List<string> Countries { get; set; }
         }
     }
 }

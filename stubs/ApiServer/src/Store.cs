@@ -2,6 +2,7 @@
 // agreement documents and agreements, held in memory for the life of the server.
 using System;
 using System.Collections.Generic;
+using OBApiClients.ConsentService.Dtos;
 
 namespace ApiServer
 {
@@ -93,20 +94,6 @@ namespace ApiServer
         public List<DocumentVersion> Versions { get; } = new List<DocumentVersion>();
     }
 
-    /// <summary>Status 0 active, 1 declined, 2 revoked; PartnerType 1 organisation.</summary>
-    public class Agreement
-    {
-        public string AgreementDocumentId { get; set; }
-        public Guid UserId { get; set; }
-        public Guid AgreementDocumentContentId { get; set; }
-        public Guid AgreementDocumentVersionId { get; set; }
-        public string AgreementDocumentContentLanguage { get; set; }
-        public int Status { get; set; }
-        public string PartnerExternalId { get; set; }
-        public string PartnerName { get; set; }
-        public int PartnerType { get; set; }
-    }
-
     public class Store
     {
         public readonly Dictionary<Guid, User> Users = new Dictionary<Guid, User>();
@@ -118,7 +105,7 @@ namespace ApiServer
         public readonly List<Invitation> Invitations = new List<Invitation>();
         public readonly List<DeviceUpload> Uploads = new List<DeviceUpload>();
         public readonly Dictionary<string, AgreementDocument> Documents = new Dictionary<string, AgreementDocument>();
-        public readonly List<Agreement> Agreements = new List<Agreement>();
+        public readonly List<AgreementDto> Agreements = new List<AgreementDto>();
         /// <summary>Reminder files by "type/file-lang.html".</summary>
         public readonly Dictionary<string, string> Files = new Dictionary<string, string>();
 
