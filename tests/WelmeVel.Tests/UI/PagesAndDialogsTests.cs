@@ -11,7 +11,7 @@ using MELTAZA.LANLEBEX.StandardControls.Services;
 using Vienna.Core.Services;
 using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Core.ViewModels;
-using WelmeVel.Tests.Jobs;
+using WelmeVel.Tests.Core008;
 using Xamarin.Forms;
 using Xunit;
 
@@ -25,14 +25,13 @@ namespace WelmeVel.Tests.UI
     [Collection("Android")]
     public class PagesAndDialogsTests
     {
-        private const string Pin = "4711";
         private static readonly Regex UntranslatedKey = new Regex(@"^\[\w[\w ]*\]$");
 
         [Fact]
         public async Task EveryPageAndDialogIsBuiltWithItsViewModelAndShowsTranslatedTexts()
         {
-            using var app = await JobApp.StartAsync(name: "MyoPlus_SIM0077", pin: Pin);
-            await PairProsthesis(app.Address);
+            using var app = await CoreApp.StartAsync();
+            await app.ConnectProsthesisAsync();
 
             var translation = SimpleIoc.Default.GetInstance<ITranslationService>();
             var device = SimpleIoc.Default.GetInstance<IMyonicDeviceService>().SelectedDevice;
@@ -118,22 +117,5 @@ namespace WelmeVel.Tests.UI
         private static Task<T> OnUi<T>(Func<T> func) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(func);
 
         private static Task OnUi(Action action) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(action);
-
-        /// <summary>As the pairing wizard does: scan, then connect the found prosthesis with its PIN.</summary>
-        private static async Task PairProsthesis(string address)
-        {
-            var deviceService = SimpleIoc.Default.GetInstance<IMyonicDeviceService>();
-            await OnUi(() => deviceService.StartDeviceScan());
-            Vienna.Core.Model.ObDevice found = null;
-            for (var i = 0; i < 200 && found == null; i++)
-            {
-                await Task.Delay(50);
-                found = await OnUi(() => deviceService.ScannedDevices.FirstOrDefault(d => d.BluetoothAddress == address));
-            }
-
-            Assert.NotNull(found);
-            var result = await (await OnUi(() => deviceService.ConnectToDeviceAsync(found, Pin))).WaitAsync(TimeSpan.FromSeconds(30));
-            Assert.Equal(DeviceService.ConnectToDeviceResult.Success, result);
-        }
     }
 }
