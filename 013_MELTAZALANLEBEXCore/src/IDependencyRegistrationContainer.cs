@@ -1,5 +1,3 @@
-using System;
-
 namespace MELTAZA.LANLEBEX.Core
 {
     /// <summary>
@@ -8,10 +6,6 @@ namespace MELTAZA.LANLEBEX.Core
     public interface IDependencyRegistrationContainer
     {
         void Register<TInterface, TClass>() where TInterface : class where TClass : class, TInterface;
-
-        void Register<TClass>() where TClass : class;
-
-        void Register<TClass>(Func<TClass> factory) where TClass : class;
 
         bool IsRegistered<TInterface>();
 

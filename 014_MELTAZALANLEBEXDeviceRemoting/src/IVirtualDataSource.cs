@@ -28,8 +28,6 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting
 
         string Name { get; set; }
 
-        object Parameter { get; set; }
-
         DataSourceStatus Status { get; }
 
         void SendBytes(byte[] bytes, uint uiSize);

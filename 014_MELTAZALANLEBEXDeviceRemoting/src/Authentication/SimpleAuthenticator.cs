@@ -37,7 +37,8 @@ namespace MELTAZA.LANLEBEX.DeviceRemoting.Authentication
 
         public byte[] Token { get; set; }
 
-        public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(5);
+        // How long a request waits for its reply.
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
 
         public async Task<AuthenticationResult> AuthenticateAsync(string pinCode, CancellationToken cancellationToken = default)
         {

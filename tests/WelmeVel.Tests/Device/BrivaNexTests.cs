@@ -127,7 +127,6 @@ namespace WelmeVel.Tests.DeviceDriver
             public event BytesReceivedEventHandler BytesReceived;
             public event StatusChangedEventHandler StatusChanged;
             public string Name { get; set; }
-            public object Parameter { get; set; }
             public DataSourceStatus Status { get; private set; }
 
             public void SendBytes(byte[] bytes, uint uiSize)

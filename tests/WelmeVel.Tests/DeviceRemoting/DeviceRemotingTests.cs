@@ -59,7 +59,6 @@ namespace WelmeVel.Tests.DeviceRemoting
             public event BytesReceivedEventHandler BytesReceived;
             public event StatusChangedEventHandler StatusChanged;
             public string Name { get; set; }
-            public object Parameter { get; set; }
             public DataSourceStatus Status => DataSourceStatus.Connected;
 
             public void SendBytes(byte[] bytes, uint uiSize)

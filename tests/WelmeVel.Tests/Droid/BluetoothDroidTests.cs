@@ -99,8 +99,6 @@ namespace WelmeVel.Tests.Droid
             private readonly Dictionary<Type, Func<object>> factories = new Dictionary<Type, Func<object>> { [typeof(ITrace)] = () => new OBTrace_Droid() };
 
             public void Register<TInterface, TClass>() where TInterface : class where TClass : class, TInterface => factories[typeof(TInterface)] = Activator.CreateInstance<TClass>;
-            public void Register<TClass>() where TClass : class => factories[typeof(TClass)] = Activator.CreateInstance<TClass>;
-            public void Register<TClass>(Func<TClass> factory) where TClass : class => factories[typeof(TClass)] = factory;
             public bool IsRegistered<TInterface>() => factories.ContainsKey(typeof(TInterface));
             public TInterface Resolve<TInterface>() where TInterface : class => (TInterface)factories[typeof(TInterface)]();
         }
