@@ -5,6 +5,7 @@ using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using OBApiClients.ConsentService.Dtos;
+using WelmeVel.Api.AuthModels;
 
 namespace ApiServer
 {
@@ -34,7 +35,7 @@ namespace ApiServer
         {
             public string RecipientEmail { get; set; }
             public string Text { get; set; }
-            public int InvitationType { get; set; } = 2;
+            public InvitationType InvitationType { get; set; } = InvitationType.OrganisationPatient;
         }
 
         private void MapAuth(WebApplication web)
@@ -149,16 +150,16 @@ namespace ApiServer
             // Open invitations of the caller; dismissed ones only on request.
             web.MapGet("/api/v2/Invitations", (HttpContext context, bool includeDismissed) =>
                 Protected(context, null, user => Results.Json(store.Invitations
-                    .Where(i => IsFor(i, user) && i.InvitationState == 1 && (includeDismissed || !i.Dismissed)).ToList())));
+                    .Where(i => IsFor(i, user) && i.InvitationState == InvitationState.Pending && (includeDismissed || !i.Dismissed)).ToList())));
 
             web.MapPut("/api/v2/Invitations/action/{userId}", async (HttpContext context, string userId) =>
             {
-                var body = await context.Request.ReadFromJsonAsync<Invitation>();
+                var body = await context.Request.ReadFromJsonAsync<InvitationDto>();
                 return Protected(context, userId, user =>
                 {
                     var invitation = store.Invitations.FirstOrDefault(i => i.Id == body.Id && IsFor(i, user));
                     if (invitation == null) return Results.NotFound();
-                    if (body.InvitationState == 2 && invitation.OrganisationId != null)
+                    if (body.InvitationState == InvitationState.Accepted && invitation.OrganisationId != null)
                         store.Connections.Add((invitation.OrganisationId.Value, user.Id, invitation.InvitationType));
                     invitation.InvitationState = body.InvitationState;
                     invitation.Dismissed = body.Dismissed;
@@ -169,15 +170,15 @@ namespace ApiServer
 
             web.MapGet("/api/v2/Organisations", (HttpContext context, int connectionType) =>
                 Protected(context, null, user => Results.Json(store.Connections
-                    .Where(c => c.Item2 == user.Id && c.Item3 == connectionType).Select(c => store.Organisations[c.Item1]).ToList())));
+                    .Where(c => c.Item2 == user.Id && (int)c.Item3 == connectionType).Select(c => store.Organisations[c.Item1]).ToList())));
 
             web.MapDelete("/api/v2/Organisations/{id}/patients/{patientId}", (HttpContext context, Guid id, string patientId) =>
-                Protected(context, patientId, user => store.Connections.Remove((id, user.Id, 2)) ? Results.Ok() : Results.NotFound()));
+                Protected(context, patientId, user => store.Connections.Remove((id, user.Id, InvitationType.OrganisationPatient)) ? Results.Ok() : Results.NotFound()));
 
             // Admin routes: what the organisations' own client does on the real backend.
             web.MapPost("/admin/organisations", async (HttpContext context) =>
             {
-                var organisation = await context.Request.ReadFromJsonAsync<Organisation>();
+                var organisation = await context.Request.ReadFromJsonAsync<OrganisationDto>();
                 lock (store)
                 {
                     organisation.Id = Guid.NewGuid();
@@ -193,11 +194,11 @@ namespace ApiServer
                 {
                     if (!store.Organisations.TryGetValue(id, out var organisation)) return Results.NotFound();
                     var recipient = store.FindUser(body.RecipientEmail);
-                    var invitation = new Invitation
+                    var invitation = new InvitationDto
                     {
                         Id = Guid.NewGuid(), RecipientUserId = recipient?.Id.ToString(), RecipientEmail = body.RecipientEmail,
                         RecipientName = recipient == null ? null : recipient.FirstName + " " + recipient.LastName,
-                        InvitationType = body.InvitationType, InvitationState = 1, Text = body.Text, OrganisationId = id,
+                        InvitationType = body.InvitationType, InvitationState = InvitationState.Pending, Text = body.Text, OrganisationId = id,
                         Organisation = organisation, Created = DateTime.UtcNow, CreatedByName = organisation.OwnerName, CanBeDismissed = true,
                     };
                     store.Invitations.Add(invitation);
@@ -207,7 +208,7 @@ namespace ApiServer
         }
 
         /// <summary>An invitation goes to a user by id, or by email before the user had an account.</summary>
-        private static bool IsFor(Invitation invitation, User user)
+        private static bool IsFor(InvitationDto invitation, User user)
         {
             return invitation.RecipientUserId == user.Id.ToString()
                 || (invitation.RecipientUserId == null && string.Equals(invitation.RecipientEmail, user.Email, StringComparison.OrdinalIgnoreCase));

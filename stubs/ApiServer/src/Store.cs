@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using OBApiClients.ConsentService.Dtos;
+using WelmeVel.Api.AuthModels;
 
 namespace ApiServer
 {
@@ -16,42 +17,6 @@ namespace ApiServer
         public string Language { get; set; }
         public string Country { get; set; }
         public string ClientName { get; set; }
-    }
-
-    public class Organisation
-    {
-        public Guid Id { get; set; }
-        public string Name { get; set; }
-        public string Street { get; set; }
-        public string Number { get; set; }
-        public string Zip { get; set; }
-        public string City { get; set; }
-        public string CountryIsoCode { get; set; }
-        public string Region { get; set; }
-        public string PhoneNumber { get; set; }
-        public string Email { get; set; }
-        public string OwnerName { get; set; }
-        public string OwnerUserId { get; set; }
-        public bool PublicConnectEnabled { get; set; }
-    }
-
-    /// <summary>InvitationType 1 member, 2 patient; InvitationState 1 pending, 2 accepted, 3 rejected.</summary>
-    public class Invitation
-    {
-        public Guid Id { get; set; }
-        public string RecipientUserId { get; set; }
-        public string RecipientName { get; set; }
-        public string RecipientEmail { get; set; }
-        public int InvitationType { get; set; }
-        public int InvitationState { get; set; }
-        public string Text { get; set; }
-        public Guid? OrganisationId { get; set; }
-        public Organisation Organisation { get; set; }
-        public DateTime Created { get; set; }
-        public string CreatedByName { get; set; }
-        public bool Dismissed { get; set; }
-        public Dictionary<string, string> Payload { get; set; } = new Dictionary<string, string>();
-        public bool CanBeDismissed { get; set; }
     }
 
     /// <summary>The fields of an uploaded device-data set that the activity statistics read.</summary>
@@ -99,10 +64,10 @@ namespace ApiServer
         public readonly Dictionary<Guid, User> Users = new Dictionary<Guid, User>();
         public readonly Dictionary<string, Guid> RefreshTokens = new Dictionary<string, Guid>();
         public readonly Dictionary<string, Guid> ResetTokens = new Dictionary<string, Guid>();
-        public readonly Dictionary<Guid, Organisation> Organisations = new Dictionary<Guid, Organisation>();
-        /// <summary>(organisation, user, connection type 1 member / 2 patient)</summary>
-        public readonly HashSet<(Guid, Guid, int)> Connections = new HashSet<(Guid, Guid, int)>();
-        public readonly List<Invitation> Invitations = new List<Invitation>();
+        public readonly Dictionary<Guid, OrganisationDto> Organisations = new Dictionary<Guid, OrganisationDto>();
+        /// <summary>(organisation, user, connection type)</summary>
+        public readonly HashSet<(Guid, Guid, InvitationType)> Connections = new HashSet<(Guid, Guid, InvitationType)>();
+        public readonly List<InvitationDto> Invitations = new List<InvitationDto>();
         public readonly List<DeviceUpload> Uploads = new List<DeviceUpload>();
         public readonly Dictionary<string, AgreementDocument> Documents = new Dictionary<string, AgreementDocument>();
         public readonly List<AgreementDto> Agreements = new List<AgreementDto>();
