@@ -13,15 +13,12 @@ namespace Xamarin.Forms
 {
     public enum AndroidTitleBarVisibility
     {
-        Default = 0,
         Never = 1,
     }
 
     public static class Forms
     {
         private static string[] flags = new string[0];
-
-        public static bool IsInitialized { get; private set; }
 
         public static Context Context { get; private set; }
 
@@ -41,15 +38,12 @@ namespace Xamarin.Forms
             // No renderers stand here; this registers the exported effects.
             Registrar.RegisterAll(new Type[0]);
             TextScreen.SubscribeToAlerts();
-            IsInitialized = true;
         }
 
         public static void SetTitleBarVisibility(Activity activity, AndroidTitleBarVisibility visibility)
         {
             if (visibility == AndroidTitleBarVisibility.Never)
                 activity.Window.AddFlags(WindowManagerFlags.Fullscreen);
-            else
-                activity.Window.ClearFlags(WindowManagerFlags.Fullscreen);
         }
     }
 }

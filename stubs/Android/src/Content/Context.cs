@@ -43,7 +43,7 @@ namespace Android.Content
 
         public virtual Stream OpenFileOutput(string name, FileCreationMode mode)
         {
-            return new FileStream(Path.Combine(FilesDir.Path, name), mode == FileCreationMode.Append ? FileMode.Append : FileMode.Create);
+            return new FileStream(Path.Combine(FilesDir.Path, name), FileMode.Create);
         }
 
         /// <summary>
@@ -106,7 +106,6 @@ namespace Android.Content
     public enum FileCreationMode
     {
         Private = 0,
-        Append = 32768,
     }
 
     [Flags]
@@ -131,10 +130,10 @@ namespace Android.Content
         public string Action { get; set; }
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        public ActivityFlags Flags { get; private set; }
 
         public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        // Only one task runs here, so the task flags change nothing.
+        public Intent SetFlags(ActivityFlags flags) => this;
 
         public Intent PutExtra(string name, int value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, Java.Lang.Object value) { extras[name] = value; return this; }

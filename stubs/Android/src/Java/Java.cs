@@ -20,12 +20,7 @@ namespace Java.Lang
         public override string ToString() => value;
     }
 
-    public class Throwable : System.Exception
-    {
-        public Throwable(string message) : base(message) { }
-    }
-
-    public class Exception : Throwable
+    public class Exception : System.Exception
     {
         public Exception(string message) : base(message) { }
     }
@@ -57,7 +52,6 @@ namespace Java.IO
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
         public string Name => System.IO.Path.GetFileName(Path);
-        public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
         public bool Mkdirs() { System.IO.Directory.CreateDirectory(Path); return true; }
         public override string ToString() => Path;
     }

@@ -6,7 +6,6 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
-        M = 23,
         S = 31,
         Tiramisu = 33,
     }

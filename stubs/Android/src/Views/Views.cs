@@ -1,5 +1,5 @@
-// Stand-in for Android.Views, Android.Widget and Android.Runtime (Mono.Android): window flags,
-// views that keep their background, toasts, and the resource id update of Resource classes.
+// Stand-in for Android.Views, Android.Widget and Android.Runtime (Mono.Android): the window, views,
+// toasts, and the resource id update of Resource classes.
 using System;
 using Android.Content;
 
@@ -12,27 +12,21 @@ namespace Android.Views
         KeepScreenOn = 0x80,
     }
 
+    /// <summary>Nothing is drawn, so the window flags change nothing here.</summary>
     public class Window : Java.Lang.Object
     {
-        public WindowManagerFlags Flags { get; private set; }
-
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-        public void AddFlags(WindowManagerFlags flags) => SetFlags(flags, flags);
-        public void ClearFlags(WindowManagerFlags flags) => SetFlags(0, flags);
+        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
+        public void AddFlags(WindowManagerFlags flags) { }
     }
 
     public class View : Java.Lang.Object
     {
-        public View(Context context) { Context = context; }
-
-        public Context Context { get; }
         /// <summary>Nothing is drawn, so the background is not kept.</summary>
         public void SetBackgroundResource(int resid) { }
     }
 
     public class ViewGroup : View
     {
-        public ViewGroup(Context context) : base(context) { }
     }
 }
 
