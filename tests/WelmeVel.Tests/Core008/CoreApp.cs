@@ -29,20 +29,21 @@ namespace WelmeVel.Tests.Core008
 
         /// <summary>
         /// Pairs with the simulated prosthesis the way the pairing pages do: scan, then connect
-        /// with the PIN.
+        /// with the PIN. The scan list is read on the UI thread, where the scan adds to it.
         /// </summary>
         public async Task<IMyonicDeviceService> ConnectProsthesisAsync()
         {
             var deviceService = Get<IMyonicDeviceService>();
-            deviceService.StartDeviceScan();
-            var deadline = DateTime.Now.AddSeconds(10);
-            while (deviceService.ScannedDevices.All(d => d.BluetoothAddress != Address) && DateTime.Now < deadline)
+            await Device.InvokeOnMainThreadAsync(deviceService.StartDeviceScan);
+            Vienna.Core.Model.ObDevice device = null;
+            for (var i = 0; i < 200 && device == null; i++)
             {
                 await Task.Delay(50);
+                device = await Device.InvokeOnMainThreadAsync(() => deviceService.ScannedDevices.FirstOrDefault(d => d.BluetoothAddress == Address));
             }
 
-            var device = deviceService.ScannedDevices.First(d => d.BluetoothAddress == Address);
-            deviceService.StopDeviceScan();
+            Xunit.Assert.NotNull(device);
+            await Device.InvokeOnMainThreadAsync(deviceService.StopDeviceScan);
             Xunit.Assert.Equal(DeviceService.ConnectToDeviceResult.Success, await deviceService.ConnectToDeviceAsync(device, Pin, false));
             return deviceService;
         }
