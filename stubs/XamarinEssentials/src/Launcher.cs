@@ -29,8 +29,6 @@ namespace Xamarin.Essentials
 
     public class ShareMultipleFilesRequest
     {
-        public string Title { get; set; }
-
         public List<ShareFile> Files { get; set; } = new List<ShareFile>();
 
         public Rectangle PresentationSourceBounds { get; set; } = Rectangle.Empty;

@@ -18,37 +18,32 @@ namespace Xamarin.Essentials
 
     public interface IScreenshotResult
     {
-        int Width { get; }
-
-        int Height { get; }
-
         Task<Stream> OpenReadAsync();
     }
 
     internal class ScreenshotResult : IScreenshotResult
     {
+        private readonly int width;
+        private readonly int height;
+
         public ScreenshotResult(int width, int height)
         {
-            Width = width;
-            Height = height;
+            this.width = width;
+            this.height = height;
         }
-
-        public int Width { get; }
-
-        public int Height { get; }
 
         /// <summary>A white 8-bit grey PNG: signature, IHDR, one zlib IDAT, IEND.</summary>
         public Task<Stream> OpenReadAsync()
         {
             var png = new MemoryStream();
             png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-            WriteChunk(png, "IHDR", BigEndian(Width), BigEndian(Height), new byte[] { 8, 0, 0, 0, 0 });
+            WriteChunk(png, "IHDR", BigEndian(width), BigEndian(height), new byte[] { 8, 0, 0, 0, 0 });
 
-            var row = new byte[Width + 1];
+            var row = new byte[width + 1];
             for (int i = 1; i < row.Length; i++)
                 row[i] = 255;
             var raw = new MemoryStream();
-            for (int y = 0; y < Height; y++)
+            for (int y = 0; y < height; y++)
                 raw.Write(row, 0, row.Length);
             var zlib = new MemoryStream();
             zlib.WriteByte(0x78);
