@@ -62,6 +62,8 @@ namespace AsyncAwaitBestPractices.MVVM
             this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
         }
 
+        public Task ExecuteAsync(T parameter) => execute(parameter);
+
         public override void Execute(object parameter)
         {
             // XAML hands command parameters over as strings; they are converted to T.

@@ -56,7 +56,7 @@ namespace WelmeVel.Tests.Core008
         }
 
         [Fact]
-        public async Task NoUnlockPinOpensClinicianModeAndWrongPasswordsCountOnTheProsthesisUntilLocked()
+        public async Task AStoredClinicianLogsInAndWrongPasswordsCountOnTheProsthesisUntilLocked()
         {
             using (var app = await StartAsync())
             {
@@ -66,11 +66,16 @@ namespace WelmeVel.Tests.Core008
                 var salt = await Get<IDatabaseSecurityService>().GetSaltAsync();
                 string Hash(string password) => Get<IPlatformService>().Sha512StringHash(password, salt);
 
-                // The clinician as the login page stores one: its mode is what the unlock PIN opens.
+                // No unlock PIN opens clinician mode; it is reached from a clinician already stored.
                 Assert.False(userManagement.CheckUnlockPin("clinician", "123456"));
-                var mode = Get<IUnlockPinService>().CheckUnlockPin("MYOP", "clinician", "123456");
-                await userManagement.CreateOrUpdateUserDataAsync(new LoginData { UserName = "clinician", Password = Hash("Secret#42"), Priority = mode });
-                Assert.Equal(UserLoginState.Failed, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("Secret#42") }));
+                await userManagement.CreateOrUpdateUserDataAsync(new LoginData { UserName = "clinician", Password = Hash("Secret#42"), Priority = UnlockPinResult.OTMode });
+
+                Assert.Equal(UserLoginState.LoggedInTr, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("Secret#42") }));
+                Assert.True(userManagement.IsOtMode);
+                Assert.Equal("clinician", userManagement.CurrentUserName);
+                userManagement.Logout();
+
+                Assert.Equal(UserLoginState.Failed, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("wrong") }));
                 Assert.False(userManagement.IsOtMode);
                 var allowed = new List<bool>();
                 for (var i = 0; i < 5; i++)
