@@ -113,7 +113,32 @@ namespace WelmeVel.Tests.Jobs
             await app.RestartAsync();
             printed = app.RunJob("11-8-restart.txt");
             Assert.StartsWith("== Menü ==", LastScreen(printed));
-            Assert.True(app.Get<IMyonicDeviceService>().AppIsOnlineAndDriverIsInitialized);
+            var device = app.Get<IMyonicDeviceService>();
+            Assert.True(device.AppIsOnlineAndDriverIsInitialized);
+            // what the new app read back from the prosthesis
+            var memory = device.Driver.Prosthesis.MyoPlusMaster.TransparentMemory;
+            Assert.Equal(("MyHand", true, BrivaNex.Enumerations.AmputationSide.Right),
+                (memory.ProsthesisName.Name.Trim('\0', ' '), memory.CustomInformation.ProsthesisIsConfigured, device.Driver.Prosthesis.AmputationSide));
+        }
+
+        [Fact]
+        public async Task Job6ANameWithASpaceKeepsStartDisabledAndWithoutHandAndRotatorTheyAreChosen()
+        {
+            using var app = await StartAsync();
+            app.Prosthesis.State.IsDigitalHandAttached = false;
+            app.Prosthesis.State.IsRotatorAttached = false;
+            var printed = app.Run("tap 8", "tap 9", "type 2 japan", "tap 3", "tap 4", "wait 1000", "tap 3", "tap 4", "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 2000",
+                "type 3 My Hand", "tap 5", "tap 12", "tap 15");
+            Assert.Contains("[10] Label: Bebionic", LastScreen(printed));
+            Assert.Contains("[13] Label: Inactive", LastScreen(printed));
+            Assert.Contains("[16] Button: Start using the app (disabled)", LastScreen(printed));
+
+            printed = app.Run("type 3 MyHand", "tap 15", "wait 1000", "tap 2", "wait 500");
+            Assert.StartsWith("== Menü ==", LastScreen(printed));
+            await app.RestartAsync();
+            app.Run("wait 2000");
+            var information = app.Get<IMyonicDeviceService>().Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CustomInformation;
+            Assert.Equal((BrivaNex.Enumerations.TerminalDeviceType.Bebionic, true), (information.TerminalDeviceType, information.RotationIsDeactivated));
         }
 
         [Fact]

@@ -56,6 +56,14 @@ namespace WelmeVel.Tests.Jobs
         {
             var app = new JobApp(Path.Combine(Path.GetTempPath(), "welmevel-job-" + Guid.NewGuid().ToString("N")), name, pin);
             app.Server = BackendServer.Start();
+            // a phone that has met no other Bluetooth device (earlier tests leave theirs bonded)
+            var known = (System.Collections.Generic.List<BluetoothDevice>)typeof(BluetoothRadio).GetField("known", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            foreach (var other in known.Where(d => d.Address != app.Address).ToList())
+            {
+                BluetoothRadio.Remove(other.Address);
+                known.Remove(other);
+            }
+
             await app.LaunchAsync();
             if (seed != null)
             {
@@ -142,6 +150,8 @@ namespace WelmeVel.Tests.Jobs
                 type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             WelmeVel.Core.Common.StringKeys.IsBebionic = false;
             BluetoothAdapter.DefaultAdapter.Enable();
+            // as on a phone and in the host (other tests shorten it)
+            BluetoothAdapter.DiscoveryDuration = TimeSpan.FromSeconds(12);
             AndroidHost.Program.Start(DataDir, Server, Prosthesis, Address);
             // Posted after the start, so OnCreate has loaded the app.
             App = await OnUi(() => Xamarin.Forms.Application.Current);
