@@ -20,7 +20,8 @@ namespace AndroidHost
 
         /// <summary>
         /// Settings (environment): WELMEVEL_DATA_DIR the app's data folder (default: a fresh one),
-        /// WELMEVEL_PROSTHESIS_NAME and WELMEVEL_PROSTHESIS_PIN the simulated prosthesis.
+        /// WELMEVEL_PROSTHESIS_NAME and WELMEVEL_PROSTHESIS_PIN the simulated prosthesis,
+        /// WELMEVEL_BLUETOOTH=off the phone's Bluetooth switched off.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -31,6 +32,8 @@ namespace AndroidHost
             var pin = Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_PIN") ?? "1234";
 
             using var server = BackendServer.Start();
+            if (Environment.GetEnvironmentVariable("WELMEVEL_BLUETOOTH") == "off")
+                BluetoothAdapter.DefaultAdapter.Disable();
             Looper.PrepareMainLooper();
             var activity = Start(dataDir, server, new SimulatedProsthesis(name, pin), ProsthesisAddress);
             // The screen posts each command to the main looper; when input ends the activity is
