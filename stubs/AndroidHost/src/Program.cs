@@ -21,7 +21,8 @@ namespace AndroidHost
         /// <summary>
         /// Settings (environment): WELMEVEL_DATA_DIR the app's data folder (default: a fresh one),
         /// WELMEVEL_PROSTHESIS_NAME and WELMEVEL_PROSTHESIS_PIN the simulated prosthesis,
-        /// WELMEVEL_PROSTHESIS_TRAINED=1 for one its clinician has calibrated (basic set, classifier).
+        /// WELMEVEL_PROSTHESIS_TRAINED=1 for one its clinician has calibrated (basic set, classifier),
+        /// WELMEVEL_BLUETOOTH=off the phone's Bluetooth switched off.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -35,6 +36,8 @@ namespace AndroidHost
             var prosthesis = new SimulatedProsthesis(name, pin);
             if (Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_TRAINED") == "1")
                 prosthesis.State.TrainBasicSet();
+            if (Environment.GetEnvironmentVariable("WELMEVEL_BLUETOOTH") == "off")
+                BluetoothAdapter.DefaultAdapter.Disable();
             Looper.PrepareMainLooper();
             var activity = Start(dataDir, server, prosthesis, ProsthesisAddress);
             // The screen posts each command to the main looper; when input ends the activity is

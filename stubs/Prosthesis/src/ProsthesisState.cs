@@ -56,6 +56,9 @@ namespace Prosthesis
         public byte BatteryLevel { get; set; } = 80;
         public byte CurrentMotion { get; private set; }
 
+        /// <summary>The class the wearer's muscles form (null: relaxed); dumps report it outside recordings.</summary>
+        public byte? Contraction { get; set; }
+
         // Classifier
         public Dictionary<byte, byte[]> Classes { get; private set; }
         public Dictionary<byte, byte[]> StoredClasses { get; private set; }
@@ -165,7 +168,7 @@ namespace Prosthesis
             }
 
             var state = run?.GetState();
-            var recordingClass = state != null && state.RemainingPreparation == 0 && !state.Finished ? run.Classes[state.ClassIndex] : (byte?)null;
+            var recordingClass = state != null && state.RemainingPreparation == 0 && !state.Finished ? run.Classes[state.ClassIndex] : Contraction;
             var dump = new List<byte> { (byte)MyonicCommandType.Dump };
             foreach (var item in dumpItems.Select(x => (DumpItemId)x))
             {
