@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using OBApiClients.ConsentService.Dtos;
+using WelmeVel.Api.AuthModels;
 
 namespace ApiServer
 {
@@ -16,15 +18,8 @@ namespace ApiServer
             public Guid AgreementDocumentVersionId { get; set; }
         }
 
-        private class RegisterBody
+        private class RegisterBody : User
         {
-            public string Email { get; set; }
-            public string Password { get; set; }
-            public string FirstName { get; set; }
-            public string LastName { get; set; }
-            public string Language { get; set; }
-            public string Country { get; set; }
-            public string ClientName { get; set; }
             public List<AcceptedDocument> AcceptedAgreementDocuments { get; set; }
         }
 
@@ -40,7 +35,7 @@ namespace ApiServer
         {
             public string RecipientEmail { get; set; }
             public string Text { get; set; }
-            public int InvitationType { get; set; } = 2;
+            public InvitationType InvitationType { get; set; } = InvitationType.OrganisationPatient;
         }
 
         private void MapAuth(WebApplication web)
@@ -92,11 +87,8 @@ namespace ApiServer
                     if (body.Password == null || body.Password.Length < 6)
                         return Errors("Passwords must be at least 6 characters.");
 
-                    var user = new User
-                    {
-                        Id = Guid.NewGuid(), Email = body.Email, Password = body.Password, FirstName = body.FirstName, LastName = body.LastName,
-                        Language = body.Language, Country = body.Country, ClientName = body.ClientName,
-                    };
+                    User user = body;
+                    user.Id = Guid.NewGuid();
                     store.Users[user.Id] = user;
 
                     foreach (var accepted in body.AcceptedAgreementDocuments ?? new List<AcceptedDocument>())
@@ -105,7 +97,7 @@ namespace ApiServer
                             .FirstOrDefault(v => v.Id == accepted.AgreementDocumentVersionId)?.Contents
                             .FirstOrDefault(c => c.Value.Id == accepted.AgreementDocumentContentId).Key;
                         if (language == null) continue;
-                        store.Agreements.Add(new Agreement
+                        store.Agreements.Add(new AgreementDto
                         {
                             AgreementDocumentId = accepted.AgreementDocumentId, UserId = user.Id, AgreementDocumentContentId = accepted.AgreementDocumentContentId,
                             AgreementDocumentVersionId = accepted.AgreementDocumentVersionId, AgreementDocumentContentLanguage = language,
@@ -158,16 +150,16 @@ namespace ApiServer
             // Open invitations of the caller; on request also the answered and dismissed ones.
             web.MapGet("/api/v2/Invitations", (HttpContext context, bool includeDismissed) =>
                 Protected(context, null, user => Results.Json(store.Invitations
-                    .Where(i => IsFor(i, user) && (includeDismissed || (i.InvitationState == 1 && !i.Dismissed))).ToList())));
+                    .Where(i => IsFor(i, user) && (includeDismissed || (i.InvitationState == InvitationState.Pending && !i.Dismissed))).ToList())));
 
             web.MapPut("/api/v2/Invitations/action/{userId}", async (HttpContext context, string userId) =>
             {
-                var body = await context.Request.ReadFromJsonAsync<Invitation>();
+                var body = await context.Request.ReadFromJsonAsync<InvitationDto>();
                 return Protected(context, userId, user =>
                 {
                     var invitation = store.Invitations.FirstOrDefault(i => i.Id == body.Id && IsFor(i, user));
                     if (invitation == null) return Results.NotFound();
-                    if (body.InvitationState == 2 && invitation.OrganisationId != null)
+                    if (body.InvitationState == InvitationState.Accepted && invitation.OrganisationId != null)
                         store.Connections.Add((invitation.OrganisationId.Value, user.Id, invitation.InvitationType));
                     invitation.InvitationState = body.InvitationState;
                     invitation.Dismissed = body.Dismissed;
@@ -178,15 +170,15 @@ namespace ApiServer
 
             web.MapGet("/api/v2/Organisations", (HttpContext context, int connectionType) =>
                 Protected(context, null, user => Results.Json(store.Connections
-                    .Where(c => c.Item2 == user.Id && c.Item3 == connectionType).Select(c => store.Organisations[c.Item1]).ToList())));
+                    .Where(c => c.Item2 == user.Id && (int)c.Item3 == connectionType).Select(c => store.Organisations[c.Item1]).ToList())));
 
             web.MapDelete("/api/v2/Organisations/{id}/patients/{patientId}", (HttpContext context, Guid id, string patientId) =>
-                Protected(context, patientId, user => store.Connections.Remove((id, user.Id, 2)) ? Results.Ok() : Results.NotFound()));
+                Protected(context, patientId, user => store.Connections.Remove((id, user.Id, InvitationType.OrganisationPatient)) ? Results.Ok() : Results.NotFound()));
 
             // Admin routes: what the organisations' own client does on the real backend.
             web.MapPost("/admin/organisations", async (HttpContext context) =>
             {
-                var organisation = await context.Request.ReadFromJsonAsync<Organisation>();
+                var organisation = await context.Request.ReadFromJsonAsync<OrganisationDto>();
                 lock (store)
                 {
                     organisation.Id = Guid.NewGuid();
@@ -202,11 +194,11 @@ namespace ApiServer
                 {
                     if (!store.Organisations.TryGetValue(id, out var organisation)) return Results.NotFound();
                     var recipient = store.FindUser(body.RecipientEmail);
-                    var invitation = new Invitation
+                    var invitation = new InvitationDto
                     {
                         Id = Guid.NewGuid(), RecipientUserId = recipient?.Id.ToString(), RecipientEmail = body.RecipientEmail,
                         RecipientName = recipient == null ? null : recipient.FirstName + " " + recipient.LastName,
-                        InvitationType = body.InvitationType, InvitationState = 1, Text = body.Text, OrganisationId = id,
+                        InvitationType = body.InvitationType, InvitationState = InvitationState.Pending, Text = body.Text, OrganisationId = id,
                         Organisation = organisation, Created = DateTime.UtcNow, CreatedByName = organisation.OwnerName, CanBeDismissed = true,
                     };
                     store.Invitations.Add(invitation);
@@ -216,7 +208,7 @@ namespace ApiServer
         }
 
         /// <summary>An invitation goes to a user by id, or by email before the user had an account.</summary>
-        private static bool IsFor(Invitation invitation, User user)
+        private static bool IsFor(InvitationDto invitation, User user)
         {
             return invitation.RecipientUserId == user.Id.ToString()
                 || (invitation.RecipientUserId == null && string.Equals(invitation.RecipientEmail, user.Email, StringComparison.OrdinalIgnoreCase));

@@ -65,6 +65,9 @@ namespace WelmeVel.Tests.Core008
                 var securityUsers = Get<ISecurityUserLoginManagementService>();
                 var salt = await Get<IDatabaseSecurityService>().GetSaltAsync();
                 string Hash(string password) => Get<IPlatformService>().Sha512StringHash(password, salt);
+
+                // No unlock PIN opens clinician mode; it is reached from a clinician already stored.
+                Assert.False(userManagement.CheckUnlockPin("clinician", "123456"));
                 await userManagement.CreateOrUpdateUserDataAsync(new LoginData { UserName = "clinician", Password = Hash("Secret#42"), Priority = UnlockPinResult.OTMode });
 
                 Assert.Equal(UserLoginState.LoggedInTr, await userManagement.Login(new LoginData { UserName = "clinician", Password = Hash("Secret#42") }));
