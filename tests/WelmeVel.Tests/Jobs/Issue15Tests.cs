@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -22,7 +23,8 @@ namespace WelmeVel.Tests.Jobs
     {
         private const string Email = "anna@example.org";
         private const string Password = "Secret123";
-        // Prostheses that upload are named <device>_<serial>, as the device code reads the name.
+        // A prosthesis that uploads is named <device>_<serial>, as the device code reads the name.
+        private const string DeviceName = "MyoPlus_1042";
 
         [Fact]
         public async Task Job1SignUpRegistersTheAccountWithTheTermsOfUse()
@@ -134,9 +136,9 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task Job5ResumeAsksConsentAndInvitationAndTheLogIsUploaded()
         {
-            using var app = await StartAsync(name: "MyoPlus_1043");
+            using var app = await StartAsync(name: DeviceName);
             await Invite(app);
-            var printed = app.RunJob("15-1-sign-up.txt") + RunPairing(app, Script("15-5-background.txt"));
+            var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-5-background.txt");
             Assert.Contains("> resume\n== GenericConsentDialog ==", printed);
             Assert.Contains("[1] Label: The connection with Clinic Nord has been cancelled.", printed);
 
@@ -145,17 +147,17 @@ namespace WelmeVel.Tests.Jobs
             Assert.All(logs, log => Assert.True(log.IsSynchronized));
             var token = await Token(app, Password);
             var userId = UserId(token);
-            Assert.NotEmpty(await Get(app, token, $"/api/v1/myo-remote-diagnostics/get-activity/{userId}/MyoPlus_1043?startDate=2000-01-01&endDate=2100-01-01&dateRangeCategory=yearly"));
+            Assert.NotEmpty(await Get(app, token, $"/api/v1/myo-remote-diagnostics/get-activity/{userId}/{DeviceName}?startDate=2000-01-01&endDate=2100-01-01&dateRangeCategory=yearly"));
             Assert.Equal(3, (int)(await Get(app, token, "/api/v2/Invitations?includeDismissed=True")).Single()["invitationState"]);
         }
 
         [Fact]
         public async Task Job5NoUploadWithoutTheDataSharingConsent()
         {
-            using var app = await StartAsync(name: "MyoPlus_1044");
+            using var app = await StartAsync(name: DeviceName);
             app.RunJob("15-1-sign-up.txt");
             // paired, then the consent asked on resume is cancelled
-            RunPairing(app, Script("15-5-background.txt").TakeWhile(line => line != "sleep").Concat(new[] { "sleep", "resume", "wait 1000", "tap 11", "wait 1000" }).ToArray());
+            app.Run(Script("15-5-background.txt").TakeWhile(line => line != "sleep").Concat(new[] { "sleep", "resume", "wait 1000", "tap 11", "wait 1000" }).ToArray());
             var logs = (await app.Get<IStorageService>().ReadAllFromDatabaseAsync<LocalDeviceData>()).ToList();
             Assert.NotEmpty(logs);
             Assert.All(logs, log => Assert.False(log.IsSynchronized));
@@ -164,8 +166,8 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task Job6StatisticsShowTheUploadedGripsAndNeedTheLogin()
         {
-            using var app = await StartAsync(name: "MyoPlus_1045");
-            var printed = app.RunJob("15-1-sign-up.txt") + RunPairing(app, Script("15-6-statistics.txt"));
+            using var app = await StartAsync(name: DeviceName);
+            var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-6-statistics.txt");
             Assert.Contains("[14] Label: Power grip\n[15] Label: 2\n", printed);
             Assert.Contains("[26] Label: Rotate right\n[27] Label: 1\n", printed);
             Assert.Contains("[8] Label: Grips\n[9] Label: " + System.DateTime.Now.Year + ": 2\n", printed);
@@ -177,18 +179,6 @@ namespace WelmeVel.Tests.Jobs
         }
 
         private static string[] Script(string fileName) => System.IO.File.ReadAllLines(System.IO.Path.Combine(WelmeVel.Tests.Droid.AndroidApp.RepoRoot, "tests", "jobs", fileName));
-
-        /// <summary>
-        /// Runs a script that pairs the prosthesis. The phone keeps the prostheses of earlier tests
-        /// bonded and lists them too, so the scan's line of this app's prosthesis is tapped.
-        /// </summary>
-        private static string RunPairing(JobApp app, string[] lines)
-        {
-            var scan = System.Array.IndexOf(lines, "wait 1500");
-            var printed = app.Run(lines.Take(scan + 1).ToArray());
-            var item = System.Text.RegularExpressions.Regex.Match(LastScreen(printed), @"\[(\d+)\] Item: icon U\+E98D \| " + app.Prosthesis.Name).Groups[1].Value;
-            return printed + app.Run(new[] { "tap " + item }.Concat(lines.Skip(scan + 2)).ToArray());
-        }
 
         private static async Task<string> Invite(JobApp app)
         {

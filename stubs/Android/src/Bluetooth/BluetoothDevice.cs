@@ -23,7 +23,7 @@ namespace Android.Bluetooth
         }
 
         public string Address { get; }
-        public string Name { get; }
+        public string Name { get; internal set; }
         public BluetoothDeviceType Type { get; }
         public Bond BondState { get; private set; } = Bond.None;
 
@@ -106,6 +106,8 @@ namespace Android.Bluetooth
                 var device = known.Find(d => d.Address == address);
                 if (device == null)
                     known.Add(device = new BluetoothDevice(address, name, type));
+                // A device at a known address answers with its current name.
+                device.Name = name;
                 inRange[device] = serve;
                 return device;
             }
