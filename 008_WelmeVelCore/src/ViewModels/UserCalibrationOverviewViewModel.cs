@@ -361,8 +361,9 @@ namespace WelmeVel.Core.ViewModels
             // from the recording screen.
             calibrationService.DesiredMovements.Clear();
             // Refreshes all bindings once the selection is cleared, so every movement toggle and
-            // IsCalibrationEnabled are re-read.
+            // IsCalibrationEnabled are re-read, and with them the start command.
             RaisePropertyChanged(string.Empty);
+            ((AsyncCommand)StartCalibrationCommand).RaiseCanExecuteChanged();
             // Only OT mode lets the user lock recordings; the same flag decides in OnSuspend
             // whether locks are written back.
             ParseRecordings(userManagementService.IsOtMode);
@@ -562,6 +563,7 @@ namespace WelmeVel.Core.ViewModels
                         // DebugExceptionHelper.
                         await deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CustomInformation
                             .WriteAsync(6000);
+                        RaisePropertyChanged(nameof(RememberMovementSelection));
                         HideLoader();
                     }
                 }, e => !IsNavigating, continueOnCapturedContext: false, onException: DebugExceptionHelper.OnException));
@@ -591,8 +593,9 @@ namespace WelmeVel.Core.ViewModels
                 // Movement9State.
                 RaisePropertyChanged($"Movement{movementId}State");
                 // IsCalibrationEnabled depends on the movement states, so it is refreshed after
-                // every toggle.
+                // every toggle, and so is the start command that it enables.
                 RaisePropertyChanged(() => IsCalibrationEnabled);
+                ((AsyncCommand)StartCalibrationCommand).RaiseCanExecuteChanged();
             }, movementId => !IsNavigating));
 
         private ICommand descriptionChangedCommand;
