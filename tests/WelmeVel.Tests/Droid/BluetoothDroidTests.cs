@@ -18,13 +18,26 @@ using Xunit;
 namespace WelmeVel.Tests.Droid
 {
     [Collection("Android")]
-    public class BluetoothDroidTests
+    public class BluetoothDroidTests : IDisposable
     {
+        private const string address = "00:80:25:00:00:01";
+
+        // A short scan here; the tests after this one scan for as long as the phone does, and the
+        // phone forgets the bond with the echo device (their scans would list it first).
+        private readonly TimeSpan discoveryDuration = BluetoothAdapter.DiscoveryDuration;
+
+        public void Dispose()
+        {
+            BluetoothAdapter.DiscoveryDuration = discoveryDuration;
+            typeof(BluetoothDevice).GetMethod("SetBondState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address), new object[] { Bond.None });
+        }
+
         [Fact]
         public async Task ScanFindsDeviceInRangeAndItsConnectionCarriesBytesUntilItLeaves()
         {
             AndroidApp.Install();
-            const string address = "00:80:25:00:00:01";
+            BluetoothAdapter.DiscoveryDuration = TimeSpan.FromMilliseconds(300);
             BluetoothRadio.Add(address, "Echo", BluetoothDeviceType.Classic, (input, output) =>
             {
                 var buffer = new byte[64];
@@ -86,7 +99,6 @@ namespace WelmeVel.Tests.Droid
         {
             lock (sync)
             {
-                BluetoothAdapter.DiscoveryDuration = TimeSpan.FromMilliseconds(300);
                 DIProvider.Init(new Container());
                 if (Application.Context == null)
                     ActivityThread.Start(Path.Combine(RepoRoot, "009_WelmeVelDroid", "Properties", "AndroidManifest.xml"),
