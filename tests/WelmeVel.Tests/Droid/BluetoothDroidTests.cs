@@ -18,26 +18,13 @@ using Xunit;
 namespace WelmeVel.Tests.Droid
 {
     [Collection("Android")]
-    public class BluetoothDroidTests : IDisposable
+    public class BluetoothDroidTests
     {
-        private const string address = "00:80:25:00:00:01";
-
-        // A short scan here; the tests after this one scan for as long as the phone does, and the
-        // phone forgets the bond with the echo device (their scans would list it first).
-        private readonly TimeSpan discoveryDuration = BluetoothAdapter.DiscoveryDuration;
-
-        public void Dispose()
-        {
-            BluetoothAdapter.DiscoveryDuration = discoveryDuration;
-            typeof(BluetoothDevice).GetMethod("SetBondState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address), new object[] { Bond.None });
-        }
-
         [Fact]
         public async Task ScanFindsDeviceInRangeAndItsConnectionCarriesBytesUntilItLeaves()
         {
             AndroidApp.Install();
-            BluetoothAdapter.DiscoveryDuration = TimeSpan.FromMilliseconds(300);
+            const string address = "00:80:25:00:00:01";
             BluetoothRadio.Add(address, "Echo", BluetoothDeviceType.Classic, (input, output) =>
             {
                 var buffer = new byte[64];
@@ -99,6 +86,7 @@ namespace WelmeVel.Tests.Droid
         {
             lock (sync)
             {
+                BluetoothAdapter.DiscoveryDuration = TimeSpan.FromMilliseconds(300);
                 DIProvider.Init(new Container());
                 if (Application.Context == null)
                     ActivityThread.Start(Path.Combine(RepoRoot, "009_WelmeVelDroid", "Properties", "AndroidManifest.xml"),
