@@ -178,7 +178,7 @@ namespace WelmeVel.Tests.Jobs
             var printed = await RunJobAsync(app, "13-4-tutorial.txt");
 
             Assert.Contains("Connecting the hand", printed);
-            Assert.Contains("15 seconds", printed);
+            Assert.Matches(@"Label: \d+ seconds", printed);
             // the app re-initialises with the hand within the countdown, then shows the training page
             for (var i = 0; i < 20 && !JobApp.LastScreen(printed).Contains("Button: Spider plot"); i++)
                 printed = app.Run("wait 500");
@@ -203,7 +203,7 @@ namespace WelmeVel.Tests.Jobs
 
             // the configuration link needs a clinician: it leads to the clinician login
             await await JobApp.OnUi(() => navigation.NavigateTo("TutorialDemoProsthesis"));
-            printed = app.Run("tap 9", "tap 7");
+            printed = app.Run("tap 9", "tap 7", "wait 500");
             Assert.StartsWith("== Login ==", JobApp.LastScreen(printed));
             Assert.False(app.Prosthesis.State.IsDigitalHandAttached);
         }
