@@ -196,14 +196,15 @@ namespace WelmeVel.Tests.Jobs
 
             // skip leads to the connect page, whose cross closes it to the training page
             await await JobApp.OnUi(() => navigation.NavigateTo("TutorialDemoProsthesis"));
-            var printed = app.Run("tap 8");
+            // (the bar with the missing hand's warning shows first)
+            var printed = app.Run("wait 1000", "tap 8");
             Assert.StartsWith("== GenericTutorialConnectPage ==", JobApp.LastScreen(printed));
             printed = app.Run("tap 3");
             Assert.Contains("Button: Spider plot", JobApp.LastScreen(printed));
 
             // the configuration link needs a clinician: it leads to the clinician login
             await await JobApp.OnUi(() => navigation.NavigateTo("TutorialDemoProsthesis"));
-            printed = app.Run("tap 9", "tap 7", "wait 500");
+            printed = app.Run("wait 1000", "tap 9", "tap 7", "wait 500");
             Assert.StartsWith("== Login ==", JobApp.LastScreen(printed));
             Assert.False(app.Prosthesis.State.IsDigitalHandAttached);
         }
