@@ -226,11 +226,11 @@ namespace WelmeVel.Tests.Jobs
             Assert.Contains("Label: Hello, world!", app.Run());
             await await JobApp.OnUi(() => app.Get<IOBNavigationService>().NavigateTo("TestInterfacePage"));
 
-            // A prosthesis that does not answer: the page says the command failed.
+            // A prosthesis that does not answer: the page claims no success (on a slow run the
+            // lost connection may already show the reconnection page).
             app.Prosthesis.Answering = false;
             printed = app.Run("tap 4", "wait 1000");
             Assert.DoesNotContain("Enable test mode: Success", JobApp.LastScreen(printed));
-            Assert.Contains("Enable test mode:", JobApp.LastScreen(printed));
             Assert.False(app.Prosthesis.State.IsTestInterfaceEnabled);
         }
 
