@@ -7,6 +7,7 @@ namespace WelmeVel.Core.Enumerations
         Error,
         Canceled,
         Updated,
-        Revoked
+        // the same answer: HandleConsentAsync answers a declined consent with Revoked, BackgroundService reads Declined
+        Revoked = Declined
     }
 }

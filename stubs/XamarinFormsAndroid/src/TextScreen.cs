@@ -53,7 +53,14 @@ namespace Xamarin.Forms.Platform.Android
                 if (command == "quit")
                     return;
                 if (command == "wait")
-                    Thread.Sleep(parts.Length > 1 && int.TryParse(parts[1], out int ms) ? ms : 0);
+                {
+                    // wait MS TEXT: until the screen shows TEXT, at most MS
+                    int.TryParse(parts.Length > 1 ? parts[1] : "", out int ms);
+                    var waited = Stopwatch.StartNew();
+                    do
+                        Thread.Sleep(parts.Length > 2 ? Math.Min(ms, 50) : ms);
+                    while (parts.Length > 2 && waited.ElapsedMilliseconds < ms && !Shows(parts[2]));
+                }
                 else
                     OnUiThread(() => Execute(command, parts), output);
                 if (!Show(output))
@@ -219,6 +226,12 @@ namespace Xamarin.Forms.Platform.Android
         /// Once the UI thread settles, puts the pages now on top on screen as the renderers do (they
         /// appear and are laid out), until no page changes; then prints the screen.
         /// </summary>
+        private static bool Shows(string text)
+        {
+            var screen = new StringWriter();
+            return Show(screen) && screen.ToString().Contains(text);
+        }
+
         private static bool Show(TextWriter output)
         {
             bool changed = true;

@@ -114,26 +114,32 @@ namespace WelmeVel.Tests.Core008
             }
         }
 
+        /// <summary>An account that accepted the terms of use when it was created, logged in.</summary>
+        private static async Task<IAuthService> LoggedInAsync()
+        {
+            var auth = Get<IAuthService>();
+            var terms = (await Get<IConsentApiClient>().GetAgreementDocumentContentAsync("T_MYOB", "current", "en", false)).Content;
+            var accepted = new List<AcceptedAgreementDocument>
+            {
+                new AcceptedAgreementDocument { AgreementDocumentContentId = terms.Id, AgreementDocumentId = terms.AgreementDocumentId, AgreementDocumentVersionId = terms.AgreementDocumentVersionId }
+            };
+            Assert.Equal(RegisterResult.Success, await auth.Register("eva@example.org", "Secret#42", "Eva", "Lind", "en", "de", "tests", accepted));
+            Assert.Equal(LoginResult.Success, await auth.Login("eva@example.org", "Secret#42"));
+            await auth.SaveToken("eva@example.org");
+            return auth;
+        }
+
         [Fact]
         public async Task OnlyPendingConsentsAreAskedForAndAnAcceptedOneIsStored()
         {
             using (await StartAsync())
             {
-                // An account that accepted the terms of use when it was created.
-                var auth = Get<IAuthService>();
+                var auth = await LoggedInAsync();
                 var consentClient = Get<IConsentApiClient>();
-                var terms = (await consentClient.GetAgreementDocumentContentAsync("T_MYOB", "current", "en", false)).Content;
-                var accepted = new List<AcceptedAgreementDocument>
-                {
-                    new AcceptedAgreementDocument { AgreementDocumentContentId = terms.Id, AgreementDocumentId = terms.AgreementDocumentId, AgreementDocumentVersionId = terms.AgreementDocumentVersionId }
-                };
-                Assert.Equal(RegisterResult.Success, await auth.Register("eva@example.org", "Secret#42", "Eva", "Lind", "en", "de", "tests", accepted));
-                Assert.Equal(LoginResult.Success, await auth.Login("eva@example.org", "Secret#42"));
-                await auth.SaveToken("eva@example.org");
                 var background = Get<IBackgroundService>();
 
                 var check = background.CheckAgreementsAsync();
-                var dialog = await WaitForConsentDialogAsync();
+                var dialog = await WaitForDialogAsync(d => d.BindingContext is ConsentLayoutViewModel);
                 Assert.Equal("CA_MYO_PLUS", ((ConsentLayoutViewModel)dialog.BindingContext).DocumentId);
                 ((IOBDialog)dialog).OnDialogResultAvailable(DialogResult.Success);
                 await check.WaitAsync(TimeSpan.FromSeconds(10));
@@ -145,11 +151,29 @@ namespace WelmeVel.Tests.Core008
             }
         }
 
-        private static async Task<View> WaitForConsentDialogAsync()
+        [Fact]
+        public async Task DecliningARequiredConsentAsksFirstAndDisconnectingLogsOut()
+        {
+            using (await StartAsync())
+            {
+                var auth = await LoggedInAsync();
+
+                var check = Get<IBackgroundService>().CheckAgreementsAsync();
+                ((IOBDialog)await WaitForDialogAsync(d => d.BindingContext is ConsentLayoutViewModel)).OnDialogResultAvailable(DialogResult.Declined);
+                var warning = await WaitForDialogAsync(d => d.BindingContext is GenericInfoDialogViewModel);
+                ((IOBDialog)warning).OnDialogResultAvailable(DialogResult.Cancel);
+                ((IOBDialog)await WaitForDialogAsync(d => d is WelmeVel.Dialogs.InfoDialog)).OnDialogResultAvailable(DialogResult.Ok);
+                await check.WaitAsync(TimeSpan.FromSeconds(10));
+
+                Assert.False(await auth.CheckIsLoggedIn());
+            }
+        }
+
+        private static async Task<View> WaitForDialogAsync(Func<View, bool> which)
         {
             for (var i = 0; i < 200; i++)
             {
-                var dialogs = OpenDialogs.Where(d => d.BindingContext is ConsentLayoutViewModel).ToList();
+                var dialogs = OpenDialogs.Where(which).ToList();
                 if (dialogs.Any())
                 {
                     return Assert.Single(dialogs);
@@ -158,7 +182,7 @@ namespace WelmeVel.Tests.Core008
                 await Task.Delay(50);
             }
 
-            throw new TimeoutException("No consent dialog was shown.");
+            throw new TimeoutException("No such dialog was shown.");
         }
     }
 }

@@ -21,9 +21,9 @@ namespace WelmeVel.Tests.Jobs
         /// <summary>
         /// The app with a prosthesis its clinician has calibrated (as WELMEVEL_PROSTHESIS_TRAINED=1 starts it).
         /// </summary>
-        private static async Task<JobApp> StartAsync(Action<ProsthesisState> setup = null)
+        private static async Task<JobApp> StartAsync(Action<ProsthesisState> setup = null, Func<JobApp, Task> seed = null)
         {
-            var app = await JobApp.StartAsync();
+            var app = await JobApp.StartAsync(seed);
             app.Prosthesis.State.TrainBasicSet();
             setup?.Invoke(app.Prosthesis.State);
             return app;
@@ -31,7 +31,7 @@ namespace WelmeVel.Tests.Jobs
 
         /// <summary>
         /// Runs a job script; at a line "# open KEY" the page is opened by its navigation key, for
-        /// pages no menu entry outside clinician mode leads to.
+        /// pages no menu entry leads to.
         /// </summary>
         private static async Task<string> RunJobAsync(JobApp app, string fileName)
         {
@@ -174,7 +174,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialConnectsTheDemoHand()
         {
-            using var app = await StartAsync(state => state.IsDigitalHandAttached = false);
+            using var app = await StartAsync(state => state.IsDigitalHandAttached = false, Issue14Tests.SeedClinician);
             var printed = await RunJobAsync(app, "13-4-tutorial.txt");
 
             Assert.Contains("Connecting the hand", printed);
@@ -189,22 +189,22 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialSkipCloseAndTheLinkOutsideClinicianMode()
         {
-            using var app = await StartAsync(state => state.IsDigitalHandAttached = false);
+            using var app = await StartAsync(state => state.IsDigitalHandAttached = false, Issue14Tests.SeedClinician);
             var script = File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", "13-4-tutorial.txt"));
-            app.Run(script.Substring(0, script.IndexOf("# open", StringComparison.Ordinal)));
+            app.Run(script.Substring(0, script.IndexOf("# log in", StringComparison.Ordinal)));
             var navigation = app.Get<IOBNavigationService>();
 
             // skip leads to the connect page, whose cross closes it to the training page
-            await await JobApp.OnUi(() => navigation.NavigateTo("TutorialDemoProsthesis"));
             // (the bar with the missing hand's warning shows first)
-            var printed = app.Run("wait 1000", "tap 8");
+            await await JobApp.OnUi(() => navigation.NavigateTo("TutorialDemoProsthesis"));
+            var printed = app.Run("wait 5000 Warnings (1)", "tap 8", "wait 5000 Warnings (1)");
             Assert.StartsWith("== GenericTutorialConnectPage ==", JobApp.LastScreen(printed));
             printed = app.Run("tap 3");
             Assert.Contains("Button: Spider plot", JobApp.LastScreen(printed));
 
-            // the configuration link needs a clinician: it leads to the clinician login
+            // outside clinician mode the configuration link leads to the clinician login
             await await JobApp.OnUi(() => navigation.NavigateTo("TutorialDemoProsthesis"));
-            printed = app.Run("wait 1000", "tap 9", "tap 7", "wait 500");
+            printed = app.Run("wait 5000 Warnings (1)", "tap 9", "tap 7", "wait 500");
             Assert.StartsWith("== Login ==", JobApp.LastScreen(printed));
             Assert.False(app.Prosthesis.State.IsDigitalHandAttached);
         }

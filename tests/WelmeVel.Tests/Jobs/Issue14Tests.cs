@@ -24,7 +24,7 @@ namespace WelmeVel.Tests.Jobs
     public class Issue14Tests
     {
         /// <summary>The EULA accepted and the clinician "clinician" / "Clinic#2024" stored.</summary>
-        private static async Task SeedClinician(JobApp app)
+        internal static async Task SeedClinician(JobApp app)
         {
             var settings = app.Get<ISettingsService>();
             settings.EulaAccepted = true;
