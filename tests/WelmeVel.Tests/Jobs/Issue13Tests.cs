@@ -44,6 +44,14 @@ namespace WelmeVel.Tests.Jobs
             return printed + app.Run(script.Substring(open.Index));
         }
 
+        /// <summary>A job script cut before each of the comment lines that start with the marks.</summary>
+        private static string[] Parts(string fileName, params string[] marks)
+        {
+            var script = File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", fileName));
+            var cuts = marks.Select(m => script.IndexOf(m, StringComparison.Ordinal)).Prepend(0).Append(script.Length).ToList();
+            return cuts.Zip(cuts.Skip(1), (from, to) => script.Substring(from, to - from)).ToArray();
+        }
+
         private static async Task Until(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -87,9 +95,10 @@ namespace WelmeVel.Tests.Jobs
         public async Task SettingsAreSentToTheProsthesisAndReadBack()
         {
             // a bebionic hand, whose direct-control and glove-mode switches the page adds
-            using var app = await StartAsync(state => state.HandVersion = "358,1.0");
+            using var app = await StartAsync(state => state.HandVersion = "358,1.0", Issue14Tests.SeedClinician);
             var state = app.Prosthesis.State;
-            var printed = await RunJobAsync(app, "13-2-settings.txt");
+            var script = Parts("13-2-settings.txt", "# log in", "# reset");
+            var printed = app.Run(script[0]);
 
             var last = JobApp.LastScreen(printed);
             Assert.Contains("Entry(Device): MyHand01", last);
@@ -103,39 +112,22 @@ namespace WelmeVel.Tests.Jobs
             Assert.True(state.GloveGrip);
             Assert.True(state.OpenOpenMode);
 
-            // The clinician's settings (shown in clinician mode only), through their commands.
-            var settings = app.Get<SettingsViewModel>();
+            // the clinician's settings
             var voting = state.MajorityVoting;
-            await JobApp.OnUi(() =>
-            {
-                settings.MajorityVote = 3;
-                settings.SetMajorityVotingCommand.Execute(null);
-                settings.NoiseRecognitionLimit = 40;
-                settings.SetNoiseRecognitionLimitCommand.Execute(null);
-                settings.MinContraction = 25;
-                settings.SetMinContractionCommand.Execute(null);
-                settings.ToggleSwitchBluetoothCommand.Execute(false);
-            });
-            await Until(() => state.IsBluetoothEnabled);
+            app.Run("tap 4", script[1]);
             Assert.NotEqual(voting, state.MajorityVoting);
             Assert.Equal(40, state.NoiseThreshold);
             Assert.Equal(25, state.NoMoveThreshold);
             Assert.True(state.IsBluetoothEnabled);
 
-            // Reset to the default values after confirming.
-            await JobApp.OnUi(() => settings.ResetToDefaultValuesCommand.Execute(null));
-            printed = app.Run("tap 4", "wait 500");
-            Assert.Contains("The sliders have been reset.", JobApp.LastScreen(printed));
-            app.Run("tap 3");
+            // the resets: the user's recordings go with the clinician's sets
+            state.Recordings.Add(new ProsthesisState.StoredRecording { Id = 20, Issuer = (byte)Issuer.User, StoredDate = DateTimeOffset.UtcNow, Classes = new byte[] { 2 } });
+            printed = app.Run(script[2]);
+            Assert.Contains("The sliders have been reset.", printed);
+            Assert.Contains("The clinician's sets have been restored.", JobApp.LastScreen(printed));
             Assert.Equal(60, state.NoiseThreshold);
             Assert.Equal(15, state.NoMoveThreshold);
             Assert.Equal(new byte[] { 32, 32 }, state.Speeds);
-
-            // Reset to the clinician's sets after confirming: the user's recordings go.
-            state.Recordings.Add(new ProsthesisState.StoredRecording { Id = 20, Issuer = (byte)Issuer.User, StoredDate = DateTimeOffset.UtcNow, Classes = new byte[] { 2 } });
-            await JobApp.OnUi(() => settings.ResetToDefaultOTSetsCommand.Execute(null));
-            printed = app.Run("tap 4", "wait 500");
-            Assert.Contains("The clinician's sets have been restored.", JobApp.LastScreen(printed));
             Assert.DoesNotContain(state.Recordings, x => x.Issuer == (byte)Issuer.User);
             Assert.Equal(6, state.Recordings.Count);
         }
@@ -143,9 +135,9 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task SettingsKeepAnInvalidNameOffTheProsthesisAndFactoryResetNeedsTheClinician()
         {
-            using var app = await StartAsync();
-            var printed = await RunJobAsync(app, "13-2-settings.txt");
-            printed = app.Run("type 2 My Hand", "menu", "tap 3", "wait 500", "menu", "tap 6");
+            using var app = await StartAsync(seed: Issue14Tests.SeedClinician);
+            app.Run(Parts("13-2-settings.txt", "# log in")[0]);
+            var printed = app.Run("type 2 My Hand", "menu", "tap 3", "wait 500", "menu", "tap 6");
 
             Assert.Contains("Reset to factory settings (disabled)", JobApp.LastScreen(printed));
             Assert.Equal("MyHand01", Name(app.Prosthesis.State));
@@ -190,8 +182,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task TutorialSkipCloseAndTheLinkOutsideClinicianMode()
         {
             using var app = await StartAsync(state => state.IsDigitalHandAttached = false, Issue14Tests.SeedClinician);
-            var script = File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", "13-4-tutorial.txt"));
-            app.Run(script.Substring(0, script.IndexOf("# log in", StringComparison.Ordinal)));
+            app.Run(Parts("13-4-tutorial.txt", "# log in")[0]);
             var navigation = app.Get<IOBNavigationService>();
 
             // skip leads to the connect page, whose cross closes it to the training page
