@@ -222,16 +222,16 @@ namespace Xamarin.Forms.Platform.Android
             return flyout?.Flyout ?? shown[shown.Count - 1];
         }
 
-        /// <summary>
-        /// Once the UI thread settles, puts the pages now on top on screen as the renderers do (they
-        /// appear and are laid out), until no page changes; then prints the screen.
-        /// </summary>
         private static bool Shows(string text)
         {
             var screen = new StringWriter();
             return Show(screen) && screen.ToString().Contains(text);
         }
 
+        /// <summary>
+        /// Once the UI thread settles, puts the pages now on top on screen as the renderers do (they
+        /// appear and are laid out), until no page changes; then prints the screen.
+        /// </summary>
         private static bool Show(TextWriter output)
         {
             bool changed = true;
