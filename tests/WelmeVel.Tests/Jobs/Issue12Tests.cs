@@ -25,7 +25,7 @@ namespace WelmeVel.Tests.Jobs
             return app;
         }
 
-        private static string Pairing => File.ReadAllText(Path.Combine(Droid.AndroidApp.RepoRoot, "tests", "jobs", "12-0-pair.txt"));
+        private static string Pairing => JobApp.Script("12-0-pair.txt");
 
         [Fact]
         public async Task CalibrationOverviewRecordsTheChosenMovementAndDeletesIt()
@@ -110,7 +110,7 @@ namespace WelmeVel.Tests.Jobs
             app.Run(Pairing);
             // The wearer forms "Hand open" once the app shows the training page.
             state.Contraction = (byte)ClassId.OpenHand;
-            var printed = app.Run(File.ReadAllText(Path.Combine(Droid.AndroidApp.RepoRoot, "tests", "jobs", "12-3-training.txt")).Substring(Pairing.Length));
+            var printed = app.Run(JobApp.Script("12-3-training.txt").Substring(Pairing.Length));
 
             Assert.Contains("== WarningDialog ==", printed);
             var screen = JobApp.LastScreen(printed).Replace("\r", "");

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -35,21 +34,13 @@ namespace WelmeVel.Tests.Jobs
         /// </summary>
         private static async Task<string> RunJobAsync(JobApp app, string fileName)
         {
-            var script = File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", fileName));
+            var script = JobApp.Script(fileName);
             var open = Regex.Match(script, @"^# open (\S+)", RegexOptions.Multiline);
             if (!open.Success)
                 return app.Run(script);
             var printed = app.Run(script.Substring(0, open.Index));
             await await JobApp.OnUi(() => app.Get<IOBNavigationService>().NavigateTo(open.Groups[1].Value));
             return printed + app.Run(script.Substring(open.Index));
-        }
-
-        /// <summary>A job script cut before each of the comment lines that start with the marks.</summary>
-        private static string[] Parts(string fileName, params string[] marks)
-        {
-            var script = File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", fileName));
-            var cuts = marks.Select(m => script.IndexOf(m, StringComparison.Ordinal)).Prepend(0).Append(script.Length).ToList();
-            return cuts.Zip(cuts.Skip(1), (from, to) => script.Substring(from, to - from)).ToArray();
         }
 
         private static async Task Until(Func<bool> condition)
@@ -97,7 +88,7 @@ namespace WelmeVel.Tests.Jobs
             // a bebionic hand, whose direct-control and glove-mode switches the page adds
             using var app = await StartAsync(state => state.HandVersion = "358,1.0", Issue14Tests.SeedClinician);
             var state = app.Prosthesis.State;
-            var script = Parts("13-2-settings.txt", "# log in", "# reset");
+            var script = JobApp.ScriptParts("13-2-settings.txt", "log in", "reset");
             var printed = app.Run(script[0]);
 
             var last = JobApp.LastScreen(printed);
@@ -136,7 +127,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task SettingsKeepAnInvalidNameOffTheProsthesisAndFactoryResetNeedsTheClinician()
         {
             using var app = await StartAsync(seed: Issue14Tests.SeedClinician);
-            app.Run(Parts("13-2-settings.txt", "# log in")[0]);
+            app.Run(JobApp.ScriptParts("13-2-settings.txt", "log in")[0]);
             var printed = app.Run("type 2 My Hand", "menu", "tap 3", "wait 500", "menu", "tap 6");
 
             Assert.Contains("Reset to factory settings (disabled)", JobApp.LastScreen(printed));
@@ -182,7 +173,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task TutorialSkipCloseAndTheLinkOutsideClinicianMode()
         {
             using var app = await StartAsync(state => state.IsDigitalHandAttached = false, Issue14Tests.SeedClinician);
-            app.Run(Parts("13-4-tutorial.txt", "# log in")[0]);
+            app.Run(JobApp.ScriptParts("13-4-tutorial.txt", "log in")[0]);
             var navigation = app.Get<IOBNavigationService>();
 
             // skip leads to the connect page, whose cross closes it to the training page

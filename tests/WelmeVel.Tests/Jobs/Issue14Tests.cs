@@ -50,16 +50,6 @@ namespace WelmeVel.Tests.Jobs
                 CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
-        /// <summary>A job's script up to the comment line starting with marker (the rest when after).</summary>
-        private static string Script(string name, string marker = null, bool after = false)
-        {
-            var text = File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", name));
-            if (marker == null)
-                return text;
-            var cut = text.IndexOf("# " + marker, StringComparison.Ordinal);
-            return after ? text.Substring(cut) : text.Substring(0, cut);
-        }
-
         /// <summary>The failed logins the prosthesis counts for its first user.</summary>
         private static int LoginAttempts(JobApp app) => app.Prosthesis.State.Memory[(int)TransparentMemoryStartAddress.UserMemory];
 
@@ -70,13 +60,13 @@ namespace WelmeVel.Tests.Jobs
         public async Task OtLogin()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.Run(Script("14-1-ot-login.txt", "the right password"));
+            var printed = app.Run(JobApp.ScriptParts("14-1-ot-login.txt", "the right password")[0]);
             Assert.Contains("[4] Button: clinician", printed);
             Assert.Contains("The unlock PIN or password is not valid.", printed);
             Assert.Contains("Login failed", JobApp.LastScreen(printed));
             Assert.Equal(1, LoginAttempts(app));
 
-            printed = app.Run(Script("14-1-ot-login.txt", "the right password", true));
+            printed = app.Run(JobApp.ScriptParts("14-1-ot-login.txt", "the right password")[1]);
             Assert.Contains("Button: Clinician calibration", printed);
             Assert.Contains("Label: Clinician logout", printed);
             Assert.Equal(0, LoginAttempts(app));
@@ -90,7 +80,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync(SeedClinician);
             // an unlock PIN is refused and counts as a wrong password
             var wrong = Enumerable.Repeat(new[] { "tap 7", "wait 300" }, 4).SelectMany(x => x);
-            var printed = app.Run(new[] { Script("14-1-ot-login.txt", "menu"), "menu", "tap 7", "type 3 clinician", "type 4 12345678", "tap 6", "wait 300" }
+            var printed = app.Run(new[] { JobApp.ScriptParts("14-1-ot-login.txt", "menu")[0], "menu", "tap 7", "type 3 clinician", "type 4 12345678", "tap 6", "wait 300" }
                 .Concat(wrong).Concat(new[] { "back" }).ToArray());
             Assert.StartsWith("== CountdownTimerDialog ==", JobApp.LastScreen(printed));
             Assert.Equal(5, LoginAttempts(app));
@@ -127,7 +117,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync(SeedClinician);
             app.Prosthesis.State.TrainBasicSet();
             // the app's sleep logs the clinician out; the overview, shown again, asks for the login
-            var printed = app.Run(Script("14-2-ot-calibration-overview.txt", "the info dialog"), "sleep", "resume", "tap 8", "tap 4", "wait 300", "back", "wait 300");
+            var printed = app.Run(JobApp.ScriptParts("14-2-ot-calibration-overview.txt", "the info dialog")[0], "sleep", "resume", "tap 8", "tap 4", "wait 300", "back", "wait 300");
             Assert.StartsWith("== Login ==", JobApp.LastScreen(printed));
             Assert.Contains("Label: Clinician login", JobApp.LastScreen(printed));
         }
@@ -153,7 +143,7 @@ namespace WelmeVel.Tests.Jobs
             for (var id = 7; id <= ProsthesisState.RECORDING_CAPACITY; id++)
                 state.Recordings.Add(new ProsthesisState.StoredRecording { Id = id, Issuer = (byte)Issuer.User, StoredDate = DateTimeOffset.UtcNow, Classes = new[] { (byte)ClassId.OpenHand } });
             state.TrainBasicSet();
-            var printed = app.Run(Script("14-2-ot-calibration-overview.txt", "the info dialog"), "tap 8");
+            var printed = app.Run(JobApp.ScriptParts("14-2-ot-calibration-overview.txt", "the info dialog")[0], "tap 8");
             Assert.Contains("Too many recordings.", JobApp.LastScreen(printed));
             Assert.Equal(ProsthesisState.RECORDING_CAPACITY, state.Recordings.Count);
         }
@@ -177,7 +167,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task ClinicianSettingsResetCancelledKeepsTheConfiguration()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.Run(Script("14-4-clinician-settings.txt", "the electrodes info dialog"), "tap 12", "tap 4", "wait 300");
+            var printed = app.Run(JobApp.ScriptParts("14-4-clinician-settings.txt", "the electrodes info dialog")[0], "tap 12", "tap 4", "wait 300");
             Assert.StartsWith("== ClinicianSettingsPage ==", JobApp.LastScreen(printed));
             Assert.True(MemoryHolds(app, "MyoPlus1042"));
         }

@@ -157,7 +157,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await StartAsync(name: DeviceName);
             app.RunJob("15-1-sign-up.txt");
             // paired, then the consent asked on resume is cancelled
-            app.Run(Script("15-5-background.txt").TakeWhile(line => line != "sleep").Concat(new[] { "sleep", "resume", "wait 1000", "tap 11", "wait 1000" }).ToArray());
+            app.Run(JobApp.ScriptParts("15-5-background.txt", "to the background")[0], "sleep", "resume", "wait 1000", "tap 11", "wait 1000");
             var logs = (await app.Get<IStorageService>().ReadAllFromDatabaseAsync<LocalDeviceData>()).ToList();
             Assert.NotEmpty(logs);
             Assert.All(logs, log => Assert.False(log.IsSynchronized));
@@ -177,8 +177,6 @@ namespace WelmeVel.Tests.Jobs
             printed = app.Run("menu", "tap 7", "wait 500", "tap 5", "menu", "tap 8", "wait 500");
             Assert.StartsWith("== MyEvvodorLoginPage ==", LastScreen(printed));
         }
-
-        private static string[] Script(string fileName) => System.IO.File.ReadAllLines(System.IO.Path.Combine(WelmeVel.Tests.Droid.AndroidApp.RepoRoot, "tests", "jobs", fileName));
 
         private static async Task<string> Invite(JobApp app)
         {

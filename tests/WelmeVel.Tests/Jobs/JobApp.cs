@@ -91,7 +91,18 @@ namespace WelmeVel.Tests.Jobs
         }
 
         /// <summary>Runs a job's script from tests/jobs.</summary>
-        public string RunJob(string fileName) => Run(File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", fileName)));
+        public string RunJob(string fileName) => Run(Script(fileName));
+
+        /// <summary>A job's script from tests/jobs.</summary>
+        public static string Script(string fileName) => File.ReadAllText(Path.Combine(AndroidApp.RepoRoot, "tests", "jobs", fileName));
+
+        /// <summary>A job's script cut before each of the comment lines "# mark ...", in their order.</summary>
+        public static string[] ScriptParts(string fileName, params string[] marks)
+        {
+            var script = Script(fileName);
+            var cuts = marks.Select(m => script.IndexOf("# " + m, StringComparison.Ordinal)).Prepend(0).Append(script.Length).ToList();
+            return cuts.Zip(cuts.Skip(1), (from, to) => script.Substring(from, to - from)).ToArray();
+        }
 
         /// <summary>The last screen printed: from its last "== title ==" line.</summary>
         public static string LastScreen(string printed) => printed.Substring(printed.LastIndexOf("\n==", StringComparison.Ordinal) + 1);
