@@ -8,6 +8,7 @@ using Android.App;
 using Android.Bluetooth;
 using Android.OS;
 using ApiServer;
+using BrivaNex.Enumerations;
 using Prosthesis;
 using WelmeVel.Droid;
 using Xamarin.Forms.Platform.Android;
@@ -20,22 +21,17 @@ namespace AndroidHost
 
         /// <summary>
         /// Settings (environment): WELMEVEL_DATA_DIR the app's data folder (default: a fresh one),
-        /// WELMEVEL_PROSTHESIS_NAME and WELMEVEL_PROSTHESIS_PIN the simulated prosthesis,
-        /// WELMEVEL_PROSTHESIS_TRAINED=1 for one its clinician has calibrated (basic set, classifier),
-        /// WELMEVEL_BLUETOOTH=off the phone's Bluetooth switched off.
+        /// the simulated prosthesis (see CreateProsthesis), WELMEVEL_BLUETOOTH=off the phone's
+        /// Bluetooth switched off.
         /// </summary>
         public static int Main(string[] args)
         {
             var dataDir = Environment.GetEnvironmentVariable("WELMEVEL_DATA_DIR");
             if (string.IsNullOrEmpty(dataDir))
                 dataDir = Path.Combine(Path.GetTempPath(), "welmevel-" + Guid.NewGuid().ToString("N"));
-            var name = Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_NAME") ?? "MyoPlus 1042";
-            var pin = Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_PIN") ?? "1234";
 
             using var server = BackendServer.Start();
-            var prosthesis = new SimulatedProsthesis(name, pin);
-            if (Environment.GetEnvironmentVariable("WELMEVEL_PROSTHESIS_TRAINED") == "1")
-                prosthesis.State.TrainBasicSet();
+            var prosthesis = CreateProsthesis(dataDir, Environment.GetEnvironmentVariable);
             if (Environment.GetEnvironmentVariable("WELMEVEL_BLUETOOTH") == "off")
                 BluetoothAdapter.DefaultAdapter.Disable();
             Looper.PrepareMainLooper();
@@ -50,6 +46,29 @@ namespace AndroidHost
             }) { IsBackground = true, Name = "stdin" }.Start();
             Looper.Loop();
             return 0;
+        }
+
+        /// <summary>
+        /// The simulated prosthesis as the settings describe it: WELMEVEL_PROSTHESIS_NAME and
+        /// WELMEVEL_PROSTHESIS_PIN, its state kept in WELMEVEL_PROSTHESIS_STATE (default: prosthesis.json
+        /// in the data folder), WELMEVEL_PROSTHESIS_TRAINED=1 for a new one its clinician has
+        /// calibrated (basic set, classifier), WELMEVEL_PROSTHESIS_HAND the hand attached (digital,
+        /// bebionic or none) and WELMEVEL_PROSTHESIS_MOVEMENT the class the wearer forms (unset: relaxed).
+        /// </summary>
+        public static SimulatedProsthesis CreateProsthesis(string dataDir, Func<string, string> setting)
+        {
+            var prosthesis = new SimulatedProsthesis(setting("WELMEVEL_PROSTHESIS_NAME") ?? "OB_MyoPlus_SN1042", setting("WELMEVEL_PROSTHESIS_PIN") ?? "1234",
+                setting("WELMEVEL_PROSTHESIS_STATE") ?? Path.Combine(dataDir, "prosthesis.json"));
+            if (prosthesis.IsNew && setting("WELMEVEL_PROSTHESIS_TRAINED") == "1")
+                prosthesis.State.TrainBasicSet();
+            if (setting("WELMEVEL_PROSTHESIS_HAND") == "none")
+                prosthesis.State.IsDigitalHandAttached = false;
+            if (setting("WELMEVEL_PROSTHESIS_HAND") == "bebionic")
+                prosthesis.State.HandVersion = "358,1.0";
+            var movement = setting("WELMEVEL_PROSTHESIS_MOVEMENT");
+            if (!string.IsNullOrEmpty(movement))
+                prosthesis.State.Contraction = (byte)(ClassId)Enum.Parse(typeof(ClassId), movement, true);
+            return prosthesis;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the prosthesis (device): the state of the master unit, hand, rotator and battery,
-// and how each command the driver sends reads or changes it.
+// and how each command the driver sends reads or changes it. What the prosthesis keeps in its own
+// memory (marked [JsonProperty]) is what outlives a restart of the phone app.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Text;
 using BrivaNex.Commands;
 using BrivaNex.Enumerations;
+using Newtonsoft.Json;
 
 namespace Prosthesis
 {
@@ -14,6 +16,7 @@ namespace Prosthesis
     /// Answers are [first letter of the command, error code, payload]; the test interface answers
     /// ['X', 0, error code, payload] and the alive command ['v'].
     /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
     public class ProsthesisState
     {
         public const int MEMORY_SIZE = 2048;
@@ -34,9 +37,9 @@ namespace Prosthesis
         }
 
         // Master unit
-        public byte[] Memory { get; private set; }
+        [JsonProperty] public byte[] Memory { get; private set; }
         public string MasterVersion { get; set; } = "350,2.1.0,1.0";
-        public bool IsBluetoothEnabled { get; set; }
+        [JsonProperty] public bool IsBluetoothEnabled { get; set; }
         public bool IsMyoCuff { get; set; }
         public int NumberOfElectrodes { get; set; } = 8;
         public byte ElectrodeMask { get; set; } = 0xFF;
@@ -47,36 +50,43 @@ namespace Prosthesis
         public bool IsDigitalHandAttached { get; set; } = true;
         public string HandVersion { get; set; } = "65,1.0";
         public bool IsRotatorAttached { get; set; } = true;
-        public byte[] Speeds { get; } = { 96, 96 };
-        public bool GloveGrip { get; set; }
-        public bool OpenOpenMode { get; set; }
+        [JsonProperty] public byte[] Speeds { get; private set; }
+        [JsonProperty] public bool GloveGrip { get; set; }
+        [JsonProperty] public bool OpenOpenMode { get; set; }
         public byte[] Compliance { get; set; } = { 7, 20, 0, 0 };
-        public byte ControlMode { get; set; } = (byte)ProsthesisControlMode.TransradialMode;
-        public byte ElbowType { get; set; }
+        [JsonProperty] public byte ControlMode { get; set; }
+        [JsonProperty] public byte ElbowType { get; set; }
         public byte BatteryLevel { get; set; } = 80;
         public byte CurrentMotion { get; private set; }
 
-        /// <summary>The class the wearer's muscles form (null: relaxed); dumps report it outside recordings.</summary>
+        /// <summary>
+        /// The class the wearer's muscles form (null: relaxed): outside recordings the electrodes show
+        /// it, and the classifier reports it while it is trained and not deactivated.
+        /// </summary>
         public byte? Contraction { get; set; }
 
         // Classifier
-        public Dictionary<byte, byte[]> Classes { get; private set; }
-        public Dictionary<byte, byte[]> StoredClasses { get; private set; }
-        public HashSet<byte> DeactivatedClasses { get; private set; }
-        public bool IsStandardClassifierActive { get; set; }
+        [JsonProperty] public Dictionary<byte, byte[]> Classes { get; private set; }
+        [JsonProperty] public Dictionary<byte, byte[]> StoredClasses { get; private set; }
+        [JsonProperty] public HashSet<byte> DeactivatedClasses { get; private set; }
+        [JsonProperty] public bool IsStandardClassifierActive { get; set; }
         public bool IsTestInterfaceEnabled { get; private set; }
-        public List<byte> MotionMapping { get; private set; }
-        public byte NoiseThreshold { get; set; }
-        public byte NoMoveThreshold { get; set; }
-        public byte[] MajorityVoting { get; private set; }
+        [JsonProperty] public List<byte> MotionMapping { get; private set; }
+        [JsonProperty] public byte NoiseThreshold { get; set; }
+        [JsonProperty] public byte NoMoveThreshold { get; set; }
+        [JsonProperty] public byte[] MajorityVoting { get; private set; }
 
         // Recordings and logs
-        public List<StoredRecording> Recordings { get; private set; }
-        public List<string> ErrorLog { get; private set; }
-        public uint[] ActivityCounters { get; private set; }
+        [JsonProperty] public List<StoredRecording> Recordings { get; private set; }
+        [JsonProperty] public List<string> ErrorLog { get; private set; }
+        [JsonProperty] public uint[] ActivityCounters { get; private set; }
+
+        /// <summary>The tokens issued to paired phones; a factory reset keeps them.</summary>
+        [JsonProperty] public List<byte[]> IssuedTokens { get; private set; } = new List<byte[]>();
 
         /// <summary>
-        /// The state as delivered: signed memory with the name, nothing trained or recorded.
+        /// The state as delivered: signed memory with the name, speeds at 100 %, Bluetooth on, the
+        /// hand's modes off, nothing trained or recorded.
         /// </summary>
         public void Reset()
         {
@@ -85,6 +95,11 @@ namespace Prosthesis
             var nameBytes = Encoding.UTF8.GetBytes(name ?? "");
             Array.Copy(nameBytes, 0, Memory, (int)TransparentMemoryStartAddress.ProthesisName,
                 Math.Min(nameBytes.Length, (int)TransparentMemoryPartitionSize.ProsthesisName));
+            Speeds = new byte[] { 32, 32 };
+            IsBluetoothEnabled = true;
+            GloveGrip = false;
+            OpenOpenMode = false;
+            ControlMode = (byte)ProsthesisControlMode.TransradialMode;
             Classes = new Dictionary<byte, byte[]>();
             StoredClasses = null;
             DeactivatedClasses = new HashSet<byte>();
@@ -168,7 +183,9 @@ namespace Prosthesis
             }
 
             var state = run?.GetState();
-            var recordingClass = state != null && state.RemainingPreparation == 0 && !state.Finished ? run.Classes[state.ClassIndex] : Contraction;
+            var recording = state != null && state.RemainingPreparation == 0 && !state.Finished;
+            var formedClass = recording ? run.Classes[state.ClassIndex] : Contraction;
+            var recognisedClass = recording || Contraction.HasValue && Classes.ContainsKey(Contraction.Value) && !DeactivatedClasses.Contains(Contraction.Value) ? formedClass : null;
             var dump = new List<byte> { (byte)MyonicCommandType.Dump };
             foreach (var item in dumpItems.Select(x => (DumpItemId)x))
             {
@@ -176,13 +193,13 @@ namespace Prosthesis
                 {
                     case var mav when mav >= DumpItemId.TinyMav0 && mav <= DumpItemId.TinyMav7:
                         var electrode = mav - DumpItemId.TinyMav0;
-                        dump.Add(recordingClass.HasValue ? Pattern(recordingClass.Value, electrode) : (byte)((ElectrodeMask >> electrode & 1) * 6));
+                        dump.Add(formedClass.HasValue ? Pattern(formedClass.Value, electrode) : (byte)(ElectrodeMask >> electrode & 1));
                         break;
                     case DumpItemId.ActClass:
-                        dump.Add(recordingClass ?? (byte)(Classes.Count > 0 ? ClassId.Relax : ClassId.Unknown));
+                        dump.Add(recognisedClass ?? (byte)(Classes.Count > 0 ? ClassId.Relax : ClassId.Unknown));
                         break;
                     case DumpItemId.ActProp:
-                        dump.Add((byte)(recordingClass.HasValue ? 100 : 0));
+                        dump.Add((byte)(recognisedClass.HasValue ? 100 : 0));
                         break;
                     case DumpItemId.PrepTime:
                         dump.Add((byte)(state?.RemainingPreparation ?? 0));

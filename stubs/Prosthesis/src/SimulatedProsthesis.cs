@@ -1,5 +1,6 @@
 // Stand-in for the prosthesis (device): the link end of the master unit. It reads frames of the
-// remoting framing from one stream and writes its answers to another, answers from ProsthesisState.
+// remoting framing from one stream and writes its answers to another, answers from ProsthesisState,
+// which it keeps in a file so that it outlives the process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +12,7 @@ using System.Threading.Tasks;
 using MELTAZA.LANLEBEX.DeviceRemoting.Authentication;
 using MELTAZA.LANLEBEX.DeviceRemoting.ProtocolHandling;
 using MELTAZA.LANLEBEX.DeviceRemoting.ViennaRemoting;
+using Newtonsoft.Json;
 
 namespace Prosthesis
 {
@@ -18,18 +20,30 @@ namespace Prosthesis
     /// A simulated prosthesis with a Bluetooth name and a pairing PIN. Each ServeAsync call is one
     /// connection: the pairing exchange (PIN or token) comes first, then commands are answered and
     /// dumps are sent while dumping is on. Answering = false makes it fall silent (connection loss).
+    /// With a state file, the state is read from it when it exists and written to it after each
+    /// command and pairing.
     /// </summary>
     public class SimulatedProsthesis
     {
         private const int DUMP_INTERVAL_IN_MILLISECONDS = 100;
-        private readonly List<byte[]> issuedTokens = new List<byte[]>();
+        private static readonly JsonSerializerSettings StateSettings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
+        private readonly string stateFile;
 
-        public SimulatedProsthesis(string name, string pin)
+        public SimulatedProsthesis(string name, string pin, string stateFile = null)
         {
             Name = name;
             Pin = pin;
             State = new ProsthesisState(name);
+            this.stateFile = stateFile;
+            IsNew = stateFile == null || !File.Exists(stateFile);
+            if (!IsNew)
+            {
+                JsonConvert.PopulateObject(File.ReadAllText(stateFile), State, StateSettings);
+            }
         }
+
+        /// <summary>False when the state was read from the state file.</summary>
+        public bool IsNew { get; }
 
         public string Name { get; }
 
@@ -92,6 +106,7 @@ namespace Prosthesis
                 lock (State)
                 {
                     answer = State.Execute(commandType, parameter);
+                    Save();
                 }
 
                 if (answer != null)
@@ -118,9 +133,10 @@ namespace Prosthesis
                     random.GetBytes(token);
                 }
 
-                lock (issuedTokens)
+                lock (State)
                 {
-                    issuedTokens.Add(token);
+                    State.IssuedTokens.Add(token);
+                    Save();
                 }
 
                 connection.Authenticated = true;
@@ -129,15 +145,24 @@ namespace Prosthesis
 
             if (request[0] == SimpleAuthenticator.TOKEN_REQUEST)
             {
-                lock (issuedTokens)
+                lock (State)
                 {
-                    connection.Authenticated = issuedTokens.Any(x => x.SequenceEqual(data));
+                    connection.Authenticated = State.IssuedTokens.Any(x => x.SequenceEqual(data));
                 }
 
                 return new byte[] { SimpleAuthenticator.TOKEN_REQUEST, (byte)(connection.Authenticated ? 0 : 1) };
             }
 
             return new byte[] { request[0], 1 };
+        }
+
+        private void Save()
+        {
+            if (stateFile != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(stateFile)));
+                File.WriteAllText(stateFile, JsonConvert.SerializeObject(State));
+            }
         }
 
         private async Task DumpAsync(Connection connection, CancellationToken cancellationToken)

@@ -25,7 +25,7 @@ namespace WelmeVel.Tests.Core008
 
         public static T Get<T>() => SimpleIoc.Default.GetInstance<T>();
 
-        public static async Task<CoreApp> StartAsync() => new CoreApp(await JobApp.StartAsync(pin: Pin));
+        public static async Task<CoreApp> StartAsync() => new CoreApp(await JobApp.StartAsync(null, "WELMEVEL_PROSTHESIS_PIN=" + Pin));
 
         /// <summary>
         /// Pairs with the simulated prosthesis the way the pairing pages do: scan, then connect

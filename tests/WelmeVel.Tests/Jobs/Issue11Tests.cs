@@ -56,7 +56,7 @@ namespace WelmeVel.Tests.Jobs
             BluetoothAdapter.DefaultAdapter.Disable();
             var printed = app.RunJob("11-3-devices.txt");
             Assert.Contains("[5] Button: Turn Bluetooth on\n> tap 4\n== Devices ==", printed);
-            Assert.Contains("[4] Item: icon U+E946 | MyHand | MyoPlus 1042 | Connected", LastScreen(printed));
+            Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected", LastScreen(printed));
             Assert.True(BluetoothAdapter.DefaultAdapter.IsEnabled);
 
             var devices = app.Get<DevicesViewModel>();
@@ -85,7 +85,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             var printed = app.RunJob("11-4-scan.txt");
-            Assert.Contains("[6] Item: icon U+E98D | MyoPlus 1042", printed);
+            Assert.Contains("[6] Item: icon U+E98D | OB_MyoPlus_SN1042", printed);
             Assert.StartsWith("== EnterPinCodePage ==", LastScreen(printed));
         }
 
@@ -124,8 +124,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task Job6ANameWithASpaceKeepsStartDisabledAndWithoutHandAndRotatorTheyAreChosen()
         {
-            using var app = await StartAsync();
-            app.Prosthesis.State.IsDigitalHandAttached = false;
+            using var app = await StartAsync(null, "WELMEVEL_PROSTHESIS_HAND=none");
             app.Prosthesis.State.IsRotatorAttached = false;
             var printed = app.Run("tap 8", "tap 9", "type 2 japan", "tap 3", "tap 4", "wait 1000", "tap 3", "tap 4", "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 2000",
                 "type 3 My Hand", "tap 5", "tap 12", "tap 15");
@@ -135,10 +134,9 @@ namespace WelmeVel.Tests.Jobs
 
             printed = app.Run("type 3 MyHand", "tap 15", "wait 1000", "tap 2", "wait 500");
             Assert.StartsWith("== Menü ==", LastScreen(printed));
-            await app.RestartAsync();
-            app.Run("wait 2000");
-            var information = app.Get<IMyonicDeviceService>().Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CustomInformation;
-            Assert.Equal((BrivaNex.Enumerations.TerminalDeviceType.Bebionic, true), (information.TerminalDeviceType, information.RotationIsDeactivated));
+            // what the prosthesis holds: terminal device type (high nibble) and rotation deactivated (bit 2)
+            var settingsFlags = app.Prosthesis.State.Memory[(int)BrivaNex.Enumerations.TransparentMemoryStartAddress.CustomInformation + 1];
+            Assert.Equal(((int)BrivaNex.Enumerations.TerminalDeviceType.Bebionic, 4), (settingsFlags >> 4, settingsFlags & 4));
         }
 
         [Fact]

@@ -18,12 +18,8 @@ namespace WelmeVel.Tests.Jobs
     {
         private static readonly string[] Calibration = { "menu", "tap 4", "wait 500" };
 
-        private static async Task<JobApp> StartTrainedAsync()
-        {
-            var app = await JobApp.StartAsync();
-            app.Prosthesis.State.TrainBasicSet();
-            return app;
-        }
+        private static Task<JobApp> StartTrainedAsync(params string[] settings) =>
+            JobApp.StartAsync(null, settings.Append("WELMEVEL_PROSTHESIS_TRAINED=1").ToArray());
 
         private static string Pairing => JobApp.Script("12-0-pair.txt");
 
@@ -105,17 +101,16 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TrainingShowsTheRecognisedMovementAndSendsTheSwitches()
         {
-            using var app = await StartTrainedAsync();
+            // The wearer forms "Hand open", which is shown until its filter is switched off.
+            using var app = await StartTrainedAsync("WELMEVEL_PROSTHESIS_MOVEMENT=OpenHand");
             var state = app.Prosthesis.State;
-            app.Run(Pairing);
-            // The wearer forms "Hand open" once the app shows the training page.
-            state.Contraction = (byte)ClassId.OpenHand;
-            var printed = app.Run(JobApp.Script("12-3-training.txt").Substring(Pairing.Length));
+            var printed = app.RunJob("12-3-training.txt");
 
+            Assert.Contains("[5] Image: HandOpen.png\n[6] Label: Hand open\n[7] ProgressBar: 0.78\n", printed);
             Assert.Contains("== WarningDialog ==", printed);
             var screen = JobApp.LastScreen(printed).Replace("\r", "");
             Assert.StartsWith("== Menü ==", screen);
-            Assert.Contains("[5] Image: HandOpen.png\n[6] Label: Hand open", screen);
+            Assert.Contains("[5] Image: Unknown.png\n[6] Label: \n", screen);
             Assert.Contains("[12] Switch: off", screen);
             Assert.Contains((byte)ClassId.OpenHand, state.DeactivatedClasses);
 

@@ -20,13 +20,8 @@ namespace WelmeVel.Tests.Jobs
         /// <summary>
         /// The app with a prosthesis its clinician has calibrated (as WELMEVEL_PROSTHESIS_TRAINED=1 starts it).
         /// </summary>
-        private static async Task<JobApp> StartAsync(Action<ProsthesisState> setup = null, Func<JobApp, Task> seed = null)
-        {
-            var app = await JobApp.StartAsync(seed);
-            app.Prosthesis.State.TrainBasicSet();
-            setup?.Invoke(app.Prosthesis.State);
-            return app;
-        }
+        private static Task<JobApp> StartAsync(Func<JobApp, Task> seed = null, params string[] settings) =>
+            JobApp.StartAsync(seed, settings.Append("WELMEVEL_PROSTHESIS_TRAINED=1").ToArray());
 
         /// <summary>
         /// Runs a job script; at a line "# open KEY" the page is opened by its navigation key, for
@@ -86,9 +81,9 @@ namespace WelmeVel.Tests.Jobs
         public async Task SettingsAreSentToTheProsthesisAndReadBack()
         {
             // a bebionic hand, whose direct-control and glove-mode switches the page adds
-            using var app = await StartAsync(state => state.HandVersion = "358,1.0", Issue14Tests.SeedClinician);
+            using var app = await StartAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=bebionic");
             var state = app.Prosthesis.State;
-            var script = JobApp.ScriptParts("13-2-settings.txt", "log in", "reset");
+            var script = JobApp.ScriptParts("13-2-settings.txt", "the bebionic", "log in", "reset", "reset to factory");
             var printed = app.Run(script[0]);
 
             var last = JobApp.LastScreen(printed);
@@ -98,22 +93,22 @@ namespace WelmeVel.Tests.Jobs
             Assert.Equal(new byte[] { 16, 22 }, state.Speeds);
             Assert.Equal("MyHand01", Name(state));
 
-            printed = app.Run("tap 12", "tap 11", "wait 300", "tap 9");
-            Assert.Contains("Settings for the control of a bebionic hand.", JobApp.LastScreen(printed));
+            printed = app.Run(script[1]);
+            Assert.Contains("Settings for the control of a bebionic hand.", printed);
             Assert.True(state.GloveGrip);
             Assert.True(state.OpenOpenMode);
 
             // the clinician's settings
             var voting = state.MajorityVoting;
-            app.Run("tap 4", script[1]);
+            app.Run(script[2]);
             Assert.NotEqual(voting, state.MajorityVoting);
             Assert.Equal(40, state.NoiseThreshold);
             Assert.Equal(25, state.NoMoveThreshold);
-            Assert.True(state.IsBluetoothEnabled);
+            Assert.False(state.IsBluetoothEnabled);
 
             // the resets: the user's recordings go with the clinician's sets
             state.Recordings.Add(new ProsthesisState.StoredRecording { Id = 20, Issuer = (byte)Issuer.User, StoredDate = DateTimeOffset.UtcNow, Classes = new byte[] { 2 } });
-            printed = app.Run(script[2]);
+            printed = app.Run(script[3]);
             Assert.Contains("The sliders have been reset.", printed);
             Assert.Contains("The clinician's sets have been restored.", JobApp.LastScreen(printed));
             Assert.Equal(60, state.NoiseThreshold);
@@ -121,13 +116,18 @@ namespace WelmeVel.Tests.Jobs
             Assert.Equal(new byte[] { 32, 32 }, state.Speeds);
             Assert.DoesNotContain(state.Recordings, x => x.Issuer == (byte)Issuer.User);
             Assert.Equal(6, state.Recordings.Count);
+
+            // the factory reset: the settings as delivered
+            Assert.Contains("The factory settings have been restored.", JobApp.LastScreen(app.Run(script[4])));
+            Assert.Equal((true, false, false), (state.IsBluetoothEnabled, state.GloveGrip, state.OpenOpenMode));
+            Assert.Empty(state.Recordings);
         }
 
         [Fact]
         public async Task SettingsKeepAnInvalidNameOffTheProsthesisAndFactoryResetNeedsTheClinician()
         {
-            using var app = await StartAsync(seed: Issue14Tests.SeedClinician);
-            app.Run(JobApp.ScriptParts("13-2-settings.txt", "log in")[0]);
+            using var app = await StartAsync(Issue14Tests.SeedClinician);
+            app.Run(JobApp.ScriptParts("13-2-settings.txt", "the bebionic")[0]);
             var printed = app.Run("type 2 My Hand", "menu", "tap 3", "wait 500", "menu", "tap 6");
 
             Assert.Contains("Reset to factory settings (disabled)", JobApp.LastScreen(printed));
@@ -143,6 +143,7 @@ namespace WelmeVel.Tests.Jobs
 
             var last = JobApp.LastScreen(printed);
             Assert.StartsWith("== Imprint/Info ==", last);
+            Assert.Contains("SN: 1042", last);
             Assert.Contains("Firmware: 350-1.0, 2.1.0", last);
             Assert.Contains("Firmware terminal device: 65, 1.0", last);
             Assert.Contains("App: 1.1.67", last);
@@ -157,7 +158,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialConnectsTheDemoHand()
         {
-            using var app = await StartAsync(state => state.IsDigitalHandAttached = false, Issue14Tests.SeedClinician);
+            using var app = await StartAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
             var printed = await RunJobAsync(app, "13-4-tutorial.txt");
 
             Assert.Contains("Connecting the hand", printed);
@@ -172,7 +173,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialSkipCloseAndTheLinkOutsideClinicianMode()
         {
-            using var app = await StartAsync(state => state.IsDigitalHandAttached = false, Issue14Tests.SeedClinician);
+            using var app = await StartAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
             app.Run(JobApp.ScriptParts("13-4-tutorial.txt", "log in")[0]);
             var navigation = app.Get<IOBNavigationService>();
 

@@ -23,8 +23,8 @@ namespace WelmeVel.Tests.Jobs
     {
         private const string Email = "anna@example.org";
         private const string Password = "Secret123";
-        // A prosthesis that uploads is named <device>_<serial>, as the device code reads the name.
-        private const string DeviceName = "MyoPlus_1042";
+        // The host's simulated prosthesis, named <device>_<serial> as the device code reads it.
+        private const string DeviceName = "OB_MyoPlus_SN1042";
 
         [Fact]
         public async Task Job1SignUpRegistersTheAccountWithTheTermsOfUse()
@@ -136,7 +136,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task Job5ResumeAsksConsentAndInvitationAndTheLogIsUploaded()
         {
-            using var app = await StartAsync(name: DeviceName);
+            using var app = await StartAsync();
             await Invite(app);
             var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-5-background.txt");
             Assert.Contains("> resume\n== GenericConsentDialog ==", printed);
@@ -154,7 +154,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task Job5NoUploadWithoutTheDataSharingConsent()
         {
-            using var app = await StartAsync(name: DeviceName);
+            using var app = await StartAsync();
             app.RunJob("15-1-sign-up.txt");
             // paired, then the consent asked on resume is cancelled
             app.Run(JobApp.ScriptParts("15-5-background.txt", "to the background")[0], "sleep", "resume", "wait 1000", "tap 11", "wait 1000");
@@ -166,7 +166,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task Job6StatisticsShowTheUploadedGripsAndNeedTheLogin()
         {
-            using var app = await StartAsync(name: DeviceName);
+            using var app = await StartAsync();
             var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-6-statistics.txt");
             Assert.Contains("[14] Label: Power grip\n[15] Label: 2\n", printed);
             Assert.Contains("[26] Label: Rotate right\n[27] Label: 1\n", printed);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -18,9 +19,10 @@ namespace WelmeVel.Tests.Jobs
 {
     /// <summary>
     /// The app started in-process as stubs/AndroidHost starts it (AndroidHost.Program.Start), on a
-    /// fresh data folder, with its own backend stand-in and simulated prosthesis (at the host's
-    /// address: the phone's Bluetooth, which remembers bonded devices, knows one prosthesis, and
-    /// keeps the name it first saw there). Scripts run through the text screen.
+    /// fresh data folder, with its own backend stand-in and the simulated prosthesis the host's
+    /// settings describe (AndroidHost.Program.CreateProsthesis; at the host's address: the phone's
+    /// Bluetooth, which remembers bonded devices, knows one prosthesis, and keeps the name it first
+    /// saw there). Scripts run through the text screen.
     /// One process holds the statics of the Android and Forms stand-ins and the app's container
     /// (SimpleIoc.Default): each start replaces them (App resets the container), the main looper
     /// thread is shared, and an earlier app is left idle with its prosthesis out of range and its
@@ -29,17 +31,20 @@ namespace WelmeVel.Tests.Jobs
     /// </summary>
     internal sealed class JobApp : IDisposable
     {
-        private JobApp(string dataDir, string name, string pin)
+        private readonly Dictionary<string, string> settings;
+
+        private JobApp(string dataDir, IEnumerable<string> settings)
         {
             DataDir = dataDir;
-            Prosthesis = new SimulatedProsthesis(name, pin);
+            this.settings = settings.Select(x => x.Split('=', 2)).ToDictionary(x => x[0], x => x[1]);
         }
 
         public string DataDir { get; }
 
         public string Address => AndroidHost.Program.ProsthesisAddress;
 
-        public SimulatedProsthesis Prosthesis { get; }
+        /// <summary>The simulated prosthesis of the current start.</summary>
+        public SimulatedProsthesis Prosthesis { get; private set; }
 
         public BackendServer Server { get; private set; }
 
@@ -49,12 +54,13 @@ namespace WelmeVel.Tests.Jobs
         public T Get<T>() => SimpleIoc.Default.GetInstance<T>();
 
         /// <summary>
-        /// Starts the app as the host does. seed, if given, fills the data folder first: it runs once
-        /// the app is up, then the app is started again on that folder (as after a restart).
+        /// Starts the app as the host does, with the host's settings given as "NAME=value". seed, if
+        /// given, fills the data folder first: it runs once the app is up, then the app is started
+        /// again on that folder (as after a restart).
         /// </summary>
-        public static async Task<JobApp> StartAsync(Func<JobApp, Task> seed = null, string name = "MyoPlus 1042", string pin = "1234")
+        public static async Task<JobApp> StartAsync(Func<JobApp, Task> seed = null, params string[] settings)
         {
-            var app = new JobApp(Path.Combine(Path.GetTempPath(), "welmevel-job-" + Guid.NewGuid().ToString("N")), name, pin);
+            var app = new JobApp(Path.Combine(Path.GetTempPath(), "welmevel-job-" + Guid.NewGuid().ToString("N")), settings);
             app.Server = BackendServer.Start();
             // a phone that has met no other Bluetooth device (earlier tests leave theirs bonded)
             var known = (System.Collections.Generic.List<BluetoothDevice>)typeof(BluetoothRadio).GetField("known", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -74,7 +80,10 @@ namespace WelmeVel.Tests.Jobs
             return app;
         }
 
-        /// <summary>The app ends (its prosthesis connection drops) and starts again on the same data folder, backend and prosthesis.</summary>
+        /// <summary>
+        /// The app ends (its prosthesis connection drops) and the host starts again on the same data
+        /// folder, backend and settings: a new simulated prosthesis from the state the last one kept.
+        /// </summary>
         public async Task RestartAsync()
         {
             await EndAsync();
@@ -163,6 +172,7 @@ namespace WelmeVel.Tests.Jobs
             BluetoothAdapter.DefaultAdapter.Enable();
             // as on a phone and in the host (other tests shorten it)
             BluetoothAdapter.DiscoveryDuration = TimeSpan.FromSeconds(12);
+            Prosthesis = AndroidHost.Program.CreateProsthesis(DataDir, key => settings.TryGetValue(key, out var value) ? value : null);
             AndroidHost.Program.Start(DataDir, Server, Prosthesis, Address);
             // Posted after the start, so OnCreate has loaded the app.
             App = await OnUi(() => Xamarin.Forms.Application.Current);
