@@ -473,13 +473,15 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// One line for a list item: a tap goes to what in it takes taps, else selects the item; a value
-        /// goes to what in it takes one.
+        /// One line for a list item: a tap goes to the first thing in it that takes taps, else selects
+        /// the item; a value goes to what in it takes one. Each further thing in it that takes taps
+        /// gets a line of its own after it.
         /// </summary>
         private static void AddItem(TextWriter output, object element, View content, string texts, Action select)
         {
             var touchable = content == null ? new List<Element>() : Descendants(content, true).ToList();
-            var inner = touchable.FirstOrDefault(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+            var tappables = touchable.Where(e => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())).ToList();
+            var inner = tappables.FirstOrDefault();
             var settable = touchable.FirstOrDefault(e => e is Switch || e is CheckBox || e is Slider || e is Stepper || e is Picker || e is InputView);
             lines.Add(new Line
             {
@@ -504,6 +506,9 @@ namespace Xamarin.Forms.Platform.Android
                 },
             });
             output.WriteLine("[" + lines.Count + "] Item: " + OneLine(texts));
+            foreach (var other in tappables.Skip(1))
+                Add(output, other, "Button", other is Button b && string.IsNullOrEmpty(b.Text) ? Source(b.ImageSource) : other is ImageButton i ? Source(i.Source) : Texts(other),
+                    tap: () => { if (other is IButtonController button) button.SendClicked(); else Tap((View)other); });
         }
 
         private static void OnPlatform(Element element)

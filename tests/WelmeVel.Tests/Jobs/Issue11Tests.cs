@@ -1,9 +1,7 @@
-using System.Linq;
 using System.Threading.Tasks;
 using Android.Bluetooth;
 using Vienna.Core.Services;
 using WelmeVel.Core.Services.Interfaces;
-using WelmeVel.Core.ViewModels;
 using Xunit;
 using static WelmeVel.Tests.Jobs.JobApp;
 
@@ -54,22 +52,15 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             BluetoothAdapter.DefaultAdapter.Disable();
-            var printed = app.RunJob("11-3-devices.txt");
+            var script = ScriptParts("11-3-devices.txt", "delete removes");
+            var printed = app.Run(script[0]);
             Assert.Contains("[5] Button: Turn Bluetooth on\n> tap 4\n== Devices ==", printed);
-            Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected", LastScreen(printed));
+            Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected | icon U+E980\n[5] Button: icon U+E980", printed);
+            Assert.Contains("[3] Button: Cancel\n[4] Button: Delete\n> tap 3\n== Devices ==", printed);
             Assert.True(BluetoothAdapter.DefaultAdapter.IsEnabled);
-
-            var devices = app.Get<DevicesViewModel>();
-            var deviceService = app.Get<IMyonicDeviceService>();
-            async Task<string> Delete(string answer)
-            {
-                await OnUi(() => devices.DeleteDeviceCommand.ExecuteAsync(deviceService.StoredDevices.Single()));
-                return app.Run(answer, "wait 500");
-            }
-
-            Assert.Contains("[3] Button: Cancel\n[4] Button: Delete\n> tap 3\n== Devices ==", await Delete("tap 3"));
             Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync());
-            printed = await Delete("tap 4");
+
+            printed = app.Run(script[1]);
             Assert.DoesNotContain("Item:", LastScreen(printed));
             Assert.Empty(await app.Get<IObDeviceDbService>().GetDevicesAsync());
 
