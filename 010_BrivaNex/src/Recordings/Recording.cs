@@ -17,7 +17,7 @@ namespace BrivaNex.Recordings
         public Recording(HandPosition handPosition, List<ClassId> movementPatternIds, int position, Issuer issuer)
         {
             HandPosition = handPosition;
-            MovementPatternIds = movementPatternIds ?? new List<ClassId>();
+            MovementPatternIds = movementPatternIds?.ToList() ?? new List<ClassId>();
             Position = position;
             Issuer = issuer;
         }

@@ -80,7 +80,8 @@ namespace WelmeVel.Tests.Jobs
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Calibration ==", screen);
             Assert.Contains("Remaining recordings: 13", screen);
-            Assert.Contains("[47] Item: ", screen);
+            // The stored recording keeps its movement after the overview clears its selection.
+            Assert.Contains("[47] Item: HandOpen.png | ", screen);
             Assert.Contains("[46] Button: Start recording (disabled)", screen);
             var state = app.Prosthesis.State;
             var recording = Assert.Single(state.Recordings, r => r.Issuer == (byte)Issuer.User);
