@@ -94,7 +94,7 @@ namespace WelmeVel.Tests.Jobs
             app.Prosthesis.State.TrainBasicSet();
             var printed = app.RunJob("14-2-ot-calibration-overview.txt");
             Assert.Contains("Label: Arm position", printed);
-            Assert.Contains("[22] Button: 2", printed);
+            Assert.Contains("[30] Button: 2", printed);
             Assert.Contains("Label: Record again", printed);
             Assert.Contains("[5] Button: icon U+E98D | 1", printed);
             Assert.Contains("Create final set (disabled)", printed);
@@ -102,13 +102,15 @@ namespace WelmeVel.Tests.Jobs
             Assert.Contains("The final recording was successful.", printed);
             var last = JobApp.LastScreen(printed);
             Assert.Contains("[5] Button: icon U+E946 | 1", last);
+            // all six sets are offered: the final set needs each of them
+            Assert.Contains("[25] Button: icon U+E946 | 6", last);
             Assert.DoesNotContain("Not recorded yet", last);
             // the final set names its clinician on the prosthesis
             Assert.True(MemoryHolds(app, "clinician"));
 
             // a recording the prosthesis no longer holds: the final set fails and says so
             app.Prosthesis.State.Recordings.RemoveAt(0);
-            Assert.Contains("Creating the final set failed.", JobApp.LastScreen(app.Run("tap 24", "wait 1000")));
+            Assert.Contains("Creating the final set failed.", JobApp.LastScreen(app.Run("tap 32", "wait 1000")));
         }
 
         [Fact]
