@@ -31,6 +31,7 @@ namespace WelmeVel.Tests.Jobs
             Assert.Contains("[9] Button: Accept (disabled)", printed);
             Assert.Contains("[3] Item: Germany", printed);
             Assert.Contains("== MyEvvodorReminderDialog ==", printed);
+            Assert.Contains("[6] Button: Go to Myo Plus\n> tap 6\n== Devices ==", printed);
             Assert.Contains("Label: myEvvodor", LastScreen(printed));
             var settings = app.Get<ISettingsService>();
             Assert.Equal((true, "DE", true), (settings.EulaAccepted, settings.SelectedCountryCode?.ToUpperInvariant(), settings.MyEvvodorFeaturesActive));
