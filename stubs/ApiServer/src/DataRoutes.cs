@@ -35,12 +35,13 @@ namespace ApiServer
 
             // One entry for the device: the requested counter list has one element per day, week,
             // month or year of the range, each summing the uploads created then as "last" + key.
+            // A device without uploads gets the entry too: zero counters, no dates but the first
+            // upload date (the default date), which the app reads.
             web.MapGet("/api/v1/myo-remote-diagnostics/get-activity/{userId}/{deviceId}",
                 (HttpContext context, string userId, string deviceId, DateTime startDate, DateTime endDate, string dateRangeCategory) =>
                 Protected(context, userId, user =>
                 {
                     var uploads = store.Uploads.Where(u => u.UserId == userId && u.DeviceId == deviceId).OrderBy(u => u.CreationDate).ToList();
-                    if (uploads.Count == 0) return Results.NotFound();
 
                     Func<DateTime, object> period = dateRangeCategory switch
                     {
@@ -62,14 +63,14 @@ namespace ApiServer
                                 counters[^1].Counter["last" + count.Key] = counters[^1].Counter.GetValueOrDefault("last" + count.Key) + count.Value;
                     }
 
-                    var first = uploads[0];
+                    var first = uploads.FirstOrDefault();
                     return Results.Json(new[]
                     {
                         new
                         {
-                            UserId = userId, DeviceId = deviceId, first.DeviceIdMaster, first.SerialNumberMaster,
-                            FirstUploadDate = uploads.Min(u => u.UploadDate), LastUploadDate = uploads.Max(u => u.UploadDate),
-                            FirstCreationDate = first.CreationDate, LastCreationDate = uploads[^1].CreationDate,
+                            UserId = userId, DeviceId = deviceId, DeviceIdMaster = first?.DeviceIdMaster, SerialNumberMaster = first?.SerialNumberMaster,
+                            FirstUploadDate = uploads.Select(u => u.UploadDate).DefaultIfEmpty().Min(), LastUploadDate = uploads.Max(u => (DateTime?)u.UploadDate),
+                            FirstCreationDate = first?.CreationDate, LastCreationDate = uploads.LastOrDefault()?.CreationDate,
                             DailyCounter = dateRangeCategory == "daily" ? counters.Select(c => (object)new { CreateDate = (DateTime)c.Period, ActivityCounter = c.Counter }).ToList() : new List<object>(),
                             WeeklyCounter = dateRangeCategory == "weekly" ? counters.Select(c => { var (y, w) = ((int, int))c.Period; return (object)new { CalenderWeek = w.ToString(), Year = y.ToString(), ActivityCounter = c.Counter }; }).ToList() : new List<object>(),
                             MonthlyCounter = dateRangeCategory == "monthly" ? counters.Select(c => { var (y, m) = ((int, int))c.Period; return (object)new { Month = m.ToString(), Year = y.ToString(), ActivityCounter = c.Counter }; }).ToList() : new List<object>(),

@@ -147,7 +147,7 @@ namespace WelmeVel.Tests.Jobs
             Assert.All(logs, log => Assert.True(log.IsSynchronized));
             var token = await Token(app, Password);
             var userId = UserId(token);
-            Assert.NotEmpty(await Get(app, token, $"/api/v1/myo-remote-diagnostics/get-activity/{userId}/{DeviceName}?startDate=2000-01-01&endDate=2100-01-01&dateRangeCategory=yearly"));
+            Assert.NotNull((DateTime?)(await Get(app, token, $"/api/v1/myo-remote-diagnostics/get-activity/{userId}/{DeviceName}?startDate=2000-01-01&endDate=2100-01-01&dateRangeCategory=yearly")).Single()["lastUploadDate"]);
             Assert.Equal(3, (int)(await Get(app, token, "/api/v2/Invitations?includeDismissed=True")).Single()["invitationState"]);
         }
 
@@ -168,6 +168,8 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync(name: DeviceName);
             var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-6-statistics.txt");
+            // before the data-sharing consent nothing is uploaded: no counts, and no error
+            Assert.DoesNotContain("An internal error occurred.", printed);
             Assert.Contains("[14] Label: Power grip\n[15] Label: 2\n", printed);
             Assert.Contains("[26] Label: Rotate right\n[27] Label: 1\n", printed);
             Assert.Contains("[8] Label: Grips\n[9] Label: " + System.DateTime.Now.Year + ": 2\n", printed);
