@@ -61,7 +61,7 @@ namespace ApiServer
                             return Results.BadRequest(new { error = "unsupported_grant_type" });
                     }
                     if (user == null)
-                        return Results.BadRequest(new { error = "invalid_grant", error_description = "invalid_username_or_password" });
+                        return Results.BadRequest(new { error = "invalid_grant", error_description = "The email address or password is incorrect." });
 
                     var refreshToken = Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
                     store.RefreshTokens[refreshToken] = user.Id;

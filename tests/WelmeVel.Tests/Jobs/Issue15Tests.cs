@@ -76,7 +76,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await StartAsync();
             app.RunJob("15-1-sign-up.txt");
             var printed = app.Run("tap 4", "type 2 anna@example.org", "type 3 Wrong1234", "tap 5", "tap 8", "wait 500");
-            Assert.Contains("[4] Label: invalid_username_or_password", LastScreen(printed));
+            Assert.Contains("[4] Label: The email address or password is incorrect.", LastScreen(printed));
             Assert.False(await app.Get<IAuthService>().CheckIsLoggedIn());
         }
 
