@@ -130,7 +130,7 @@ namespace WelmeVel.Tests.Jobs
             app.Prosthesis.State.IsRotatorAttached = false;
             var printed = app.Run("tap 8", "tap 9", "type 2 japan", "tap 3", "tap 4", "wait 1000", "tap 3", "tap 4", "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 2000",
                 "type 3 My Hand", "tap 5", "tap 12", "tap 15");
-            Assert.Contains("[10] Label: Bebionic", LastScreen(printed));
+            Assert.Contains("[10] Label: bebionic", LastScreen(printed));
             Assert.Contains("[13] Label: Inactive", LastScreen(printed));
             Assert.Contains("[16] Button: Start using the app (disabled)", LastScreen(printed));
 

@@ -156,7 +156,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync(SeedClinician);
             var printed = app.RunJob("14-4-clinician-settings.txt");
             Assert.Contains("[6] Button: icon U+E946 | Right", printed);
-            Assert.Contains("[10] Label: Myobock", printed);
+            Assert.Contains("[10] Label: Terminal device\n[11] Label: MyoBock\n[12] Label: Rotator\n[13] Label: Active", printed);
             Assert.Contains("Label: The number of electrodes in the cuff", printed);
             Assert.Contains("Do you want to reset the configuration?", printed);
             var last = JobApp.LastScreen(printed);
@@ -169,7 +169,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task ClinicianSettingsResetCancelledKeepsTheConfiguration()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.Run(JobApp.ScriptParts("14-4-clinician-settings.txt", "the electrodes info dialog")[0], "tap 12", "tap 4", "wait 300");
+            var printed = app.Run(JobApp.ScriptParts("14-4-clinician-settings.txt", "the electrodes info dialog")[0], "tap 14", "tap 4", "wait 300");
             Assert.StartsWith("== ClinicianSettingsPage ==", JobApp.LastScreen(printed));
             Assert.True(MemoryHolds(app, "MyoPlus1042"));
         }
