@@ -94,7 +94,7 @@ namespace WelmeVel.Tests.Jobs
             app.Prosthesis.State.TrainBasicSet();
             var printed = app.RunJob("14-2-ot-calibration-overview.txt");
             Assert.Contains("Label: Arm position", printed);
-            Assert.Contains("[22] Button: 2", printed);
+            Assert.Contains("[30] Button: 2", printed);
             Assert.Contains("Label: Record again", printed);
             Assert.Contains("[5] Button: icon U+E98D | 1", printed);
             Assert.Contains("Create final set (disabled)", printed);
@@ -102,13 +102,15 @@ namespace WelmeVel.Tests.Jobs
             Assert.Contains("The final recording was successful.", printed);
             var last = JobApp.LastScreen(printed);
             Assert.Contains("[5] Button: icon U+E946 | 1", last);
+            // all six sets are offered: the final set needs each of them
+            Assert.Contains("[25] Button: icon U+E946 | 6", last);
             Assert.DoesNotContain("Not recorded yet", last);
             // the final set names its clinician on the prosthesis
             Assert.True(MemoryHolds(app, "clinician"));
 
             // a recording the prosthesis no longer holds: the final set fails and says so
             app.Prosthesis.State.Recordings.RemoveAt(0);
-            Assert.Contains("Creating the final set failed.", JobApp.LastScreen(app.Run("tap 24", "wait 1000")));
+            Assert.Contains("Creating the final set failed.", JobApp.LastScreen(app.Run("tap 32", "wait 1000")));
         }
 
         [Fact]
@@ -154,7 +156,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync(SeedClinician);
             var printed = app.RunJob("14-4-clinician-settings.txt");
             Assert.Contains("[6] Button: icon U+E946 | Right", printed);
-            Assert.Contains("[10] Label: Myobock", printed);
+            Assert.Contains("[10] Label: Terminal device\n[11] Label: MyoBock\n[12] Label: Rotator\n[13] Label: Active", printed);
             Assert.Contains("Label: The number of electrodes in the cuff", printed);
             Assert.Contains("Do you want to reset the configuration?", printed);
             var last = JobApp.LastScreen(printed);
@@ -167,7 +169,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task ClinicianSettingsResetCancelledKeepsTheConfiguration()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.Run(JobApp.ScriptParts("14-4-clinician-settings.txt", "the electrodes info dialog")[0], "tap 12", "tap 4", "wait 300");
+            var printed = app.Run(JobApp.ScriptParts("14-4-clinician-settings.txt", "the electrodes info dialog")[0], "tap 14", "tap 4", "wait 300");
             Assert.StartsWith("== ClinicianSettingsPage ==", JobApp.LastScreen(printed));
             Assert.True(MemoryHolds(app, "MyoPlus1042"));
         }

@@ -76,7 +76,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await StartAsync();
             app.RunJob("15-1-sign-up.txt");
             var printed = app.Run("tap 4", "type 2 anna@example.org", "type 3 Wrong1234", "tap 5", "tap 8", "wait 500");
-            Assert.Contains("[4] Label: invalid_username_or_password", LastScreen(printed));
+            Assert.Contains("[4] Label: The email address or password is incorrect.", LastScreen(printed));
             Assert.False(await app.Get<IAuthService>().CheckIsLoggedIn());
         }
 
@@ -147,7 +147,7 @@ namespace WelmeVel.Tests.Jobs
             Assert.All(logs, log => Assert.True(log.IsSynchronized));
             var token = await Token(app, Password);
             var userId = UserId(token);
-            Assert.NotEmpty(await Get(app, token, $"/api/v1/myo-remote-diagnostics/get-activity/{userId}/{DeviceName}?startDate=2000-01-01&endDate=2100-01-01&dateRangeCategory=yearly"));
+            Assert.NotNull((DateTime?)(await Get(app, token, $"/api/v1/myo-remote-diagnostics/get-activity/{userId}/{DeviceName}?startDate=2000-01-01&endDate=2100-01-01&dateRangeCategory=yearly")).Single()["lastUploadDate"]);
             Assert.Equal(3, (int)(await Get(app, token, "/api/v2/Invitations?includeDismissed=True")).Single()["invitationState"]);
         }
 
@@ -168,6 +168,8 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-6-statistics.txt");
+            // before the data-sharing consent nothing is uploaded: no counts, and no error
+            Assert.DoesNotContain("An internal error occurred.", printed);
             Assert.Contains("[14] Label: Power grip\n[15] Label: 2\n", printed);
             Assert.Contains("[26] Label: Rotate right\n[27] Label: 1\n", printed);
             Assert.Contains("[8] Label: Grips\n[9] Label: " + System.DateTime.Now.Year + ": 2\n", printed);
