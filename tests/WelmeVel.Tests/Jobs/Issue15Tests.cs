@@ -139,7 +139,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await StartAsync();
             await Invite(app);
             var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-5-background.txt");
-            Assert.Contains("> resume\n== GenericConsentDialog ==", printed);
+            Assert.Contains("> wait 5000 GenericConsentDialog\n== GenericConsentDialog ==", printed);
             Assert.Contains("[1] Label: The connection with Clinic Nord has been cancelled.", printed);
 
             var logs = (await app.Get<IStorageService>().ReadAllFromDatabaseAsync<LocalDeviceData>()).ToList();
