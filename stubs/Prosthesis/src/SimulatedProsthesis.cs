@@ -20,14 +20,15 @@ namespace Prosthesis
     /// A simulated prosthesis with a Bluetooth name and a pairing PIN. Each ServeAsync call is one
     /// connection: the pairing exchange (PIN or token) comes first, then commands are answered and
     /// dumps are sent while dumping is on. Answering = false makes it fall silent (connection loss).
-    /// With a state file, the state is read from it when it exists and written to it after each
-    /// command and pairing.
+    /// With a state file, the state is read from it when it exists and written to it when a command
+    /// or a pairing has changed it.
     /// </summary>
     public class SimulatedProsthesis
     {
         private const int DUMP_INTERVAL_IN_MILLISECONDS = 100;
         private static readonly JsonSerializerSettings StateSettings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
         private readonly string stateFile;
+        private string savedState;
 
         public SimulatedProsthesis(string name, string pin, string stateFile = null)
         {
@@ -38,7 +39,8 @@ namespace Prosthesis
             IsNew = stateFile == null || !File.Exists(stateFile);
             if (!IsNew)
             {
-                JsonConvert.PopulateObject(File.ReadAllText(stateFile), State, StateSettings);
+                savedState = File.ReadAllText(stateFile);
+                JsonConvert.PopulateObject(savedState, State, StateSettings);
             }
         }
 
@@ -158,10 +160,12 @@ namespace Prosthesis
 
         private void Save()
         {
-            if (stateFile != null)
+            var state = stateFile == null ? null : JsonConvert.SerializeObject(State);
+            if (state != null && state != savedState)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(stateFile)));
-                File.WriteAllText(stateFile, JsonConvert.SerializeObject(State));
+                File.WriteAllText(stateFile, state);
+                savedState = state;
             }
         }
 

@@ -487,10 +487,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Tap = () =>
                 {
-                    if (inner is IButtonController button)
-                        button.SendClicked();
-                    else if (inner != null)
-                        Tap((View)inner);
+                    if (inner != null)
+                        Press(inner);
                     else
                         select();
                 },
@@ -508,7 +506,15 @@ namespace Xamarin.Forms.Platform.Android
             output.WriteLine("[" + lines.Count + "] Item: " + OneLine(texts));
             foreach (var other in tappables.Skip(1))
                 Add(output, other, "Button", other is Button b && string.IsNullOrEmpty(b.Text) ? Source(b.ImageSource) : other is ImageButton i ? Source(i.Source) : Texts(other),
-                    tap: () => { if (other is IButtonController button) button.SendClicked(); else Tap((View)other); });
+                    tap: () => Press(other));
+
+            void Press(Element control)
+            {
+                if (control is IButtonController button)
+                    button.SendClicked();
+                else
+                    Tap((View)control);
+            }
         }
 
         private static void OnPlatform(Element element)

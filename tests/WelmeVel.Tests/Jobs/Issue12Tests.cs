@@ -18,15 +18,12 @@ namespace WelmeVel.Tests.Jobs
     {
         private static readonly string[] Calibration = { "menu", "tap 4", "wait 500" };
 
-        private static Task<JobApp> StartTrainedAsync(params string[] settings) =>
-            JobApp.StartAsync(null, settings.Append("WELMEVEL_PROSTHESIS_TRAINED=1").ToArray());
-
         private static string Pairing => JobApp.Script("12-0-pair.txt");
 
         [Fact]
         public async Task CalibrationOverviewRecordsTheChosenMovementAndDeletesIt()
         {
-            using var app = await StartTrainedAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var printed = app.RunJob("12-1-calibration-overview.txt");
 
             Assert.Contains("== User Calibration ==", printed);
@@ -51,7 +48,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task CalibrationDoesNotStartWithoutAMovement()
         {
-            using var app = await StartTrainedAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var printed = app.Run(Pairing, string.Join("\n", Calibration), "tap 46");
 
             var screen = JobApp.LastScreen(printed);
@@ -63,7 +60,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task PausedAndContinuedRecordingIsStoredAndTrained()
         {
-            using var app = await StartTrainedAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var printed = app.RunJob("12-2-calibration.txt");
 
             Assert.Contains("[8] Button: Continue recording", printed);
@@ -89,7 +86,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task CancelledCalibrationStoresNothing()
         {
-            using var app = await StartTrainedAsync();
+            using var app = await JobApp.StartTrainedAsync();
             // Start recording, then cancel it and confirm.
             var printed = app.Run(Pairing, string.Join("\n", Calibration), "tap 7", "tap 46", "tap 9", "wait 500", "tap 8", "tap 4", "wait 500");
 
@@ -103,7 +100,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task TrainingShowsTheRecognisedMovementAndSendsTheSwitches()
         {
             // The wearer forms "Hand open", which is shown until its filter is switched off.
-            using var app = await StartTrainedAsync("WELMEVEL_PROSTHESIS_MOVEMENT=OpenHand");
+            using var app = await JobApp.StartTrainedAsync(null, "WELMEVEL_PROSTHESIS_MOVEMENT=OpenHand");
             var state = app.Prosthesis.State;
             var printed = app.RunJob("12-3-training.txt");
 
@@ -127,7 +124,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TrainingFilterOfAnUntrainedMovementChangesNothing()
         {
-            using var app = await StartTrainedAsync();
+            using var app = await JobApp.StartTrainedAsync();
             app.RunJob("12-0-pair.txt");
             var training = app.Get<TrainingViewModel>();
 
@@ -139,7 +136,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task MovementQualityRatesTrainedMovementsAndSharesTheFiles()
         {
-            using var app = await StartTrainedAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var printed = app.RunJob("12-4-movement-quality.txt");
 
             var screen = JobApp.LastScreen(printed);

@@ -18,12 +18,6 @@ namespace WelmeVel.Tests.Jobs
     public class Issue13Tests
     {
         /// <summary>
-        /// The app with a prosthesis its clinician has calibrated (as WELMEVEL_PROSTHESIS_TRAINED=1 starts it).
-        /// </summary>
-        private static Task<JobApp> StartAsync(Func<JobApp, Task> seed = null, params string[] settings) =>
-            JobApp.StartAsync(seed, settings.Append("WELMEVEL_PROSTHESIS_TRAINED=1").ToArray());
-
-        /// <summary>
         /// Runs a job script; at a line "# open KEY" the page is opened by its navigation key, for
         /// pages no menu entry leads to.
         /// </summary>
@@ -52,7 +46,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task ManualControlMovesTheHandAndStopsItOnLeaving()
         {
-            using var app = await StartAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var state = app.Prosthesis.State;
             var printed = await RunJobAsync(app, "13-1-manual-control.txt");
 
@@ -81,7 +75,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task SettingsAreSentToTheProsthesisAndReadBack()
         {
             // a bebionic hand, whose direct-control and glove-mode switches the page adds
-            using var app = await StartAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=bebionic");
+            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=bebionic");
             var state = app.Prosthesis.State;
             var script = JobApp.ScriptParts("13-2-settings.txt", "the bebionic", "log in", "reset", "reset to factory");
             var printed = app.Run(script[0]);
@@ -126,7 +120,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task SettingsKeepAnInvalidNameOffTheProsthesisAndFactoryResetNeedsTheClinician()
         {
-            using var app = await StartAsync(Issue14Tests.SeedClinician);
+            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician);
             app.Run(JobApp.ScriptParts("13-2-settings.txt", "the bebionic")[0]);
             var printed = app.Run("type 2 My Hand", "menu", "tap 3", "wait 500", "menu", "tap 6");
 
@@ -137,7 +131,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task ImprintShowsTheDeviceAndOpensDocumentsAndLicences()
         {
-            using var app = await StartAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var started = ActivityThread.StartedActivities.Count;
             var printed = await RunJobAsync(app, "13-3-imprint.txt");
 
@@ -158,7 +152,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialConnectsTheDemoHand()
         {
-            using var app = await StartAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
+            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
             var printed = await RunJobAsync(app, "13-4-tutorial.txt");
 
             Assert.Contains("Connecting the hand", printed);
@@ -173,7 +167,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialSkipCloseAndTheLinkOutsideClinicianMode()
         {
-            using var app = await StartAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
+            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
             app.Run(JobApp.ScriptParts("13-4-tutorial.txt", "log in")[0]);
             var navigation = app.Get<IOBNavigationService>();
 
@@ -195,7 +189,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TestInterfaceSwitchesTheTestModeAndShowsTheAnswer()
         {
-            using var app = await StartAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var printed = await RunJobAsync(app, "13-5-test-interface.txt");
 
             Assert.Contains("Enable test mode: Success", printed);
@@ -220,7 +214,7 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task MenuPagesThatNeedALoginLeadToIt()
         {
-            using var app = await StartAsync();
+            using var app = await JobApp.StartTrainedAsync();
             var printed = await RunJobAsync(app, "13-6-login-pages.txt");
 
             Assert.Equal(2, Regex.Matches(printed, @"> tap 1[01]\n== MyEvvodorLoginPage ==").Count);

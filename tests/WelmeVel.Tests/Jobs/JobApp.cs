@@ -80,6 +80,10 @@ namespace WelmeVel.Tests.Jobs
             return app;
         }
 
+        /// <summary>StartAsync with a prosthesis its clinician has calibrated (WELMEVEL_PROSTHESIS_TRAINED=1).</summary>
+        public static Task<JobApp> StartTrainedAsync(Func<JobApp, Task> seed = null, params string[] settings) =>
+            StartAsync(seed, settings.Append("WELMEVEL_PROSTHESIS_TRAINED=1").ToArray());
+
         /// <summary>
         /// The app ends (its prosthesis connection drops) and the host starts again on the same data
         /// folder, backend and settings: a new simulated prosthesis from the state the last one kept.
