@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Vienna.Core.Enumerations;
+using WelmeVel.Extensions;
 using Xamarin.Forms;
 
 namespace WelmeVel.Converter
@@ -15,13 +16,13 @@ namespace WelmeVel.Converter
             switch (value as ConnectionState?)
             {
                 case ConnectionState.Initialized:
-                    return "Connected";
+                    return AppTranslate.Translate("lbl_connection_state_connected");
                 case ConnectionState.Connecting:
                 case ConnectionState.Authenticating:
                 case ConnectionState.Initializing:
-                    return "Connecting";
+                    return AppTranslate.Translate("connecting_dialog_title");
                 case ConnectionState.Disconnecting:
-                    return "Disconnecting";
+                    return AppTranslate.Translate("lbl_connection_state_disconnecting");
                 default:
                     return string.Empty;
             }

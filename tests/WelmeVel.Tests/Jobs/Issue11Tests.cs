@@ -53,21 +53,28 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             BluetoothAdapter.DefaultAdapter.Disable();
-            var script = ScriptParts("11-3-devices.txt", "delete removes");
+            var script = ScriptParts("11-3-devices.txt", "a new search", "delete removes");
             var printed = app.Run(script[0]);
             Assert.Contains("[5] Button: Turn Bluetooth on\n> tap 4\n== Devices ==", printed);
             Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected | icon U+E980\n[5] Button: icon U+E980", printed);
             Assert.Contains("[3] Button: Cancel\n[4] Button: Delete\n> tap 3\n== Devices ==", printed);
             Assert.True(BluetoothAdapter.DefaultAdapter.IsEnabled);
-            Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync());
 
+            // paired again, the known prosthesis stays listed under its name, also after a restart
             printed = app.Run(script[1]);
+            Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected", LastScreen(printed));
+            await app.RestartAsync();
+            printed = app.Run("wait 10000 == Menü ==", "menu", "tap 5");
+            Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected", LastScreen(printed));
+            Assert.Equal("MyHand", Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync()).CustomName);
+
+            printed = app.Run(script[2]);
             Assert.DoesNotContain("Item:", LastScreen(printed));
             Assert.Empty(await app.Get<IObDeviceDbService>().GetDevicesAsync());
 
             // paired again, the prosthesis, configured before, goes straight to User Training (job 5)
             var search = System.Text.RegularExpressions.Regex.Match(LastScreen(printed), @"\[(\d+)\] Button: Search for device").Groups[1].Value;
-            printed = app.Run("tap " + search, "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 2000", "tap 2", "wait 500");
+            printed = app.Run("tap " + search, "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 6000 Start using the app", "tap 2", "wait 500");
             Assert.StartsWith("== Menü ==", LastScreen(printed));
             Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync());
         }
@@ -104,6 +111,7 @@ namespace WelmeVel.Tests.Jobs
 
             await app.RestartAsync();
             printed = app.RunJob("11-8-restart.txt");
+            Assert.StartsWith("== Reconnection ==", printed);
             Assert.StartsWith("== Menü ==", LastScreen(printed));
             var device = app.Get<IMyonicDeviceService>();
             Assert.True(device.AppIsOnlineAndDriverIsInitialized);
@@ -118,7 +126,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync(null, "WELMEVEL_PROSTHESIS_HAND=none");
             app.Prosthesis.State.IsRotatorAttached = false;
-            var printed = app.Run("tap 8", "tap 9", "type 2 japan", "tap 3", "tap 4", "wait 1000", "tap 3", "tap 4", "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 2000",
+            var printed = app.Run("tap 8", "tap 9", "type 2 japan", "tap 3", "tap 4", "wait 1000", "tap 3", "tap 4", "wait 1500", "tap 6", "type 5 1234", "tap 6", "wait 6000 ProsthesisConfigurationPage",
                 "type 3 My Hand", "tap 5", "tap 12", "tap 15");
             Assert.Contains("[10] Label: bebionic", LastScreen(printed));
             Assert.Contains("[13] Label: Inactive", LastScreen(printed));
@@ -143,7 +151,7 @@ namespace WelmeVel.Tests.Jobs
             Assert.False(device.AppIsOnlineAndDriverIsInitialized);
 
             app.Prosthesis.Answering = true;
-            printed = app.Run("wait 4000", "wait 4000");
+            printed = app.Run("wait 15000 == Menü ==");
             Assert.StartsWith("== Menü ==", LastScreen(printed));
             Assert.DoesNotContain("PIN", printed);
             Assert.True(device.AppIsOnlineAndDriverIsInitialized);

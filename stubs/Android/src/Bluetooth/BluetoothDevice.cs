@@ -53,6 +53,8 @@ namespace Android.Bluetooth
 
     public sealed class BluetoothSocket : Java.Lang.Object, IDisposable
     {
+        // An RFCOMM connection takes about a second and a half to come up.
+        private static readonly TimeSpan ConnectDuration = TimeSpan.FromSeconds(1.5);
         private readonly bool secure;
         private RfcommLink link;
 
@@ -67,7 +69,7 @@ namespace Android.Bluetooth
         public Stream OutputStream => link?.AppOutput;
 
         /// <summary>
-        /// Blocks until connected; a secure socket to an unpaired device pairs first. Throws
+        /// Blocks until connected (ConnectDuration); a secure socket to an unpaired device pairs first. Throws
         /// Java.IO.IOException when the radio is off or the device is out of range.
         /// </summary>
         public void Connect()
@@ -78,6 +80,7 @@ namespace Android.Bluetooth
                 throw new Java.IO.IOException("read failed, socket might closed or timeout, read ret: -1");
             if (secure && RemoteDevice.BondState != Bond.Bonded)
                 RemoteDevice.CreateBond();
+            Thread.Sleep(ConnectDuration);
             link = BluetoothRadio.Open(RemoteDevice);
         }
 

@@ -481,13 +481,15 @@ namespace Vienna.Core.Services
                     return;
                 }
 
-                scannedDevices.Add(new ObDevice
+                // a device the app knows is offered as stored (its name and token)
+                var device = storedDevices.FirstOrDefault(x => x.BluetoothAddress == dataSource.Address) ?? new ObDevice
                 {
                     BluetoothAddress = dataSource.Address,
                     MacAddress = dataSource.Address,
-                    DiscoveredName = dataSource.Name,
-                    BluetoothDataSource = dataSource
-                });
+                    DiscoveredName = dataSource.Name
+                };
+                device.BluetoothDataSource = dataSource;
+                scannedDevices.Add(device);
             });
         }
     }
