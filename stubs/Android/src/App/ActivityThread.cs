@@ -23,6 +23,8 @@ namespace Android.App
         /// <summary>Activities the app asked the system to start (browser, viewers, settings).</summary>
         public static List<Intent> StartedActivities { get; } = new List<Intent>();
         internal static HashSet<string> GrantedPermissions { get; } = new HashSet<string>();
+        // What the user granted lasts as long as the installation (its data folder).
+        private static string GrantedPermissionsFile => Path.Combine(DataDir, "granted_permissions");
 
         /// <summary>
         /// Installs the app described by the manifest with its data in dataDir, and creates its
@@ -32,6 +34,12 @@ namespace Android.App
         {
             Directory.CreateDirectory(dataDir);
             DataDir = Path.GetFullPath(dataDir);
+            lock (GrantedPermissions)
+            {
+                GrantedPermissions.Clear();
+                if (File.Exists(GrantedPermissionsFile))
+                    GrantedPermissions.UnionWith(File.ReadAllLines(GrantedPermissionsFile));
+            }
             var manifest = XDocument.Load(manifestFile).Root;
             var app = manifest.Element("application");
             var info = new PackageInfo
@@ -75,9 +83,12 @@ namespace Android.App
         {
             var results = permissions.Select(p => Package.Permissions.Contains(p) ? Permission.Granted : Permission.Denied).ToArray();
             lock (GrantedPermissions)
+            {
                 for (int i = 0; i < permissions.Length; i++)
                     if (results[i] == Permission.Granted)
                         GrantedPermissions.Add(permissions[i]);
+                File.WriteAllLines(GrantedPermissionsFile, GrantedPermissions);
+            }
             Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
         }
 
