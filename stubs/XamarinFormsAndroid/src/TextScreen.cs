@@ -349,20 +349,10 @@ namespace Xamarin.Forms.Platform.Android
                         Add(output, label, "Label", Text(label));
                     return;
                 case Button button:
-                    Add(output, button, "Button", button.Text ?? Source(button.ImageSource), tap: () =>
-                    {
-                        ((IButtonController)button).SendPressed();
-                        ((IButtonController)button).SendReleased();
-                        ((IButtonController)button).SendClicked();
-                    });
+                    Add(output, button, "Button", button.Text ?? Source(button.ImageSource), tap: () => Press(button));
                     return;
                 case ImageButton imageButton:
-                    Add(output, imageButton, "Button", Source(imageButton.Source), tap: () =>
-                    {
-                        ((IButtonController)imageButton).SendPressed();
-                        ((IButtonController)imageButton).SendReleased();
-                        ((IButtonController)imageButton).SendClicked();
-                    });
+                    Add(output, imageButton, "Button", Source(imageButton.Source), tap: () => Press(imageButton));
                     return;
                 case InputView input when input is Entry || input is Editor || input is SearchBar:
                     string shownText = input is Entry entry && entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : Text(input);
@@ -507,14 +497,6 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var other in tappables.Skip(1))
                 Add(output, other, "Button", other is Button b && string.IsNullOrEmpty(b.Text) ? Source(b.ImageSource) : other is ImageButton i ? Source(i.Source) : Texts(other),
                     tap: () => Press(other));
-
-            void Press(Element control)
-            {
-                if (control is IButtonController button)
-                    button.SendClicked();
-                else
-                    Tap((View)control);
-            }
         }
 
         private static void OnPlatform(Element element)
@@ -563,6 +545,19 @@ namespace Xamarin.Forms.Platform.Android
                 selectable.SelectedItems.Remove(item);
             else
                 selectable.SelectedItems.Add(item);
+        }
+
+        /// <summary>A touch on a button (pressed, released, clicked), else a tap on the view.</summary>
+        private static void Press(Element control)
+        {
+            if (control is IButtonController button)
+            {
+                button.SendPressed();
+                button.SendReleased();
+                button.SendClicked();
+            }
+            else
+                Tap((View)control);
         }
 
         private static void Tap(View view)
