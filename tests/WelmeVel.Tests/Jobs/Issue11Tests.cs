@@ -64,7 +64,7 @@ namespace WelmeVel.Tests.Jobs
             printed = app.Run(script[1]);
             Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected", LastScreen(printed));
             await app.RestartAsync();
-            printed = app.Run("wait 10000 == Menü ==", "menu", "tap 5");
+            printed = app.Run("wait 10000 == Menü ==", "menu", "tap 5", "wait 5000 Warnings (1)");
             Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected", LastScreen(printed));
             Assert.Equal("MyHand", Assert.Single(await app.Get<IObDeviceDbService>().GetDevicesAsync()).CustomName);
 

@@ -80,7 +80,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync(SeedClinician);
             // an unlock PIN is refused and counts as a wrong password
             var wrong = Enumerable.Repeat(new[] { "tap 7", "wait 300" }, 4).SelectMany(x => x);
-            var printed = app.Run(new[] { JobApp.ScriptParts("14-1-ot-login.txt", "menu")[0], "menu", "tap 7", "type 3 clinician", "type 4 12345678", "tap 6", "wait 300" }
+            var printed = app.Run(new[] { JobApp.ScriptParts("14-1-ot-login.txt", "menu")[0], "menu", "tap 7", "wait 5000 Warnings (1)", "type 3 clinician", "type 4 12345678", "tap 6", "wait 300" }
                 .Concat(wrong).Concat(new[] { "back" }).ToArray());
             Assert.StartsWith("== CountdownTimerDialog ==", JobApp.LastScreen(printed));
             Assert.Equal(5, LoginAttempts(app));

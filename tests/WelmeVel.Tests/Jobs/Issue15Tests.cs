@@ -176,7 +176,7 @@ namespace WelmeVel.Tests.Jobs
             Assert.StartsWith("== UserStatistics ==", LastScreen(printed));
 
             // logged out, the statistics open the login page
-            printed = app.Run("menu", "tap 7", "wait 500", "tap 5", "menu", "tap 8", "wait 500");
+            printed = app.Run("menu", "tap 7", "wait 5000 Warnings (1)", "tap 5", "menu", "tap 8", "wait 500");
             Assert.StartsWith("== MyEvvodorLoginPage ==", LastScreen(printed));
         }
 
