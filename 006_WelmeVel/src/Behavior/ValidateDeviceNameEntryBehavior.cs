@@ -24,7 +24,7 @@ namespace WelmeVel.Behavior
         void Bindable_TextChanged(object sender, TextChangedEventArgs e)
         {
             // An empty field is allowed so the user can clear it.
-            if (e.NewTextValue.Equals(string.Empty))
+            if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 return;
             }
