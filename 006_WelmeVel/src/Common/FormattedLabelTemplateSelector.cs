@@ -91,9 +91,11 @@ namespace WelmeVel.Common
                 Label l = sender as Label;
                 if (l != null)
                 {
-                    // Uses the label's Text as the address; with FormattedText set, Text is not
-                    // the span content.
-                    string link = l.Text;
+                    // Uses the link span of the label's FormattedText as the address; with
+                    // FormattedText set, Text is not the span content.
+                    string link = l.FormattedText != null && l.FormattedText.Spans.Count > 1
+                        ? l.FormattedText.Spans[1].Text
+                        : l.Text;
                     await Launcher.OpenAsync(new Uri($"mailto:{link}"));
                 }
             }
