@@ -51,6 +51,7 @@ namespace WelmeVel.Controls
             {
                 item.controlIndicators.FormattedText?.Spans.Clear();
                 item.controlIndicators.FormattedText = new FormattedString();
+                item.currentPosition = 0;
                 foreach (CarouselViewDataTemplate child in (IEnumerable<CarouselViewDataTemplate>)newValue)
                 {
                     item.controlIndicators.FormattedText.Spans.Add(new Span()
@@ -204,7 +205,10 @@ namespace WelmeVel.Controls
                     return;
                 }
 
-                this.controlCarouselViewContent.PositionChanged -= CarouselViewContent_PositionChanged;
+                if (this.controlCarouselViewContent != null)
+                {
+                    this.controlCarouselViewContent.PositionChanged -= CarouselViewContent_PositionChanged;
+                }
 
                 CarouselView item = (CarouselView)sender;
 
@@ -214,7 +218,10 @@ namespace WelmeVel.Controls
                     item.Childs[i] = null;
                 }
                 item.Childs.Clear();
-                this.controlCarouselViewContent.ItemsSource = null;
+                if (this.controlCarouselViewContent != null)
+                {
+                    this.controlCarouselViewContent.ItemsSource = null;
+                }
                 this.controlCarouselViewContent = null;
 
                 this.isAlive = false;
