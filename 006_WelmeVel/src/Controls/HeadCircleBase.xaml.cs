@@ -135,7 +135,7 @@ namespace WelmeVel.Controls
             closingIcon.IsVisible = ShowClosingIcon;
             var circle = prepareCircle();
 
-            AbsoluteLayout.SetLayoutFlags(titleImageView, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutFlags(titleImageView, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(titleImageView, new Rectangle(0, 0, screenWidth, (screenWidth / 2.75)));
 
             var stackLayout = new StackLayout
