@@ -16,7 +16,7 @@ namespace WelmeVel.Controls
         private static readonly int MIN_DESC_LENGTH = 0;
 
         /// <summary>
-        /// OneWayToSource: the view model's binding only receives this command. It is invoked with
+        /// OneWay: the view model's command is passed into this control. It is invoked with
         /// MotionClassIndex after a valid edit.
         /// </summary>
         public static readonly BindableProperty CompletedCommandProperty =
@@ -24,7 +24,7 @@ namespace WelmeVel.Controls
                                      typeof(System.Windows.Input.ICommand),
                                      typeof(MotionClassDescription),
                                      null,
-                                     BindingMode.OneWayToSource);
+                                     BindingMode.OneWay);
 
         /// <summary>
         /// Default upper bound, inclusive: 256 characters pass and 257 are rejected.
