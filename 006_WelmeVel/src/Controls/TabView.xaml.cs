@@ -46,6 +46,7 @@ namespace WelmeVel.Controls
             var container = (TabView)bindable;
             if(container != null && newValue != null)
             {
+                container.controlTabBar.Children.Clear();
                 foreach(var item in (IEnumerable<TabViewDataTemplate>)newValue)
                 {
                     // Tabs must also implement IList, because the position comes from IndexOf; an
