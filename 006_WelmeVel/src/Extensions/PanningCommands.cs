@@ -226,9 +226,9 @@ namespace WelmeVel.Extensions
         /// </summary>
         private static void Recognizer_PanUpdated(object sender, PanUpdatedEventArgs e)
         {
-            // With an "as" cast, a sender that is not a ContentView gives null and the next line
+            // With an "as" cast, a sender that is not a View gives null and the next line
             // throws.
-            var frame = (sender as ContentView);
+            var frame = (sender as View);
             // The exact type check skips subclasses, and only the first pan recognizer on the view
             // is used even if several exist.
             var recognizer = (PanGestureRecognizer)frame.GestureRecognizers.FirstOrDefault(p => p.GetType() == typeof(PanGestureRecognizer));
