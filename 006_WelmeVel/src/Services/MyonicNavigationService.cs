@@ -68,7 +68,7 @@ namespace WelmeVel.Services
         public async Task GoToReconnectionModalPageAsync()
         {
             var navigation = GetNavigation();
-            var currentPage = navigation.NavigationStack.LastOrDefault();
+            var currentPage = navigation?.NavigationStack.LastOrDefault();
             if (currentPage != null)
             {
                 if (!(currentPage is BasicPage basicPage)
@@ -79,7 +79,7 @@ namespace WelmeVel.Services
             }
 
             // The reconnection page must not open twice when it is already the first modal.
-            if (navigation.ModalStack.Count > 0
+            if (navigation != null && navigation.ModalStack.Count > 0
                 && navigation.ModalStack[0].GetType() == typeof(ReconnectionPage))
             {
                 return;
