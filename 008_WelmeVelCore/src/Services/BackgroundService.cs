@@ -105,8 +105,8 @@ namespace WelmeVel.Core.Services
         }
 
         /// <summary>
-        /// async void: each step logs its own exceptions, except IncreaseStartUpCounter on start,
-        /// whose faults would go unobserved by the caller.
+        /// async void: each step logs its own exceptions; IncreaseStartUpCounter on start is
+        /// logged by the start handler.
         /// </summary>
         async void AppLifeCycleService_AppEnteringModeResume(object sender, EventArgs e)
         {
@@ -122,7 +122,14 @@ namespace WelmeVel.Core.Services
         {
             await CheckMyEvvodorAvailability();
             await ShowNotificationForMyEvvodor();
-            await IncreaseStartUpCounter();
+            try
+            {
+                await IncreaseStartUpCounter();
+            }
+            catch (Exception ex)
+            {
+                traceService.LogException(ex);
+            }
             await CheckAgreementsAsync();
             await CheckForInvitationsAsync();
         }
@@ -203,20 +210,17 @@ namespace WelmeVel.Core.Services
                                         // included, so the user is asked again for it.
                                         var consentsLeft = consents.Where(x => !handledAgreements.Contains(x.AgreementDocumentId)).ToList();
 
-                                        // After the nested pass the outer loop continues with the
-                                        // same list, so documents the nested pass handled can be
-                                        // shown again.
+                                        // The nested pass handles the remaining documents, so
+                                        // this pass ends here.
                                         await CheckAgreementsAsync(AppConstant.ConsentIdTou, true, consentsLeft);
-                                        continue;
+                                        return;
                                     }
                                     else
                                     {
-                                        // Choosing logout ends the session; the loop then marks
-                                        // this document handled and moves on.
+                                        // Choosing logout ends the session and this pass.
                                         await authService.Logout();
+                                        return;
                                     }
-
-                                    break;
                                 }
 
                             case AppConstant.ConsentIdMyo:
@@ -236,7 +240,7 @@ namespace WelmeVel.Core.Services
                                     {
                                         var consentsLeft = consents.Where(x => !handledAgreements.Contains(x.AgreementDocumentId)).ToList();
                                         await CheckAgreementsAsync(AppConstant.ConsentIdMyo, true, consentsLeft);
-                                        continue;
+                                        return;
                                     }
                                     else
                                     {
@@ -248,14 +252,13 @@ namespace WelmeVel.Core.Services
                                                                            false);
 
                                         await authService.Logout();
+                                        return;
                                     }
-
-                                    break;
                                 }
                         }
                     }
 
-                    // Reached for accepted documents and after a logout; the flag is cleared and
+                    // Reached for each document that did not end the pass; the flag is cleared and
                     // the id recorded so a later retry skips it.
                     isConsentProcessInProgress = false;
                     handledAgreements.Add(doc.AgreementDocumentId);
@@ -263,6 +266,7 @@ namespace WelmeVel.Core.Services
             }
             catch (Exception e)
             {
+                isConsentProcessInProgress = false;
                 traceService.LogException(e);
             }
         }
