@@ -69,8 +69,12 @@ namespace WelmeVel.Core.Services
                     break;
             }
             // The privacy notice is always taken at its "current" version, while the main document
-            // uses the version carried in the consent. The response status is not checked here.
+            // uses the version carried in the consent. A failed fetch returns Error.
             var privacyResponse = await consentApiClient.GetAgreementDocumentContentAsync(consent.PrivacyNoticeDocumentId, "current", consent.Language);
+            if (!privacyResponse.IsSuccessStatusCode)
+            {
+                return ConsentUpdateResults.Error;
+            }
 
             var vm = new ConsentLayoutViewModel(systemService)
             {
