@@ -190,8 +190,8 @@ namespace WelmeVel.Core.Services
             // saved.
             await AddErrorLog(deviceData);
 
-            // AddStatusErrorByte reads ProstheticHand without a null check, so with no hand
-            // attached it throws before the null branch below runs, and the whole read fails.
+            // AddStatusErrorByte tolerates a missing hand; the null branch below fills the
+            // hand fields with defaults in that case.
             AddStatusErrorByte(deviceData);
             if (myonicDeviceService.Driver.Prosthesis.ProstheticHand != null)
             {
@@ -414,7 +414,7 @@ namespace WelmeVel.Core.Services
         /// </summary>
         private void AddStatusErrorByte(DeviceDataModel deviceData)
         {
-            deviceData.IsInvalidTerminalDevice = !myonicDeviceService.Driver.Prosthesis.ProstheticHand.IsUnkownProstheticHand;
+            deviceData.IsInvalidTerminalDevice = myonicDeviceService.Driver.Prosthesis.ProstheticHand?.IsUnkownProstheticHand ?? false;
             deviceData.IsBebionicHandIncompatible = myonicDeviceService.Driver.Prosthesis.ProstheticHand is BebionicHand h && !h.IsCompatible;
             // A missing rotator is reported only when rotation has not been deactivated in the
             // device's custom information.

@@ -164,6 +164,16 @@ namespace WelmeVel.Tests.Jobs
         }
 
         [Fact]
+        public async Task Job5TheLogTellsAHandItDoesNotKnow()
+        {
+            using var app = await StartAsync(null, "WELMEVEL_PROSTHESIS_HAND=none");
+            app.RunJob("15-1-sign-up.txt");
+            app.Run(JobApp.ScriptParts("15-5-background.txt", "to the background")[0]);
+            var logs = (await app.Get<IStorageService>().ReadAllFromDatabaseAsync<LocalDeviceData>()).ToList();
+            Assert.True((bool)JObject.Parse(Assert.Single(logs).Data)["isInvalidTerminalDevice"]);
+        }
+
+        [Fact]
         public async Task Job6StatisticsShowTheUploadedGripsAndNeedTheLogin()
         {
             using var app = await StartAsync();
