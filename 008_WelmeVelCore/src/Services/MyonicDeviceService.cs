@@ -230,10 +230,15 @@ namespace WelmeVel.Core.Services
 
 			// The side is written first because the default mapping chosen next depends on whether
 			// the side is left.
-			await this.Driver.Prosthesis.SetAmputationSideAndUpdateTransparentMemoryAsync(amputationSide);
-			await this.Driver.Prosthesis.MyoPlusMaster.Classifier.MotionMapping.WriteDefaultMappingAsync(amputationSide == AmputationSide.Left, true, mappingIsPermanent);
+			TaskResult sideResult = await this.Driver.Prosthesis.SetAmputationSideAndUpdateTransparentMemoryAsync(amputationSide);
+			if (sideResult.ResultType != TaskResultType.Success)
+			{
+				return false;
+			}
 
-			return true;
+			TaskResult mappingResult = await this.Driver.Prosthesis.MyoPlusMaster.Classifier.MotionMapping.WriteDefaultMappingAsync(amputationSide == AmputationSide.Left, true, mappingIsPermanent);
+
+			return mappingResult.ResultType == TaskResultType.Success;
 		}
 		#endregion Properties
 
@@ -528,8 +533,8 @@ namespace WelmeVel.Core.Services
 							this.remainingTimes.TryAdd(
 								new[]
 								{
-									(uint)remainingPreparationTime.Milliseconds / 100u,
-									(uint)remainingRecordingTime.Milliseconds / 100u,
+									(uint)(remainingPreparationTime.TotalMilliseconds / 100),
+									(uint)(remainingRecordingTime.TotalMilliseconds / 100),
 									(uint)(isRecording ? 1 : 0),
 								},
 								0,

@@ -243,12 +243,12 @@ namespace BrivaNex.Prosthesis
         /// <summary>
         /// Updates the in-memory side first, then persists it with a 6 s write.
         /// </summary>
-        public async Task SetAmputationSideAndUpdateTransparentMemoryAsync(AmputationSide amputationSide)
+        public async Task<TaskResult> SetAmputationSideAndUpdateTransparentMemoryAsync(AmputationSide amputationSide)
         {
             AmputationSide = amputationSide;
 
             this.MyoPlusMaster.TransparentMemory.CustomInformation.IsRightHandedProsthesis = amputationSide == AmputationSide.Right;
-            await this.MyoPlusMaster.TransparentMemory.CustomInformation.WriteAsync(6_000);
+            return await this.MyoPlusMaster.TransparentMemory.CustomInformation.WriteAsync(6_000);
         }
 
         public async Task<TaskResult<string>> GetAttachedProsthesisHandFirmwareVersionAsync()
