@@ -44,6 +44,10 @@ namespace WelmeVel.Core.Services
     /// Cancelling this source stops the loop itself.
     /// </summary>
     private CancellationTokenSource syncronisationCancellationTokenSource;
+    /// <summary>
+    /// Only one SyncLogs pass may run at a time, so a pass waits for any pass still running.
+    /// </summary>
+    private readonly SemaphoreSlim syncLogsLock = new SemaphoreSlim(1, 1);
 
     /*
      * The delay between two attempts of syncing in loop mode
@@ -179,6 +183,7 @@ namespace WelmeVel.Core.Services
 
     private async Task<WebSyncResult> SyncLogs()
     {
+      await syncLogsLock.WaitAsync();
       try
       {
         var currentUserid = await authService.GetCurrentUserId();
@@ -233,6 +238,10 @@ namespace WelmeVel.Core.Services
       {
         traceService.LogInfo(ex.Message);
         return WebSyncResult.Failed;
+      }
+      finally
+      {
+        syncLogsLock.Release();
       }
     }
 
