@@ -394,7 +394,7 @@ namespace WelmeVel.Core.ViewModels
             this.ContractionProgress = 0;
             this.RemainingRecTime = this.calibrationService.RecordingTime / 10f;
 
-            this.preparationTimer.IsEnabled = true;
+            this.preparationTimer.IsEnabled = this.calibrationService.PreparationTime > 0;
         }
 
         private void StartRecording()
