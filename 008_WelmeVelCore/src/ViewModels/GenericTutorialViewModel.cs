@@ -193,7 +193,7 @@ namespace WelmeVel.Core.ViewModels
             // Pages are rewritten only when the rotator state differs from the cached one. The
             // cache starts false, which matches the coaxial-plug texts built at setup, so a resume
             // with rotation deactivated changes nothing.
-            if (rotatorAttached != !deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CustomInformation
+            if (genericTutorialItemViewModels.Count > 8 && rotatorAttached != !deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CustomInformation
                 .RotationIsDeactivated)
             {
                 rotatorAttached = !deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CustomInformation
