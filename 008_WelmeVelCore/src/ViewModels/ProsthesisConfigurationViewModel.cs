@@ -405,7 +405,7 @@ namespace WelmeVel.Core.ViewModels
         private void ValidateProsthesisName()
         {
             // Empty, 1 or 2 characters are errors; 3 to 20 are checked for characters; over 20
-            // shows the error text but is not marked as an error.
+            // shows the error text and is marked as an error.
             if (this.ProsthesisName.Length == 0)
             {
                 this.ProsthesisNameHasError = true;
@@ -433,7 +433,7 @@ namespace WelmeVel.Core.ViewModels
                 }
                 else
                 {
-                    this.ProsthesisNameHasError = false;
+                    this.ProsthesisNameHasError = true;
                 }
 
                 var errorText1 = this.translationService.Translate("invalid_device_name");
