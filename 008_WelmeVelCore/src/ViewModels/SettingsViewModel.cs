@@ -508,7 +508,7 @@ namespace WelmeVel.Core.ViewModels
         /// <summary>
         /// Empty entries, and entries shorter than MIN_CHARSOF_PROSTHESISNAME, set the error flag.
         /// A valid length checks the characters instead. An entry longer than the maximum shows the
-        /// helper text but does not set the error flag.
+        /// helper text and sets the error flag.
         /// </summary>
         private void ValidateProthesisNameEntry()
         {
@@ -539,7 +539,7 @@ namespace WelmeVel.Core.ViewModels
                 if (prothesisNameEntry.Length < MIN_CHARSOF_PROSTHESISNAME)
                     HasErrorTextEntryProsthesisName = true;
                 else
-                    HasErrorTextEntryProsthesisName = false;
+                    HasErrorTextEntryProsthesisName = true;
                 var currentHelperText = translationService.Translate("invalid_device_name");
                 HelperTextEntryProsthesisName = currentHelperText;
             }

@@ -126,6 +126,10 @@ namespace WelmeVel.Tests.Jobs
 
             Assert.Contains("Reset to factory settings (disabled)", JobApp.LastScreen(printed));
             Assert.Equal("MyHand01", Name(app.Prosthesis.State));
+
+            // a name over twenty characters is kept off as well
+            app.Run("type 2 MyHand0123456789ABCDEF", "menu", "tap 3", "wait 500");
+            Assert.Equal("MyHand01", Name(app.Prosthesis.State));
         }
 
         [Fact]
