@@ -223,7 +223,7 @@ namespace WelmeVel.Core.ViewModels
                         PhantomMovementDescriptionItem item = deviceService.Driver.Prosthesis.MyoPlusMaster.TransparentMemory.CombinedPhantomMovementDescriptions.PhantomMovementDescriptions.ElementAtOrDefault(selectedMotionClassIndex).Value;
                         if (!string.IsNullOrEmpty(item.Description))
                         {
-                            descriotion = descriotion + ", " + item;
+                            descriotion = descriotion + ", " + item.Description;
                         }
                     }
                 }
@@ -479,9 +479,11 @@ namespace WelmeVel.Core.ViewModels
             }
             catch (Exception e)
             {
-                // On failure the loader is not hidden here and UseStandardClassifier keeps its
-                // last value; only the flag is reset and the exception logged.
+                // On failure the loader is hidden, the flag is reset, the switch is re-read from
+                // the device and the exception logged.
+                HideLoader();
                 toggleStandardClassifierIsPerformed = false;
+                UseStandardClassifier = deviceService.Driver.Prosthesis.MyoPlusMaster.IsStandardClassifierActive;
                 trace.LogException(e);
             }
         }
