@@ -95,10 +95,15 @@ namespace BrivaNex
                 // create timeout to complete and remove MyonicCommandReceived when timeout occurs
                 MyonicCommandReceivedEventHandler handler = null;
                 var cancellation = new CancellationTokenSource(TimeSpan.FromMilliseconds(timeoutInMilliseconds));
+                var completed = 0;
                 // The timeout callback unsubscribes the handler before completing, so a late
                 // response cannot release the semaphore a second time.
                 var registration = cancellation.Token.Register(() =>
                 {
+                    if (Interlocked.Exchange(ref completed, 1) != 0)
+                    {
+                        return;
+                    }
                     MyonicCommandReceived -= handler;
                     tcs.TrySetResult(new SendCommandResult<TMyonicCommand>
                     {
@@ -115,6 +120,11 @@ namespace BrivaNex
                     // Null responses are ignored and the command keeps waiting until a real
                     // response arrives or the timeout fires.
                     if (response == null)
+                    {
+                        return;
+                    }
+
+                    if (Interlocked.Exchange(ref completed, 1) != 0)
                     {
                         return;
                     }
