@@ -87,7 +87,7 @@ namespace BrivaNex.Classifier
 
                 base10DigitsConfusionMatrix[0, 0] = string.Empty;
 
-                for (var i = 0; i < classificationLabels.Length; i++)
+                for (var i = 0; i < classificationLabels.Length && i < confusionMatrix.DecisionValuesDictionary.Count; i++)
                 {
                     base10DigitsConfusionMatrix[0, i + 1] = classificationLabels[i];
                     base10DigitsConfusionMatrix[i + 1, 0] = classificationLabels[i];
