@@ -58,12 +58,13 @@ namespace BrivaNex.TransparentMemory
         {
             // The layout is class-major with 40 samples per class, so byte j + i*40 is sample j of
             // class i (class 2, sample 5 is byte 85). This needs at least 400 bytes.
+            ContractionProgresses.Clear();
             for (int j = 0; j < DEFAULT_RECORDING_TIME; j++)
             {
                 for (byte i = 0; i < MAX_RECOGNIZEABLE_MOTION_CLASS_IDS; i++)
                 {
-                    // Parsed items are appended without clearing, so repeated reads accumulate
-                    // entries.
+                    // Parsed items are appended to the list cleared above, so each read replaces
+                    // earlier entries.
                     ContractionProgresses.Add(new ContractionProgress
                     {
                         ElapsedTimeSinceStart = TimeSpan.FromMilliseconds(j),
