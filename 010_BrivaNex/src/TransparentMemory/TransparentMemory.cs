@@ -68,9 +68,9 @@ namespace BrivaNex.TransparentMemory
                 TransparentMemorySize = sizeResult.Payload;
 
             var checkSignatureResult = await CheckTransparentMemorySignatureAsync();
-            // A failed signature read still yields a payload, so a device that cannot be read is
-            // treated as unsigned and gets formatted.
-            if (checkSignatureResult.Payload == false)
+            // A failed signature read still yields a payload, so only a successful read without a
+            // matching signature leads to a format.
+            if (checkSignatureResult.ResultType == TaskResultType.Success && checkSignatureResult.Payload == false)
             {
                 await FormatTransparentMemoryAndWriteSignatureAsync();
             }
