@@ -197,9 +197,9 @@ namespace MELTAZA.LANLEBEX.Storage.Core
 
             await _databaseService.DeleteAllAsync(tasks);
 
-            // Blocks until every registered cleanup finishes; a fault in any of them surfaces as
-            // an AggregateException.
-            Task.WaitAll(_cleanups.Select(c => c()).ToArray());
+            // Waits until every registered cleanup finishes; a fault in any of them is rethrown
+            // to the caller.
+            await Task.WhenAll(_cleanups.Select(c => c()).ToArray());
         }
 
         public async Task<bool> Initialize()
