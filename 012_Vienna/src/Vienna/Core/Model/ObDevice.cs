@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using Vienna.Core.Entities;
 using Vienna.Core.Enumerations;
@@ -107,7 +108,10 @@ namespace Vienna.Core.Model
                 CustomName = entity.CustomName,
                 Token = entity.Token,
                 BluetoothAddress = entity.BluetoothAddress,
-                LastTimeConnected = DateTime.Parse(entity.LastTimeConnectedAsString),
+                LastTimeConnected = DateTime.Parse(
+                    entity.LastTimeConnectedAsString,
+                    CultureInfo.CurrentCulture,
+                    DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal),
                 DiscoveredName = entity.DiscoveredName
             };
         }
