@@ -15,11 +15,11 @@ using static WelmeVel.Tests.Jobs.JobApp;
 namespace WelmeVel.Tests.Jobs
 {
     /// <summary>
-    /// Issue 15: the web account, consents, invitations, statistics and sync (scripts in tests/jobs;
+    /// The web account, consents, invitations, statistics and sync (scripts in tests/jobs;
     /// the backend's state is read through its routes).
     /// </summary>
     [Collection("Android")]
-    public class Issue15Tests
+    public class AccountJobTests
     {
         private const string Email = "anna@example.org";
         private const string Password = "Secret123";
@@ -30,7 +30,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job1SignUpRegistersTheAccountWithTheTermsOfUse()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("15-1-sign-up.txt");
+            var printed = app.RunJob("account-1-sign-up.txt");
             Assert.Contains("== MyEvvodorReminderDialog ==", printed);
             Assert.StartsWith("== Account management ==\n[1] Label: Account management\n[2] Button: Account settings | anna@example.org", LastScreen(printed));
 
@@ -44,7 +44,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             await Send(app, HttpMethod.Post, "/api/v2/Account/register", new { email = Email, password = "Other1234", firstname = "Ann", lastname = "Other" });
-            var printed = app.RunJob("15-1-sign-up.txt");
+            var printed = app.RunJob("account-1-sign-up.txt");
             Assert.Contains("Label: An account with this email address already exists.", LastScreen(printed));
 
             Assert.Null(await Token(app, Password));
@@ -57,7 +57,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job2LoginAsksThePendingConsentAndTheTokenOutlivesARestart()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-2-log-in.txt");
+            var printed = app.RunJob("account-1-sign-up.txt") + app.RunJob("account-2-log-in.txt");
             Assert.Contains("[2] Label: We have sent you an email with a link to reset your password.", printed);
             Assert.Contains("[2] Label: Consent for Myo Plus", printed);
             Assert.StartsWith("== Account management ==", LastScreen(printed));
@@ -74,7 +74,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job2AWrongPasswordSaysSo()
         {
             using var app = await StartAsync();
-            app.RunJob("15-1-sign-up.txt");
+            app.RunJob("account-1-sign-up.txt");
             var printed = app.Run("tap 4", "type 2 anna@example.org", "type 3 Wrong1234", "tap 5", "tap 8", "wait 500");
             Assert.Contains("[4] Label: The email address or password is incorrect.", LastScreen(printed));
             Assert.False(await app.Get<IAuthService>().CheckIsLoggedIn());
@@ -85,7 +85,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             var organisation = await Invite(app);
-            var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-3-invitation.txt");
+            var printed = app.RunJob("account-1-sign-up.txt") + app.RunJob("account-3-invitation.txt");
             Assert.Contains("[4] Item: Clinic Nord | Pending | >", printed);
             Assert.Contains("[1] Label: You are now connected with Clinic Nord.", printed);
             Assert.Contains("[4] Item: Clinic Nord | Accepted | >", printed);
@@ -104,7 +104,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             await Invite(app);
-            app.RunJob("15-1-sign-up.txt");
+            app.RunJob("account-1-sign-up.txt");
             var printed = app.Run("menu", "tap 3", "menu", "tap 5", "wait 500", "tap 4", "tap 11", "wait 500");
             Assert.StartsWith("== OrganisationDialog ==", LastScreen(printed));
             Assert.Empty(await Get(app, await Token(app, Password), "/api/v2/Organisations?connectionType=2"));
@@ -114,7 +114,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job4TermsWithdrawnAskedAgainThenTheAccountIsDeleted()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-4-account-settings.txt");
+            var printed = app.RunJob("account-1-sign-up.txt") + app.RunJob("account-4-account-settings.txt");
             Assert.Contains("[5] Button: Terms of use | Given", printed);
             Assert.Contains("[2] Label: Terms of use updated", printed);
             Assert.Contains("[5] Label: The password is wrong.", printed);
@@ -127,7 +127,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job4AWrongPasswordKeepsTheAccount()
         {
             using var app = await StartAsync();
-            app.RunJob("15-1-sign-up.txt");
+            app.RunJob("account-1-sign-up.txt");
             var printed = app.Run("tap 2", "wait 500", "tap 3", "type 4 Wrong1234", "tap 6", "tap 2", "wait 500");
             Assert.Contains("[5] Label: The password is wrong.", LastScreen(printed));
             Assert.NotNull(await Token(app, Password));
@@ -138,7 +138,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             await Invite(app);
-            var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-5-background.txt");
+            var printed = app.RunJob("account-1-sign-up.txt") + app.RunJob("account-5-background.txt");
             Assert.Contains("> wait 5000 GenericConsentDialog\n== GenericConsentDialog ==", printed);
             Assert.Contains("[1] Label: The connection with Clinic Nord has been cancelled.", printed);
 
@@ -155,9 +155,9 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job5NoUploadWithoutTheDataSharingConsent()
         {
             using var app = await StartAsync();
-            app.RunJob("15-1-sign-up.txt");
+            app.RunJob("account-1-sign-up.txt");
             // paired, then the consent asked on resume is cancelled
-            app.Run(JobApp.ScriptParts("15-5-background.txt", "to the background")[0], "sleep", "resume", "wait 1000", "tap 11", "wait 1000");
+            app.Run(JobApp.ScriptParts("account-5-background.txt", "to the background")[0], "sleep", "resume", "wait 1000", "tap 11", "wait 1000");
             var logs = (await app.Get<IStorageService>().ReadAllFromDatabaseAsync<LocalDeviceData>()).ToList();
             Assert.NotEmpty(logs);
             Assert.All(logs, log => Assert.False(log.IsSynchronized));
@@ -167,8 +167,8 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job5TheLogTellsAHandItDoesNotKnow()
         {
             using var app = await StartAsync(null, "WELMEVEL_PROSTHESIS_HAND=none");
-            app.RunJob("15-1-sign-up.txt");
-            app.Run(JobApp.ScriptParts("15-5-background.txt", "to the background")[0]);
+            app.RunJob("account-1-sign-up.txt");
+            app.Run(JobApp.ScriptParts("account-5-background.txt", "to the background")[0]);
             var logs = (await app.Get<IStorageService>().ReadAllFromDatabaseAsync<LocalDeviceData>()).ToList();
             Assert.True((bool)JObject.Parse(Assert.Single(logs).Data)["isInvalidTerminalDevice"]);
         }
@@ -177,7 +177,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job6StatisticsShowTheUploadedGripsAndNeedTheLogin()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("15-1-sign-up.txt") + app.RunJob("15-6-statistics.txt");
+            var printed = app.RunJob("account-1-sign-up.txt") + app.RunJob("account-6-statistics.txt");
             // before the data-sharing consent nothing is uploaded: no counts, and no error
             Assert.DoesNotContain("An internal error occurred.", printed);
             Assert.Contains("[14] Label: Power grip\n[15] Label: 2\n", printed);

@@ -7,15 +7,15 @@ using static WelmeVel.Tests.Jobs.JobApp;
 
 namespace WelmeVel.Tests.Jobs
 {
-    /// <summary>Issue 11: first run, pairing a prosthesis, connection and reconnection (scripts in tests/jobs).</summary>
+    /// <summary>First run, pairing a prosthesis, connection and reconnection (scripts in tests/jobs).</summary>
     [Collection("Android")]
-    public class Issue11Tests
+    public class PairingJobTests
     {
         [Fact]
         public async Task Job1FreshStartShowsTheEulaAndTheMenuOpensItsPages()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("11-1-start-up.txt");
+            var printed = app.RunJob("pairing-1-start-up.txt");
             Assert.StartsWith("== AcceptEulaPage ==", printed);
             Assert.Contains("== Menu ==\n[1] Image: logo.png\n[2] Label: Device\n[3] Button: Manage devices\n[4] Label: General", printed);
             Assert.StartsWith("== Imprint/Info ==", LastScreen(printed));
@@ -25,7 +25,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job2AcceptingTheEulaAndACountryIsStoredAndARestartGoesToTheDevices()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("11-2-accept-eula.txt");
+            var printed = app.RunJob("pairing-2-accept-eula.txt");
             Assert.Contains("[9] Button: Accept (disabled)", printed);
             Assert.Contains("[3] Item: Germany", printed);
             Assert.Contains("== MyEvvodorReminderDialog ==", printed);
@@ -53,7 +53,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await StartAsync();
             BluetoothAdapter.DefaultAdapter.Disable();
-            var script = ScriptParts("11-3-devices.txt", "a new search", "delete removes");
+            var script = ScriptParts("pairing-3-devices.txt", "a new search", "delete removes");
             var printed = app.Run(script[0]);
             Assert.Contains("[5] Button: Turn Bluetooth on\n> tap 4\n== Devices ==", printed);
             Assert.Contains("[4] Item: icon U+E946 | MyHand | SN1042 | Connected | icon U+E980\n[5] Button: icon U+E980", printed);
@@ -83,7 +83,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job4TheScanShowsTheProsthesisAndChoosingItOpensThePinPage()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("11-4-scan.txt");
+            var printed = app.RunJob("pairing-4-scan.txt");
             Assert.Contains("[6] Item: icon U+E98D | OB_MyoPlus_SN1042", printed);
             Assert.StartsWith("== EnterPinCodePage ==", LastScreen(printed));
         }
@@ -92,7 +92,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job5TheRightPinPairsAndStoresTheDeviceAfterAnEmptyAndAWrongPin()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("11-5-pair-with-pin.txt");
+            var printed = app.RunJob("pairing-5-pair-with-pin.txt");
             Assert.Contains("[6] Button: Connect to table-top prosthesis (disabled)\n> type 5 1111", printed);
             Assert.Contains("[7] Label: The PIN is not valid.", printed);
             Assert.StartsWith("== ProsthesisConfigurationPage ==", LastScreen(printed));
@@ -104,13 +104,13 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job6ConfigurationIsWrittenToTheProsthesisAndJob8ARestartConnectsByItself()
         {
             using var app = await StartAsync();
-            var printed = app.RunJob("11-6-configure.txt");
+            var printed = app.RunJob("pairing-6-configure.txt");
             Assert.Contains("== InfoDialog ==", printed);
             Assert.StartsWith("== Menü ==", LastScreen(printed));
             Assert.Contains("MyHand", System.Text.Encoding.ASCII.GetString(app.Prosthesis.State.Memory));
 
             await app.RestartAsync();
-            printed = app.RunJob("11-8-restart.txt");
+            printed = app.RunJob("pairing-8-restart.txt");
             Assert.StartsWith("== Reconnection ==", printed);
             Assert.StartsWith("== Menü ==", LastScreen(printed));
             var device = app.Get<IMyonicDeviceService>();
@@ -143,10 +143,10 @@ namespace WelmeVel.Tests.Jobs
         public async Task Job7ALostConnectionShowsTheReconnectionPageAndTheTokenReconnects()
         {
             using var app = await StartAsync();
-            app.RunJob("11-6-configure.txt");
+            app.RunJob("pairing-6-configure.txt");
             var device = app.Get<IMyonicDeviceService>();
             app.Prosthesis.Answering = false;
-            var printed = app.RunJob("11-7-reconnect.txt");
+            var printed = app.RunJob("pairing-7-reconnect.txt");
             Assert.StartsWith("== Reconnection ==", LastScreen(printed));
             Assert.False(device.AppIsOnlineAndDriverIsInitialized);
 

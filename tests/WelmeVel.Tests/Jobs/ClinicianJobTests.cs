@@ -15,13 +15,13 @@ using Xunit;
 namespace WelmeVel.Tests.Jobs
 {
     /// <summary>
-    /// Issue 14: clinician (OT) mode. The unlock PIN refuses every PIN, so each job starts with a
+    /// Clinician (OT) mode. The unlock PIN refuses every PIN, so each job starts with a
     /// clinician already stored, the way the unlock flow stores one (LoginViewModel.ExecuteLogin).
     /// A script piped into the host needs that data folder: with WELMEVEL_DATA_DIR set,
-    /// `dotnet test WelmeVel.sln --filter Issue14Tests.OtLogin` leaves a seeded copy there.
+    /// `dotnet test WelmeVel.sln --filter ClinicianJobTests.OtLogin` leaves a seeded copy there.
     /// </summary>
     [Collection("Android")]
-    public class Issue14Tests
+    public class ClinicianJobTests
     {
         /// <summary>The EULA accepted and the clinician "clinician" / "Clinic#2024" stored.</summary>
         internal static async Task SeedClinician(JobApp app)
@@ -60,13 +60,13 @@ namespace WelmeVel.Tests.Jobs
         public async Task OtLogin()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.Run(JobApp.ScriptParts("14-1-ot-login.txt", "the right password")[0]);
+            var printed = app.Run(JobApp.ScriptParts("clinician-1-ot-login.txt", "the right password")[0]);
             Assert.Contains("[4] Button: clinician", printed);
             Assert.Contains("The unlock PIN or password is not valid.", printed);
             Assert.Contains("Login failed", JobApp.LastScreen(printed));
             Assert.Equal(1, LoginAttempts(app));
 
-            printed = app.Run(JobApp.ScriptParts("14-1-ot-login.txt", "the right password")[1]);
+            printed = app.Run(JobApp.ScriptParts("clinician-1-ot-login.txt", "the right password")[1]);
             Assert.Contains("Button: Clinician calibration", printed);
             Assert.Contains("Label: Clinician logout", printed);
             Assert.Equal(0, LoginAttempts(app));
@@ -80,7 +80,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync(SeedClinician);
             // an unlock PIN is refused and counts as a wrong password
             var wrong = Enumerable.Repeat(new[] { "tap 7", "wait 300" }, 4).SelectMany(x => x);
-            var printed = app.Run(new[] { JobApp.ScriptParts("14-1-ot-login.txt", "menu")[0], "menu", "tap 7", "wait 5000 Warnings (1)", "type 3 clinician", "type 4 12345678", "tap 6", "wait 300" }
+            var printed = app.Run(new[] { JobApp.ScriptParts("clinician-1-ot-login.txt", "menu")[0], "menu", "tap 7", "wait 5000 Warnings (1)", "type 3 clinician", "type 4 12345678", "tap 6", "wait 300" }
                 .Concat(wrong).Concat(new[] { "back" }).ToArray());
             Assert.StartsWith("== CountdownTimerDialog ==", JobApp.LastScreen(printed));
             Assert.Equal(5, LoginAttempts(app));
@@ -92,7 +92,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await JobApp.StartAsync(SeedClinician);
             app.Prosthesis.State.TrainBasicSet();
-            var printed = app.RunJob("14-2-ot-calibration-overview.txt");
+            var printed = app.RunJob("clinician-2-ot-calibration-overview.txt");
             Assert.Contains("Label: Arm position", printed);
             Assert.Contains("[30] Button: 2", printed);
             Assert.Contains("Label: Record again", printed);
@@ -119,7 +119,7 @@ namespace WelmeVel.Tests.Jobs
             using var app = await JobApp.StartAsync(SeedClinician);
             app.Prosthesis.State.TrainBasicSet();
             // the app's sleep logs the clinician out; the overview, shown again, asks for the login
-            var printed = app.Run(JobApp.ScriptParts("14-2-ot-calibration-overview.txt", "the info dialog")[0], "sleep", "resume", "tap 8", "tap 4", "wait 300", "back", "wait 300");
+            var printed = app.Run(JobApp.ScriptParts("clinician-2-ot-calibration-overview.txt", "the info dialog")[0], "sleep", "resume", "tap 8", "tap 4", "wait 300", "back", "wait 300");
             Assert.StartsWith("== Login ==", JobApp.LastScreen(printed));
             Assert.Contains("Label: Clinician login", JobApp.LastScreen(printed));
         }
@@ -128,7 +128,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task OtCalibration()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.RunJob("14-3-ot-calibration.txt");
+            var printed = app.RunJob("clinician-3-ot-calibration.txt");
             var last = JobApp.LastScreen(printed);
             Assert.Contains("[6] Button: icon U+E946 | 1", last);
             Assert.Contains("[10] Button: icon U+E98D | 2", last);
@@ -145,7 +145,7 @@ namespace WelmeVel.Tests.Jobs
             for (var id = 7; id <= ProsthesisState.RECORDING_CAPACITY; id++)
                 state.Recordings.Add(new ProsthesisState.StoredRecording { Id = id, Issuer = (byte)Issuer.User, StoredDate = DateTimeOffset.UtcNow, Classes = new[] { (byte)ClassId.OpenHand } });
             state.TrainBasicSet();
-            var printed = app.Run(JobApp.ScriptParts("14-2-ot-calibration-overview.txt", "the info dialog")[0], "tap 8");
+            var printed = app.Run(JobApp.ScriptParts("clinician-2-ot-calibration-overview.txt", "the info dialog")[0], "tap 8");
             Assert.Contains("Too many recordings.", JobApp.LastScreen(printed));
             Assert.Equal(ProsthesisState.RECORDING_CAPACITY, state.Recordings.Count);
         }
@@ -154,7 +154,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task ClinicianSettings()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.RunJob("14-4-clinician-settings.txt");
+            var printed = app.RunJob("clinician-4-clinician-settings.txt");
             Assert.Contains("[6] Button: icon U+E946 | Right", printed);
             Assert.Contains("[10] Label: Terminal device\n[11] Label: MyoBock\n[12] Label: Rotator\n[13] Label: Active", printed);
             Assert.Contains("Label: The number of electrodes in the cuff", printed);
@@ -169,7 +169,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task ClinicianSettingsResetCancelledKeepsTheConfiguration()
         {
             using var app = await JobApp.StartAsync(SeedClinician);
-            var printed = app.Run(JobApp.ScriptParts("14-4-clinician-settings.txt", "the electrodes info dialog")[0], "tap 14", "tap 4", "wait 300");
+            var printed = app.Run(JobApp.ScriptParts("clinician-4-clinician-settings.txt", "the electrodes info dialog")[0], "tap 14", "tap 4", "wait 300");
             Assert.StartsWith("== ClinicianSettingsPage ==", JobApp.LastScreen(printed));
             Assert.True(MemoryHolds(app, "MyoPlus1042"));
         }

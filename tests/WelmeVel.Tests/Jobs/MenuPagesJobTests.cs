@@ -13,9 +13,9 @@ using Xunit;
 
 namespace WelmeVel.Tests.Jobs
 {
-    /// <summary>Issue 13: manual control, settings, information pages, tutorial and test pages.</summary>
+    /// <summary>Manual control, settings, information pages, tutorial and test pages.</summary>
     [Collection("Android")]
-    public class Issue13Tests
+    public class MenuPagesJobTests
     {
         /// <summary>
         /// Runs a job script; at a line "# open KEY" the page is opened by its navigation key, for
@@ -48,7 +48,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await JobApp.StartTrainedAsync();
             var state = app.Prosthesis.State;
-            var printed = await RunJobAsync(app, "13-1-manual-control.txt");
+            var printed = await RunJobAsync(app, "menu-1-manual-control.txt");
 
             Assert.StartsWith("== ManualControl ==", JobApp.LastScreen(printed));
             Assert.Contains("Manual control moves the prosthesis without muscle signals.", printed);
@@ -75,9 +75,9 @@ namespace WelmeVel.Tests.Jobs
         public async Task SettingsAreSentToTheProsthesisAndReadBack()
         {
             // a bebionic hand, whose direct-control and glove-mode switches the page adds
-            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=bebionic");
+            using var app = await JobApp.StartTrainedAsync(ClinicianJobTests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=bebionic");
             var state = app.Prosthesis.State;
-            var script = JobApp.ScriptParts("13-2-settings.txt", "the bebionic", "log in", "reset", "reset to factory");
+            var script = JobApp.ScriptParts("menu-2-settings.txt", "the bebionic", "log in", "reset", "reset to factory");
             var printed = app.Run(script[0]);
 
             var last = JobApp.LastScreen(printed);
@@ -120,8 +120,8 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task SettingsKeepAnInvalidNameOffTheProsthesisAndFactoryResetNeedsTheClinician()
         {
-            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician);
-            app.Run(JobApp.ScriptParts("13-2-settings.txt", "the bebionic")[0]);
+            using var app = await JobApp.StartTrainedAsync(ClinicianJobTests.SeedClinician);
+            app.Run(JobApp.ScriptParts("menu-2-settings.txt", "the bebionic")[0]);
             var printed = app.Run("type 2 My Hand", "menu", "tap 3", "wait 500", "menu", "tap 6");
 
             Assert.Contains("Reset to factory settings (disabled)", JobApp.LastScreen(printed));
@@ -137,7 +137,7 @@ namespace WelmeVel.Tests.Jobs
         {
             using var app = await JobApp.StartTrainedAsync();
             var started = ActivityThread.StartedActivities.Count;
-            var printed = await RunJobAsync(app, "13-3-imprint.txt");
+            var printed = await RunJobAsync(app, "menu-3-imprint.txt");
 
             var last = JobApp.LastScreen(printed);
             Assert.StartsWith("== Imprint/Info ==", last);
@@ -156,8 +156,8 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialConnectsTheDemoHand()
         {
-            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
-            var printed = await RunJobAsync(app, "13-4-tutorial.txt");
+            using var app = await JobApp.StartTrainedAsync(ClinicianJobTests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
+            var printed = await RunJobAsync(app, "menu-4-tutorial.txt");
 
             Assert.Contains("Connecting the hand", printed);
             Assert.Matches(@"Label: \d+ seconds", printed);
@@ -171,8 +171,8 @@ namespace WelmeVel.Tests.Jobs
         [Fact]
         public async Task TutorialSkipCloseAndTheLinkOutsideClinicianMode()
         {
-            using var app = await JobApp.StartTrainedAsync(Issue14Tests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
-            app.Run(JobApp.ScriptParts("13-4-tutorial.txt", "log in")[0]);
+            using var app = await JobApp.StartTrainedAsync(ClinicianJobTests.SeedClinician, "WELMEVEL_PROSTHESIS_HAND=none");
+            app.Run(JobApp.ScriptParts("menu-4-tutorial.txt", "log in")[0]);
             var navigation = app.Get<IOBNavigationService>();
 
             // skip leads to the connect page, whose cross closes it to the training page
@@ -194,7 +194,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task TestInterfaceSwitchesTheTestModeAndShowsTheAnswer()
         {
             using var app = await JobApp.StartTrainedAsync();
-            var printed = await RunJobAsync(app, "13-5-test-interface.txt");
+            var printed = await RunJobAsync(app, "menu-5-test-interface.txt");
 
             Assert.Contains("Enable test mode: Success", printed);
             Assert.Contains("Item: CP number | 350", printed);
@@ -219,7 +219,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task MenuPagesThatNeedALoginLeadToIt()
         {
             using var app = await JobApp.StartTrainedAsync();
-            var printed = await RunJobAsync(app, "13-6-login-pages.txt");
+            var printed = await RunJobAsync(app, "menu-6-login-pages.txt");
 
             Assert.Equal(2, Regex.Matches(printed, @"> tap 1[01]\n== MyEvvodorLoginPage ==").Count);
             var last = JobApp.LastScreen(printed);

@@ -10,21 +10,21 @@ using Xunit;
 namespace WelmeVel.Tests.Jobs
 {
     /// <summary>
-    /// Issue 12: user calibration, training and movement quality, on a prosthesis its clinician has
-    /// calibrated (basic set and classifier), paired by the scripts' first lines (12-0-pair.txt).
+    /// User calibration, training and movement quality, on a prosthesis its clinician has
+    /// calibrated (basic set and classifier), paired by the scripts' first lines (training-0-pair.txt).
     /// </summary>
     [Collection("Android")]
-    public class Issue12Tests
+    public class TrainingJobTests
     {
         private static readonly string[] Calibration = { "menu", "tap 4", "wait 500" };
 
-        private static string Pairing => JobApp.Script("12-0-pair.txt");
+        private static string Pairing => JobApp.Script("training-0-pair.txt");
 
         [Fact]
         public async Task CalibrationOverviewRecordsTheChosenMovementAndDeletesIt()
         {
             using var app = await JobApp.StartTrainedAsync();
-            var printed = app.RunJob("12-1-calibration-overview.txt");
+            var printed = app.RunJob("training-1-calibration-overview.txt");
 
             Assert.Contains("== User Calibration ==", printed);
             Assert.Contains("Remaining recordings: 13", printed);
@@ -61,7 +61,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task PausedAndContinuedRecordingIsStoredAndTrained()
         {
             using var app = await JobApp.StartTrainedAsync();
-            var printed = app.RunJob("12-2-calibration.txt");
+            var printed = app.RunJob("training-2-calibration.txt");
 
             Assert.Contains("[8] Button: Continue recording", printed);
             Assert.Contains("[6] Label: Hand open", printed);
@@ -102,7 +102,7 @@ namespace WelmeVel.Tests.Jobs
             // The wearer forms "Hand open", which is shown until its filter is switched off.
             using var app = await JobApp.StartTrainedAsync(null, "WELMEVEL_PROSTHESIS_MOVEMENT=OpenHand");
             var state = app.Prosthesis.State;
-            var printed = app.RunJob("12-3-training.txt");
+            var printed = app.RunJob("training-3-training.txt");
 
             Assert.Contains("[5] Image: HandOpen.png\n[6] Label: Hand open\n[7] ProgressBar: 0.78\n", printed);
             Assert.Contains("== WarningDialog ==", printed);
@@ -125,7 +125,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task TrainingFilterOfAnUntrainedMovementChangesNothing()
         {
             using var app = await JobApp.StartTrainedAsync();
-            app.RunJob("12-0-pair.txt");
+            app.RunJob("training-0-pair.txt");
             var training = app.Get<TrainingViewModel>();
 
             await ((AsyncCommand<int>)training.SwitchMovementTemplateFilterCommand).ExecuteAsync((int)ClassId.TripodGrip);
@@ -137,7 +137,7 @@ namespace WelmeVel.Tests.Jobs
         public async Task MovementQualityRatesTrainedMovementsAndSharesTheFiles()
         {
             using var app = await JobApp.StartTrainedAsync();
-            var printed = app.RunJob("12-4-movement-quality.txt");
+            var printed = app.RunJob("training-4-movement-quality.txt");
 
             var screen = JobApp.LastScreen(printed);
             Assert.StartsWith("== Movement Quality ==", screen);
