@@ -11,7 +11,7 @@ using MELTAZA.LANLEBEX.StandardControls.Services;
 using Vienna.Core.Services;
 using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Core.ViewModels;
-using WelmeVel.Tests.Core008;
+using WelmeVel.Tests.WelmeVelCore;
 using Xamarin.Forms;
 using Xunit;
 

@@ -8,7 +8,7 @@ using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Tests.Jobs;
 using Xamarin.Forms;
 
-namespace WelmeVel.Tests.Core008
+namespace WelmeVel.Tests.WelmeVelCore
 {
     /// <summary>
     /// The app started as the host starts it (JobApp), with the simulated prosthesis in Bluetooth

@@ -19,15 +19,15 @@ using WelmeVel.Core.Services.Interfaces;
 using WelmeVel.Core.ViewModels;
 using Xamarin.Forms;
 using Xunit;
-using static WelmeVel.Tests.Core008.CoreApp;
+using static WelmeVel.Tests.WelmeVelCore.CoreApp;
 
-namespace WelmeVel.Tests.Core008
+namespace WelmeVel.Tests.WelmeVelCore
 {
     /// <summary>
     /// Runs alone: the container, the Forms application and the Bluetooth radio are process-wide.
     /// </summary>
-    [CollectionDefinition("Core008", DisableParallelization = true)]
-    public class Core008Collection
+    [CollectionDefinition("WelmeVelCore", DisableParallelization = true)]
+    public class WelmeVelCoreCollection
     {
     }
 
@@ -35,7 +35,7 @@ namespace WelmeVel.Tests.Core008
     /// The core services as the container of the app builds them, against the simulated
     /// prosthesis and the backend stand-in.
     /// </summary>
-    [Collection("Core008")]
+    [Collection("WelmeVelCore")]
     public class CoreServicesTests
     {
         [Fact]
