@@ -89,7 +89,7 @@ namespace WelmeVel.Tests.Droid
                 BluetoothAdapter.DiscoveryDuration = TimeSpan.FromMilliseconds(300);
                 DIProvider.Init(new Container());
                 if (Application.Context == null)
-                    ActivityThread.Start(Path.Combine(RepoRoot, "009_WelmeVelDroid", "Properties", "AndroidManifest.xml"),
+                    ActivityThread.Start(Path.Combine(RepoRoot, "WelmeVel.Droid", "Properties", "AndroidManifest.xml"),
                         Path.Combine(Path.GetTempPath(), "welmevel-test-" + Guid.NewGuid().ToString("N")));
             }
         }
