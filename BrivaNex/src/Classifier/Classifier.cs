@@ -421,7 +421,7 @@ namespace BrivaNex.Classifier
                     var classId = (ClassId)value;
 
                     // Duplicate bytes in the reply give duplicate classes.
-                    if (classId != ClassId.Relax && (int)classId != 0x00)
+                    if (classId != ClassId.Relax && classId != 0x00)
                         classifierClasses.Add(new ClassifierClass(driver) { Id = classId });
                 }
 

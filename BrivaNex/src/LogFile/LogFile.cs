@@ -40,7 +40,7 @@ namespace BrivaNex.LogFile
             {
                 var parameter = productRequestResult.IxravanCommand.Response.Payload;
                 // Only the first payload byte is used, so the count is capped at 255.
-                var readResult = new TaskResult<int> { ResultType = TaskResultType.Success, Payload = (int)parameter[0] };                
+                var readResult = new TaskResult<int> { ResultType = TaskResultType.Success, Payload = parameter[0] };                
                 return readResult;
             }
 

@@ -252,7 +252,7 @@ namespace WelmeVel.Api.AuthService
             {
                 var token = await GetAccessToken();
                 if (token == "") return "";
-                var jsonObject = new JwtDecoder(new JWT.Serializers.JsonNetSerializer(), new JwtBase64UrlEncoder()).DecodeToObject(token, "", false) as IDictionary<string, object>;
+                var jsonObject = new JwtDecoder(new JWT.Serializers.JsonNetSerializer(), new JwtBase64UrlEncoder()).DecodeToObject(token, "", false);
                 if (jsonObject == null) return "";
                 return jsonObject["sub"].ToString();
             }

@@ -94,7 +94,7 @@ namespace WelmeVel.Core.ViewModels
         /// The recognized class id is used as a key into the resource-key dictionary, so an id
         /// without an entry throws when the binding reads this property.
         /// </summary>
-        public string CurrentMotionClass => translationService.Translate(new StringKeys().MotionClassIdToResourceStringDictionary[(int)deviceService.Driver.Prosthesis.MyoPlusMaster.CurrentlyRecognizedMotionClassId]);
+        public string CurrentMotionClass => translationService.Translate(new StringKeys().MotionClassIdToResourceStringDictionary[deviceService.Driver.Prosthesis.MyoPlusMaster.CurrentlyRecognizedMotionClassId]);
 
         public int CurrentMotionClassIndex => deviceService.Driver.Prosthesis.MyoPlusMaster.CurrentlyRecognizedMotionClassId;
 

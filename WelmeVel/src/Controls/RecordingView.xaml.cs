@@ -68,7 +68,7 @@ namespace WelmeVel.Controls
 
 			// Proportional X steps of 1/3 put the four columns at 0, 1/3, 2/3 and 1, so the first
 			// and last tiles touch the left and right edges.
-			double horizontelSpace = (double)1 / (double)(MAX_ITMES_PER_ROW - 1);
+			double horizontelSpace = 1 / (double)(MAX_ITMES_PER_ROW - 1);
 			// More than four classes need a second row: the height is 60 for one row, or 2 * 60 +
 			// 20 = 140 for two.
 			var rows = view.MotionClasses.Count > MAX_ITMES_PER_ROW ? 2 : 1;

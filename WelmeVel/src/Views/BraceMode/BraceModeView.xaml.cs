@@ -49,7 +49,7 @@ namespace WelmeVel.Views.BraceMode
             countDownConnectionTimer.Elapsed += new EventHandler<ElapsedEventArgs>(CountTimeoutTimerElapsed);
             countDownConnectionTimer.IsEnabled = true;
             // Number of 450 ms ticks covering the timeout: 150 / 10 / 0.45 = 33.33, rounded to 33.
-            countDownValue = (int) Math.Round((double)(TIMER_INTERVAL_IN100ms) / 10d / 0.45);
+            countDownValue = (int) Math.Round(TIMER_INTERVAL_IN100ms / 10d / 0.45);
             // Keeps the original caption so it can be restored after the countdown text replaces
             // it.
             buText = controlConnect2TableTopProsthesisButton.Text;

@@ -124,7 +124,7 @@ namespace WelmeVel.Controls.SpiderPlot.Internals
                             paint.IsStroke = true;
 
                             paint.Color = container.DataLayers[index].DataPenColor;
-                            paint.StrokeWidth = (float)container.DataLayers[index].DataPenWidth;
+                            paint.StrokeWidth = container.DataLayers[index].DataPenWidth;
 
                             // HighlightTemplateIndex counts two positions ahead of the template
                             // index, so highlight 2 widens template 0.
