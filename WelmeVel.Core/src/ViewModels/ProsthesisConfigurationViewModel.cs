@@ -425,16 +425,8 @@ namespace WelmeVel.Core.ViewModels
             }
             else
             {
-                // Only lengths 1 and 2 reach this as too short; longer names land in the else
-                // branch.
-                if (prosthesisName.Length < MIN_CHARS_OF_PROSTHESIS_NAME)
-                {
-                    this.ProsthesisNameHasError = true;
-                }
-                else
-                {
-                    this.ProsthesisNameHasError = true;
-                }
+                // Lengths 1 and 2 are too short, over MAX_CHARS_OF_PROSTHESIS_NAME too long.
+                this.ProsthesisNameHasError = true;
 
                 var errorText1 = this.translationService.Translate("invalid_device_name");
                 this.HelperTextProsthesisName = errorText1;

@@ -536,10 +536,7 @@ namespace WelmeVel.Core.ViewModels
             }
             else
             {
-                if (prothesisNameEntry.Length < MIN_CHARSOF_PROSTHESISNAME)
-                    HasErrorTextEntryProsthesisName = true;
-                else
-                    HasErrorTextEntryProsthesisName = true;
+                HasErrorTextEntryProsthesisName = true;
                 var currentHelperText = translationService.Translate("invalid_device_name");
                 HelperTextEntryProsthesisName = currentHelperText;
             }
