@@ -9,7 +9,7 @@ namespace WelmeVel.Core.ViewModels
     public class ReconnectionBaseViewModel : BaseViewModel
     {
         /// <summary>
-        /// Kept only to read AppIsOnlineAndDriverIsInitialized when the page resumes.
+        /// Read when the page resumes; its state changes are followed while the page is shown.
         /// </summary>
         private readonly IMyonicDeviceService deviceService;
         private readonly IDispatcherService dispatcherService;
@@ -22,10 +22,6 @@ namespace WelmeVel.Core.ViewModels
             this.navigationServiceExtension = navigationServiceExtension;
             this.deviceService = deviceService;
             this.dispatcherService = dispatcherService;
-
-            // Subscribed for the whole lifetime of the view model, not only while the page is
-            // shown, so state changes are also handled while it is suspended.
-            deviceService.AppIsOnlineAndDriverIsInitializedStateChanged += DeviceService_AppIsOnlineAndDriverIsInitializedStateChanged;
         }
 
         /// <summary>
@@ -35,6 +31,9 @@ namespace WelmeVel.Core.ViewModels
         public override async void OnResume()
         {
             base.OnResume();
+            // Subscribed only while the page is shown, so a suspended page neither opens the
+            // reconnection page nor reacts to a re-initialized driver.
+            deviceService.AppIsOnlineAndDriverIsInitializedStateChanged += DeviceService_AppIsOnlineAndDriverIsInitializedStateChanged;
 
             // Covers a connection that dropped while the page was not listening, since no
             // state-change event will come for it.
@@ -42,6 +41,12 @@ namespace WelmeVel.Core.ViewModels
             {
                 await GotoReconnectionPageAsync();
             }
+        }
+
+        public override void OnSuspend()
+        {
+            base.OnSuspend();
+            deviceService.AppIsOnlineAndDriverIsInitializedStateChanged -= DeviceService_AppIsOnlineAndDriverIsInitializedStateChanged;
         }
 
         private void DeviceService_AppIsOnlineAndDriverIsInitializedStateChanged(object sender, bool appIsOnline)

@@ -84,6 +84,22 @@ namespace WelmeVel.Tests.Jobs
         }
 
         [Fact]
+        public async Task AfterACalibrationALostConnectionReconnectsToTheTrainingPage()
+        {
+            using var app = await JobApp.StartTrainedAsync();
+            app.RunJob("training-2-calibration.txt");
+            app.Run("menu", "tap 3", "wait 1000");
+            app.Prosthesis.Answering = false;
+            Assert.StartsWith("== Reconnection ==", JobApp.LastScreen(app.Run("wait 4000", "wait 4000")));
+
+            // The calibration page left earlier does not react to the driver coming back.
+            app.Prosthesis.Answering = true;
+            var screen = JobApp.LastScreen(app.Run("wait 15000 == Menü ==", "wait 1000"));
+            Assert.StartsWith("== Menü ==", screen);
+            Assert.Contains("[4] Button: Spider plot", screen);
+        }
+
+        [Fact]
         public async Task CancelledCalibrationStoresNothing()
         {
             using var app = await JobApp.StartTrainedAsync();
