@@ -357,9 +357,12 @@ namespace WelmeVel.Core.ViewModels
         {
             base.OnResume();
 
-            // Clearing the selection here means it does not carry over when the user comes back
-            // from the recording screen.
-            calibrationService.DesiredMovements.Clear();
+            // Unless the user asked to remember it, clearing the selection here means it does not
+            // carry over when the user comes back from the recording screen.
+            if (!RememberMovementSelection)
+            {
+                calibrationService.DesiredMovements.Clear();
+            }
             // Refreshes all bindings once the selection is cleared, so every movement toggle and
             // IsCalibrationEnabled are re-read, and with them the start command.
             RaisePropertyChanged(string.Empty);

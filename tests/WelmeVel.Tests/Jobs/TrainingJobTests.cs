@@ -33,6 +33,9 @@ namespace WelmeVel.Tests.Jobs
             Assert.StartsWith("== Calibration ==", screen);
             Assert.Contains("Remaining recordings: 14", screen);
             Assert.Contains("icon U+E946 | Remember movement selection", screen);
+            // the remembered selection is still chosen when the overview comes back
+            Assert.Contains("[7] Switch: on", screen);
+            Assert.Contains("[46] Button: Start recording\n", screen.Replace("\r", ""));
             Assert.DoesNotContain("Item:", screen);
             var state = app.Prosthesis.State;
             Assert.Equal(6, state.Recordings.Count);
