@@ -115,6 +115,8 @@ namespace WelmeVel.Tests.Jobs
             Assert.StartsWith("== Menü ==", LastScreen(printed));
             var device = app.Get<IMyonicDeviceService>();
             Assert.True(device.AppIsOnlineAndDriverIsInitialized);
+            // the stored device keeps the PIN it was paired with
+            Assert.Equal("1234", device.SelectedDevice.PinCode);
             // what the new app read back from the prosthesis
             var memory = device.Driver.Prosthesis.MyoPlusMaster.TransparentMemory;
             Assert.Equal(("MyHand", true, BrivaNex.Enumerations.AmputationSide.Right),

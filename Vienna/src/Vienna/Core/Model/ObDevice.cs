@@ -112,7 +112,8 @@ namespace Vienna.Core.Model
                     entity.LastTimeConnectedAsString,
                     CultureInfo.CurrentCulture,
                     DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal),
-                DiscoveredName = entity.DiscoveredName
+                DiscoveredName = entity.DiscoveredName,
+                PinCode = entity.PinCode
             };
         }
 
