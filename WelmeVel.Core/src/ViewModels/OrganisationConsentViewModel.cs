@@ -87,6 +87,7 @@ namespace WelmeVel.Core.ViewModels
                 // Revoke cannot be reached with currentConsent still null.
                 if (!contentResponse.IsSuccessStatusCode)
                 {
+                    CloseLoadingDialog();
                     await ShowUnknownError();
                     await navigationService.GoBack();
                     return;
@@ -100,6 +101,7 @@ namespace WelmeVel.Core.ViewModels
                     
                 if (!privacyNoticeContentResponse.IsSuccessStatusCode)
                 {
+                    CloseLoadingDialog();
                     await ShowUnknownError();
                     await navigationService.GoBack();
                     return;
