@@ -51,6 +51,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
         private TaskCompletionSource<bool> disconnectResultToken;
         private Stream outStream;
         private bool pinCodeEntryDialogCanceled;
+        private bool holdsConnectionSemaphore;
         private BluetoothSocket socket;
 
         public SppDataSource_Droid(BluetoothDevice dev)
@@ -233,6 +234,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             // Held through the blocking connect; every return path must reach a Release or
             // ConnectionLost, or later attempts wait forever.
             await connectionSemaphore.WaitAsync(); //Only one connection at a time
+            holdsConnectionSemaphore = true;
 
             if (device == null)
             {
@@ -266,6 +268,7 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
             SetState(DataSourceStatus.Connected);
             // Released once connected, letting another instance connect while this one keeps
             // reading.
+            holdsConnectionSemaphore = false;
             connectionSemaphore.Release();
 
             while (!connectionCancellationToken.IsCancellationRequested)
@@ -306,10 +309,13 @@ namespace MELTAZA.LANLEBEX.Bluetooth.Droid.Classic
 
             connectionCancellationToken.Cancel();
 
-            // The count check keeps this from over-releasing when the semaphore was already
-            // released after a successful connect.
-            if (connectionSemaphore.CurrentCount < 1)
+            // Only a hold of this instance is released: after a successful connect it was already
+            // released, and the semaphore may now be held by another instance's connect.
+            if (holdsConnectionSemaphore)
+            {
+                holdsConnectionSemaphore = false;
                 connectionSemaphore.Release(); // allow next connection process if any
+            }
 
             // Set last: its handlers may already start the next connection on this data source.
             SetState(DataSourceStatus.Disconnected);
