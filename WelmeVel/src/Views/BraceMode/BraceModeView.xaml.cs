@@ -1,9 +1,11 @@
 using WelmeVel.Core.Services;
+using BrivaNex.TaskHandling;
 using WelmeVel.Core.Services.Interfaces;
 using MELTAZA.LANLEBEX.Core.Services;
 using MELTAZA.LANLEBEX.Core.Timer;
 using MELTAZA.LANLEBEX.Core.Trace;
 using System;
+using System.Threading.Tasks;
 using System.Timers;
 
 using Xamarin.Forms;
@@ -38,6 +40,8 @@ namespace WelmeVel.Views.BraceMode
 
         private bool buttonConnectionPending = false;
 
+        private Task<TaskResult> connectTask;
+
         private IMyonicDeviceService deviceService = null;
 
         /// <summary>
@@ -59,11 +63,14 @@ namespace WelmeVel.Views.BraceMode
 
         private void CountTimeoutTimerElapsed(Object sender, EventArgs e)
         {
-            bool prosthesisPresend = false;
+            // The prosthesis is present once the connect call has been answered with success.
+            bool prosthesisPresend = connectTask.Status == TaskStatus.RanToCompletion
+                && connectTask.Result.ResultType == TaskResultType.Success;
 
-            // Post-decrement tests the value before decrementing, so with 33 the first label shows
-            // 32 * 0.45 = 14.4, truncated to 14 s.
-            if (countDownValue-- > 0)
+            // The countdown goes on while the connect call has no answer. Post-decrement tests the
+            // value before decrementing, so with 33 the first label shows 32 * 0.45 = 14.4,
+            // truncated to 14 s.
+            if (!connectTask.IsCompleted && countDownValue-- > 0)
             {
                 hstring = String.Format (" {0}...{1:D} s", buText, (int) (countDownValue * 0.45));
 
@@ -74,7 +81,7 @@ namespace WelmeVel.Views.BraceMode
                     controlConnect2TableTopProsthesisButton.Text = hstring;
                 });
 
-                prosthesisPresend = true;
+                return;
             }
 
             countDownConnectionTimer.Reset();
@@ -90,8 +97,7 @@ namespace WelmeVel.Views.BraceMode
                 controlConnect2TableTopProsthesisButton.Text = buText;
                 controlConnect2TableTopProsthesisButton.IsEnabled = true;
 
-                // Navigation happens only if the countdown value was still above zero on this
-                // tick.
+                // Navigation happens only if the connect call succeeded.
                 if (prosthesisPresend)
                 {
                     this.navigationService.NavigateTo("User Training");
@@ -115,7 +121,7 @@ namespace WelmeVel.Views.BraceMode
 
             if (deviceService != null)
             {
-                deviceService.Driver.Prosthesis.ConnectToTerminalDeviceAsync(TIMER_INTERVAL_IN100ms);//cancel after 15 sec
+                connectTask = deviceService.Driver.Prosthesis.ConnectToTerminalDeviceAsync(TIMER_INTERVAL_IN100ms);//cancel after 15 sec
 
                 CountDownStart();
 
